@@ -1,0 +1,26 @@
+using MvvmCross.Converters;
+using System;
+using System.Globalization;
+
+namespace selmelia.Droid.Converter
+{
+    public class DotToCommaConverter : MvxValueConverter<string, string>
+    {
+        private readonly CultureInfo _enUs = new CultureInfo("en-US");
+        protected override string Convert(string value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Despite the name, commas become dots, and only when the UI culture is not en-US. For
+            // example, "1,5" becomes "1.5".
+            if (value.Contains(",") && !object.Equals(System.Globalization.CultureInfo.CurrentUICulture, _enUs))
+                return value.Replace(",",".");
+
+            return value;
+        }
+
+        protected override string ConvertBack(string value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // ConvertBack returns the text unchanged and does not undo the replacement.
+            return value;
+        }
+    }
+}

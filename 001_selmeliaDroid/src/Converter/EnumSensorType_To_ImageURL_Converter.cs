@@ -1,0 +1,23 @@
+using System;
+using System.Globalization;
+using Android.App;
+using selmelia.Contracts.Enums;
+using MvvmCross.Converters;
+
+namespace selmelia.Droid.Converter
+{
+	/// <summary>
+	/// Maps a sensor type to the drawable named "icon_" plus its lower-cased enum name.
+	/// </summary>
+	public class EnumSensorType_To_ImageURL_Converter : MvxValueConverter<SensorTypeOption, int>
+	{
+		protected override int Convert(SensorTypeOption value, Type targetType, object parameter, CultureInfo culture)
+		{
+			string val = value.ToString().ToLower();
+			var context = Application.Context;
+			// GetIdentifier returns 0 when no such drawable exists, so every enum value needs a
+			// matching resource.
+			return context.Resources.GetIdentifier("icon_" + val, "drawable", context.PackageName);
+		}
+	}
+}

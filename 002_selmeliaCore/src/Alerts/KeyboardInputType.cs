@@ -1,0 +1,11 @@
+namespace selmelia.Core.Alerts
+{
+    /// <summary>
+    /// Keyboard layout for an alert input.
+    /// </summary>
+    public enum KeyboardInputType
+    {
+        Text,
+        PhoneNumber,
+      }
+}

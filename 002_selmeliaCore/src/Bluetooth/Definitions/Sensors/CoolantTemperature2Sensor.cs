@@ -1,0 +1,42 @@
+using System;
+using selmelia.Contracts.Enums;
+using selmelia.Core.Bluetooth.Definitions.Characteristics;
+using selmelia.Core.Bluetooth.Definitions.Sensors.Bases;
+using selmelia.Core.Extensions;
+using selmelia.Core.SelmeliaBox.SensorValues.Cache;
+using selmelia.Core.Model;
+
+namespace selmelia.Core.Bluetooth.Definitions.Sensors
+{
+    /// <summary>
+    /// Coolant temperature 2 from characteristic 8, where the coolant and component temperature
+    /// sensors each read their own offset.
+    /// </summary>
+    public class CoolantTemperature2Sensor : AnalogInstrumentSensor<Characteristic8Definition>, IDigitalSensor,
+        IDiagramSensor, ICautionSensor, IBarSensor
+    {
+        public override SensorTypeOption SensorType => SensorTypeOption.CoolantTemperature2;
+        /// <summary>
+        /// Filter settings used by the base class: a step limit of 30 and a delay of one second.
+        /// </summary>
+        protected override int FilterMaxValueStep => 30;
+        protected override TimeSpan FilterDelayTime => TimeSpan.FromSeconds(1);
+        public override Color Color => Color.Green;
+        public override Color MinCautionColor => Color.Blue;
+        public override Color MaxCautionColor => Color.Red;
+
+        public CoolantTemperature2Sensor(int sensorId, RawValueCache cache) : base(sensorId, cache)
+        {
+        }
+
+        protected override string ValueFormatSpecifier => "N0";
+
+        protected override int? ReadRawValue(byte[] bytes)
+        {
+            // Signed 16-bit value at byte 8, between coolant temperature 1 at byte 6 and component
+            // temperature 1 at byte 10.
+            var rawValue = bytes.ReadShort(8);
+            return rawValue == null ? (int?) null : rawValue.Value;
+        }
+    }
+}

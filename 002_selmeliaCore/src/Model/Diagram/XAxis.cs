@@ -1,0 +1,15 @@
+using selmelia.Core.Model.Bluetooth;
+using selmelia.Core.Model.DataDefinitions;
+
+namespace selmelia.Core.Model.Diagram
+{
+    /// <summary>
+    /// Horizontal axis of a diagram; adds nothing to BaseAxis.
+    /// </summary>
+    public class XAxis : BaseAxis
+    {
+        public XAxis()
+        {
+        }
+    }
+}

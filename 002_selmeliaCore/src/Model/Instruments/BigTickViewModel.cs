@@ -1,0 +1,48 @@
+using System.Globalization;
+using selmelia.Contracts.Enums;
+using selmelia.Core.Extensions;
+using selmelia.Core.Helpers;
+using selmelia.Core.Resources;
+
+namespace selmelia.Core.Model.Instruments
+{
+    /// <summary>
+    /// Major tick carrying a labelled scale number, converted to the chosen unit.
+    /// </summary>
+    public class BigTickViewModel : TickViewModel
+    {
+        private readonly SensorTypeOption _sensor;
+        public BigTickViewModel(float angle, double number, bool isVisible, SensorTypeOption sensor) : base(angle)
+        {
+            _sensor = sensor;
+            NumberIsVisible = isVisible;
+            // Other units round to whole numbers, metric keeps one decimal.
+            Number = System.Math.Round(number.ToOtherIfNeeded(_sensor), Settings.Unit == Enums.UnitTypeOption.Other ? 0 : 1);
+        }
+
+        public double Number { get; }
+        public bool NumberIsVisible { get; }
+        public string NumberAsString
+        {
+            get
+            {
+                var output = string.Empty;
+
+                if (NumberIsVisible)
+                {
+                    // Digital RPM labels are shown in thousands, e.g. 3000 shows as 3.
+                    if (_sensor == SensorTypeOption.RPMDigital && Number > 999)
+                    {
+                        output += $"{Number / 1000}";
+
+                    }
+                    else
+                    {
+                        output = $"{Number.ToString(CultureInfo.CurrentCulture)}";
+                    }
+                }
+                return output;
+            }
+        }
+    }
+}

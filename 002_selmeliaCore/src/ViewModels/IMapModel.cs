@@ -1,0 +1,10 @@
+namespace selmelia.Core.ViewModels
+{
+    /// <summary>
+    /// Map view model that redraws on Update.
+    /// </summary>
+    public interface IMapModel
+    {
+        void Update();
+    }
+}
