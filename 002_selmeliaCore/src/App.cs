@@ -13,7 +13,6 @@ using selmelia.Core.ViewModels;
 using selmelia.Data.Contracts;
 using selmelia.Data.Services;
 using selmelia.Dfu;
-using selmelia.Core.ViewModels.Login;
 using selmelia.Core.ViewModels.MainBox;
 using MvvmCross;
 using MvvmCross.IoC;
@@ -27,13 +26,8 @@ using MvvmCross.ViewModels;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;
 using selmelia.Data;
-using selmelia.Core.ViewModels.Account;
-using selmelia.Core.ViewModels.Navigation;
-using selmelia.Core.Services.Caution;
 using selmelia.Core.Model;
 using selmelia.Core.ViewModels.Vehicle;
-using selmelia.Core.ViewModels.Car;
-using selmelia.Core.ViewModels.FourWheeler;
 
 namespace selmelia.Core
 {

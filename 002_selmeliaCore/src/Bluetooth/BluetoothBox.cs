@@ -15,13 +15,13 @@ namespace selmelia.Core.Bluetooth
 {
     public class BluetoothSensor
     {
-        public BluetoothSensor(Contracts.Enums.SensorTypeOption sensorType, int? sensorId)
+        public BluetoothSensor(selmelia.Contracts.Enums.SensorTypeOption sensorType, int? sensorId)
         {
             SensorType = sensorType;
             SensorId = sensorId;
         }
 
-        public Contracts.Enums.SensorTypeOption SensorType { get; }
+        public selmelia.Contracts.Enums.SensorTypeOption SensorType { get; }
 
         public int? SensorId { get; }
 

@@ -105,7 +105,7 @@ namespace selmelia.Core.Bluetooth
                  device.Name.ToLowerInvariant().StartsWith("selmelia_", StringComparison.Ordinal));
 
             _adapter.ScanMode = ScanMode.LowLatency;
-            await _adapter.StartScanningForDevicesAsync(filter: Filter, allowDuplicatesKey: false, cancellationToken: token);
+            await _adapter.StartScanningForDevicesAsync(deviceFilter: Filter, allowDuplicatesKey: false, cancellationToken: token);
 
             // DiscoveredDevices is read after the scan finishes, so the list holds every device
             // the adapter found, which is at most one wrapped box only when the search was stopped
@@ -125,7 +125,7 @@ namespace selmelia.Core.Bluetooth
                 device != null && device.Name != null &&
                 device.Name.ToLowerInvariant().Equals("hts_" + knownDevice.SerialNumber);
 
-            await _adapter.StartScanningForDevicesAsync(filter: Filter, allowDuplicatesKey: false, cancellationToken: token);
+            await _adapter.StartScanningForDevicesAsync(deviceFilter: Filter, allowDuplicatesKey: false, cancellationToken: token);
 
             var discovered = _adapter.DiscoveredDevices.Select(d => new BluetoothBox(d)).ToList();
             await _adapter.StopScanningForDevicesAsync();

@@ -7,6 +7,7 @@ using selmelia.Core.Extensions;
 using selmelia.Core.Model.Config;
 using selmelia.Core.Model.Sensor;
 using selmelia.Data.Entities;
+using SensorConfig = selmelia.Data.Entities.SensorConfig;
 
 namespace selmelia.Core.CharacteristicsConverter
 {

@@ -3,6 +3,7 @@ using selmelia.Core.Model.Bluetooth;
 using selmelia.Core.Model.Config;
 using selmelia.Core.Model.Sensor;
 using selmelia.Data.Entities;
+using SensorConfig = selmelia.Data.Entities.SensorConfig;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,91 +28,91 @@ namespace selmelia.Core.CharacteristicsConverter
             CharacteristicsContent = new List<IdSensor>()
             {
                 //mpu temperature & humidity
-                new IdSensor(Contracts.Enums.SensorTypeOption.MpuTempHum,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.MpuTempHum,
                              0,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.MpuPressure
+                                 selmelia.Contracts.Enums.SensorTypeOption.MpuPressure
                              }),
                 //ph & orp
-                new IdSensor(Contracts.Enums.SensorTypeOption.PhOrp,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.PhOrp,
                              3,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.PhTemp,
-                                 Contracts.Enums.SensorTypeOption.OrpTemp
+                                 selmelia.Contracts.Enums.SensorTypeOption.PhTemp,
+                                 selmelia.Contracts.Enums.SensorTypeOption.OrpTemp
                              }),
                 //chlorine
-                new IdSensor(Contracts.Enums.SensorTypeOption.Chlorine,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.Chlorine,
                              6,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.ChlorineTemp,
+                                 selmelia.Contracts.Enums.SensorTypeOption.ChlorineTemp,
                              }),
                 //mpu tilt & radiation
-                new IdSensor(Contracts.Enums.SensorTypeOption.MpuTilt,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.MpuTilt,
                              9,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.DosisRate,
-                                 Contracts.Enums.SensorTypeOption.MpuAcceleration
+                                 selmelia.Contracts.Enums.SensorTypeOption.DosisRate,
+                                 selmelia.Contracts.Enums.SensorTypeOption.MpuAcceleration
                              }),
                 //deap fake
-                new IdSensor(Contracts.Enums.SensorTypeOption.DeapFake,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.DeapFake,
                              12,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.DeapDetection,
+                                 selmelia.Contracts.Enums.SensorTypeOption.DeapDetection,
                              }),
                 //deap
-                new IdSensor(Contracts.Enums.SensorTypeOption.Deap,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.Deap,
                              15,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.DeapLevel,
+                                 selmelia.Contracts.Enums.SensorTypeOption.DeapLevel,
                              }),
                 //eat
-                new IdSensor(Contracts.Enums.SensorTypeOption.Eat,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.Eat,
                              18,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.EatLostImpulses,
+                                 selmelia.Contracts.Enums.SensorTypeOption.EatLostImpulses,
                              }),
                 //distance
-                new IdSensor(Contracts.Enums.SensorTypeOption.Distance,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.Distance,
                              21,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.DistanceVolume,
-                                 Contracts.Enums.SensorTypeOption.DistanceWaterTemperature
+                                 selmelia.Contracts.Enums.SensorTypeOption.DistanceVolume,
+                                 selmelia.Contracts.Enums.SensorTypeOption.DistanceWaterTemperature
                              }),
                 //gsm
-                new IdSensor(Contracts.Enums.SensorTypeOption.Gsm,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.Gsm,
                              24,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.GsmPower,
+                                 selmelia.Contracts.Enums.SensorTypeOption.GsmPower,
                              }),
                 //gps
-                new IdSensor(Contracts.Enums.SensorTypeOption.Gps,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.Gps,
                              27,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.GpsHeight
+                                 selmelia.Contracts.Enums.SensorTypeOption.GpsHeight
                              }),
                 //sd
-                new IdSensor(Contracts.Enums.SensorTypeOption.Sd,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.Sd,
                              30,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.SdSize,
+                                 selmelia.Contracts.Enums.SensorTypeOption.SdSize,
                              }),
                 //power
-                new IdSensor(Contracts.Enums.SensorTypeOption.Power,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.Power,
                              33,
-                             new List<Contracts.Enums.SensorTypeOption>()
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>()
                              {
-                                 Contracts.Enums.SensorTypeOption.PowerInput,
+                                 selmelia.Contracts.Enums.SensorTypeOption.PowerInput,
                              })
             };
         }

@@ -3,6 +3,7 @@ using selmelia.Core.Model.Bluetooth;
 using selmelia.Core.Model.Config;
 using selmelia.Core.Model.Sensor;
 using selmelia.Data.Entities;
+using SensorConfig = selmelia.Data.Entities.SensorConfig;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,12 +24,12 @@ namespace selmelia.Core.CharacteristicsConverter
             CharacteristicsContent = new List<IdSensor>
             {
                 //mpu tilt & radiation
-                new IdSensor(Contracts.Enums.SensorTypeOption.MpuTilt,
+                new IdSensor(selmelia.Contracts.Enums.SensorTypeOption.MpuTilt,
                              0,
-                             new List<Contracts.Enums.SensorTypeOption>
+                             new List<selmelia.Contracts.Enums.SensorTypeOption>
                              {
-                                 Contracts.Enums.SensorTypeOption.MpuAcceleration,
-                                 Contracts.Enums.SensorTypeOption.DosisRate
+                                 selmelia.Contracts.Enums.SensorTypeOption.MpuAcceleration,
+                                 selmelia.Contracts.Enums.SensorTypeOption.DosisRate
                              })
             };
         }

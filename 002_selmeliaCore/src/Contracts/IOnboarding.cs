@@ -19,9 +19,9 @@ namespace selmelia.Core.Contracts
         void FinishWelcome(IBaseViewModel viewModel);
 
         /// <summary>
-        /// ok tells whether the user confirmed that the box is powered and ready.
+        /// isNew is true when the user starts with the box, false when the account is restored.
         /// </summary>
-        void FinishBluetoothBoxStart(IBaseViewModel viewModel, bool ok);
+        void FinishBluetoothBoxStart(IBaseViewModel viewModel, bool isNew = true);
 
         /// <summary>
         /// result is null when no box was connected during this step.

@@ -37,7 +37,7 @@ namespace selmelia.Core.Extensions
             return BitConverter.ToInt16(dataBytes, 0);
         }
 
-        public static ushort? ReadUnsignedShort(this byte[] bytes, int startPos)
+        public static ushort? ReadUnsignedShort(this byte[] bytes, int startPos = 0)
         {
             if (bytes.Length < startPos + 2)
             {
@@ -54,7 +54,7 @@ namespace selmelia.Core.Extensions
         /// Takes three bytes. After the reversal, the last payload byte lands in dataBytes[0] and
         /// becomes the low byte of the result.
         /// </summary>
-        public static ushort? ReadUnsignedRpmBytes(this byte[] bytes, int startPos)
+        public static ushort? ReadUnsignedRpmBytes(this byte[] bytes, int startPos = 0)
         {
             if (bytes.Length < startPos + 3)
             {

@@ -12,7 +12,7 @@ namespace selmelia.Core.Extensions
         /// Keeps only the last 40 characters, which is the 36-character GUID plus ".png". A full
         /// path ending in "&lt;guid&gt;.png" therefore reduces to the bare file name.
         /// </summary>
-        public static string GetFileSystemCurrentLocalStoragePathToFile(string fileName)
+        public static string GetFileSystemCurrentLocalStoragePathToFile(this string fileName)
         {
             if (string.IsNullOrEmpty(fileName))
                 return String.Empty;
@@ -41,7 +41,7 @@ namespace selmelia.Core.Extensions
         {
             IDeviceService iOSDeviceService = Mvx.IoCProvider.Resolve<IDeviceService>();
 
-            if (iOSDeviceService.Platform == Core.Enums.Plattform.ios)
+            if (iOSDeviceService.Platform == API.Models.Platform.Ios)
                 return FileSystem.Current.LocalStorage.Path.Replace("../Library", "") + folderName + "/";
 
             return FileSystem.Current.LocalStorage.Path + "/" + folderName + "/";
@@ -51,7 +51,7 @@ namespace selmelia.Core.Extensions
         {
             IDeviceService iOSDeviceService = Mvx.IoCProvider.Resolve<IDeviceService>();
 
-            if (iOSDeviceService.Platform == Core.Enums.Plattform.ios)
+            if (iOSDeviceService.Platform == API.Models.Platform.Ios)
                 return PCLStorage.FileSystem.Current.LocalStorage.Path.Replace("../Library", "") + "/";
 
             return PCLStorage.FileSystem.Current.LocalStorage.Path + "/";

@@ -17,6 +17,6 @@ namespace selmelia.Core.Model
         /// <summary>
         /// Gets or sets the vehicle.
         /// </summary>
-        public Vehicle Vehicle { get; set; }
+        public selmelia.Data.Entities.Vehicle Vehicle { get; set; }
     }
 }

@@ -602,7 +602,7 @@ namespace selmelia.Core.SelmeliaBox
         return false;
       }
 
-      if (!Mvx.IoCProvider.Resolve<Contracts.IOnboarding>().IsOnboarding)
+      if (!Mvx.IoCProvider.Resolve<Core.Contracts.IOnboarding>().IsOnboarding)
         await CheckFirmwareVersionAndAskForUpdate();
 
       return true;

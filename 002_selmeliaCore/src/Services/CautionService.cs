@@ -107,7 +107,7 @@ namespace selmelia.Core.Services
 					sensorType.ToDisplayString(),
 					caution.ToDisplayString());
 
-				var alert = Alert.CreateInfoAlert(title: title, text: message);
+				var alert = Alert.CreateInfoAlert(title: title, message: message);
 				await _alertService.Show(alert);
 			}
 

@@ -74,7 +74,7 @@ namespace selmelia.Core.Services
 					foreach (var vehicle in vehicles)
 					{
 						// Each make is stored with its models copied by name only.
-						var models = vehicle.Models.Select(m => new Model { Name = m.Name }).ToList();
+						var models = vehicle.Models.Select(m => new selmelia.Data.Entities.Model { Name = m.Name }).ToList();
 						await _makeRepository.AddAsync(new Make {Name = vehicle.Name, Models = models});
 					}
 				

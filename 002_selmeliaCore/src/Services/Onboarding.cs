@@ -297,7 +297,7 @@ namespace selmelia.Core.Services
 
 			using (var scope = _scopeFactory.CreateReadOnly())
 			{
-				var list = await _vehicleDataRepository.ListVehiclesAsync(showDemoVehicle: false);
+				var list = await _vehicleDataRepository.ListVehiclesAsync(includeDemoEntries: false);
 				return list;
 			}
 		}

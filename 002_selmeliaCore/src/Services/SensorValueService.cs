@@ -7,6 +7,7 @@ using selmelia.Core.SelmeliaBox.SensorValues.Cache;
 using selmelia.Data;
 using selmelia.Data.Contracts;
 using selmelia.Data.Entities;
+using Microsoft.EntityFrameworkCore;
 using MvvmCross.Logging;
 
 namespace selmelia.Core.Services
@@ -107,7 +108,7 @@ namespace selmelia.Core.Services
                     )
                 ";
                 await context.Database
-                             .ExecuteSqlCommandAsync(sql);
+                             .ExecuteSqlRawAsync(sql);
 
                 await scope.SaveChangesAsync();
                 _log.Trace("Removed old values");

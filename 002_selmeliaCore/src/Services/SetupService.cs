@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using selmelia.Contracts.Enums;
 using selmelia.Core.Contracts;
 using selmelia.Core.ViewModels;
+using selmelia.Data;
 using selmelia.Data.Contracts;
 using selmelia.Data.Entities;
 using EntityFrameworkCore.DbContextScope;

@@ -13,7 +13,6 @@ using selmelia.Data.Contracts;
 using selmelia.Data.Entities;
 using selmelia.Core.SelmeliaBox.Contracts;
 using EntityFrameworkCore.DbContextScope;
-using selmelia.Core.Entities;
 using selmelia.Core;
 using selmelia.Core.Helpers;
 using selmelia.Core.API;

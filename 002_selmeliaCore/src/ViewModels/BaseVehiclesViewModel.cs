@@ -4,14 +4,12 @@ using System.Threading.Tasks;
 using MvvmCross.ViewModels;
 using Plugin.Settings;
 using EntityFrameworkCore.DbContextScope;
-using selmelia.Core.ViewModels.Car;
 using selmelia.Core.ViewModels.Vehicle;
 using selmelia.Data.Contracts;
 using Plugin.Media;
 using static selmelia.Core.App;
 using MvvmCross.Commands;
 using System.Collections.Generic;
-using selmelia.Core.ViewModels.FourWheeler;
 using MvvmCross.Navigation;
 
 namespace selmelia.Core.ViewModels

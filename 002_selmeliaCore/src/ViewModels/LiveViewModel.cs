@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using selmelia.Contracts.Enums;
-using selmelia.Contracts.SensorValues;
 using selmelia.Core.Bluetooth.Definitions.Sensors.Bases;
 using selmelia.Core.Enums;
 using selmelia.Core.SelmeliaBox.Contracts;

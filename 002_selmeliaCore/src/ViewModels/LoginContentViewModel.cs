@@ -1,4 +1,3 @@
-using selmelia.Core.Localization;
 
 namespace selmelia.Core.ViewModels
 {

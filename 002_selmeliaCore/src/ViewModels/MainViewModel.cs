@@ -15,7 +15,6 @@ using selmelia.Core.Enums;
 using selmelia.Core.SelmeliaBox;
 using selmelia.Core.SelmeliaBox.Contracts;
 using selmelia.Core.Contracts;
-using selmelia.Core.Localization;
 using selmelia.Core.Messages;
 using selmelia.Core.Model;
 using selmelia.Core.Services;
@@ -219,7 +218,7 @@ namespace selmelia.Core.ViewModels
 
             var isConnected = _selmeliaBoxService.CurrentBox?.IsConnected ?? false;
 
-            if (_selmeliaBoxService.AutoConnectState == SelmeliaBoxAutoConnectState.InProgress)
+            if (_selmeliaBoxService.AutoConnectState == SelmeliaBoxAutoConnectState.Connecting)
             {
                 ConnectionState = ConnectionState.Connecting;
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using selmelia.Core.Alerts.Contracts;
-using selmelia.Core.Data;
 using selmelia.Core.SelmeliaBox.Contracts;
 using selmelia.Core.Messages;
 using selmelia.Core.Model;

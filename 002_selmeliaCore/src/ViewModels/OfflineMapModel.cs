@@ -10,6 +10,7 @@ using selmelia.Core.Resources;
 using selmelia.Core.Services;
 using MvvmCross;
 using MvvmCross.Commands;
+using MvvmCross.Logging;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

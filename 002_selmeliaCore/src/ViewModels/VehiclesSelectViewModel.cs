@@ -2,7 +2,6 @@ using EntityFrameworkCore.DbContextScope;
 using selmelia.Core.Alerts;
 using selmelia.Core.Alerts.Contracts;
 using selmelia.Core.Contracts;
-using selmelia.Core.Models.Vehicles;
 using selmelia.Core.Resources;
 using selmelia.Core.ViewModels.Vehicle;
 using selmelia.Data.Contracts;

@@ -1,5 +1,4 @@
 using selmelia.Core.Model.Bluetooth;
-using selmelia.Core.Model.DataDefinitions;
 
 namespace selmelia.Core.Model.Diagram
 {

@@ -1,5 +1,4 @@
 using System.Threading;
-using selmelia.Contracts.Sensors.Pid;
 using selmelia.Core.Bluetooth.Definitions.Sensors.Bases;
 using selmelia.Core.Bluetooth.Definitions.Sensors;
 using selmelia.Core.SelmeliaBox.SensorValues.Cache;

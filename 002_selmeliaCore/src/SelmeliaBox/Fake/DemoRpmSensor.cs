@@ -1,7 +1,6 @@
 using System.Threading;
 using selmelia.Core.Bluetooth.Definitions.Sensors;
 using selmelia.Core.SelmeliaBox.SensorValues.Cache;
-using selmelia.Contracts.Sensors.Pid;
 using selmelia.Core.Bluetooth.Definitions.Characteristics;
 using selmelia.Core.Bluetooth.Definitions.Sensors.Bases;
 

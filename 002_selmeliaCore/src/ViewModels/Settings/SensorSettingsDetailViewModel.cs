@@ -11,6 +11,7 @@ using selmelia.Core.Services;
 using selmelia.Data.Contracts;
 using selmelia.Data.Entities;
 using MvvmCross.Commands;
+using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;

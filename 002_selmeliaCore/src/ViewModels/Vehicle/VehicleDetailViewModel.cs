@@ -36,7 +36,7 @@ namespace selmelia.Core.ViewModels.Vehicle
         private readonly ISelmeliaApiService _selmeliaApiService;
         private IMvxCommand _deleteCommand;
         private bool isAdd;
-        private List<Make> makes;
+        private List<Model.Vehicle.Make> makes;
         private List<Model.Vehicle.Model> models;
         private string name;
         private bool _isInLoginContentActivity;
@@ -82,7 +82,7 @@ namespace selmelia.Core.ViewModels.Vehicle
             SaveCommand = new MvxAsyncCommand(SaveAsync);
             CancelCommand = new MvxAsyncCommand(CancelAsync);
 
-            makes = new List<Make>();
+            makes = new List<Model.Vehicle.Make>();
             models = new List<Model.Vehicle.Model>();
 
             // Only these cylinder counts can be picked. MapTo falls back to 2 when none is set,
@@ -430,7 +430,7 @@ namespace selmelia.Core.ViewModels.Vehicle
         /// </summary>
         public override async Task Initialize()
         {
-            this.makes = new List<Make>();
+            this.makes = new List<Model.Vehicle.Make>();
             this.models = new List<Model.Vehicle.Model>();
 
             using (_scopeFactory.CreateReadOnly())
@@ -604,7 +604,7 @@ namespace selmelia.Core.ViewModels.Vehicle
 
                 // The next active vehicle is chosen only when the deleted vehicle was the current
                 // one. Only vehicles with a box or the demo flag count.
-                if (Settings.CurrentVehicleId == Id)
+                if (Helpers.Settings.CurrentVehicleId == Id)
                 {
                     nextVehicle = vehicles.FirstOrDefault(x => (x.LastBox != null || x.IsDemoEntry) && x.Id != Id.Value);
                 }
@@ -612,7 +612,7 @@ namespace selmelia.Core.ViewModels.Vehicle
 
             if (nextVehicle != null)
             {
-                if (Settings.CurrentVehicleId == Id)
+                if (Helpers.Settings.CurrentVehicleId == Id)
                 {
                     // The vehicle switch happens after the scope is disposed, so it runs on
                     // committed data.

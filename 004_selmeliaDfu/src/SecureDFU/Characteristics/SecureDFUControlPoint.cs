@@ -145,7 +145,7 @@ namespace selmelia.Dfu.SecureDFU.Characteristics
                 else
                 {
                     _log.Error($"Error {response.Description}");
-                    _log.Error($"Error {(int)response.Error}");
+                    _log.Error($"Error {(int?)response.Error}");
                     try
                     {
                         // Maps the device status onto DFUError by a fixed offset of 10, so status

@@ -1,5 +1,4 @@
 using selmelia.Core.Bluetooth.Definitions.Characteristics.Bases;
-using selmelia.Core.Bluetooth.Services;
 using selmelia.Core.Enums;
 using System;
 

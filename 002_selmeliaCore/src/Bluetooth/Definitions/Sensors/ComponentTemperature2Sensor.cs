@@ -26,7 +26,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
         public override Color MaxCautionColor => Color.Red;
         protected override string ValueFormatSpecifier { get; } = "N0";
         
-        public ComponentTemperature2Sensor(int sensorId, RawValueCache cache) : base(sensorId, cache)
+        public ComponentTemperature2Sensor(int sensorId, RawValueCache cache = null) : base(sensorId, cache)
         {
         }
 

@@ -16,7 +16,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
     {
         public override SensorTypeOption SensorType => SensorTypeOption.CoolantPressure;
 
-        public CoolantPressureSensor(int sensorId, RawValueCache cache) : base(sensorId, cache)
+        public CoolantPressureSensor(int sensorId, RawValueCache cache = null) : base(sensorId, cache)
         {
         }
 

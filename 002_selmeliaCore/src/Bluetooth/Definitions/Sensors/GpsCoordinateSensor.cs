@@ -42,7 +42,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
             _configLong = new SensorConfig(longSensorConfig!);
         }
 
-        public GpsCoordinateSensor(int sensorId, RawValueCache cache)
+        public GpsCoordinateSensor(int sensorId, RawValueCache cache = null)
             : base(sensorId, cache)
         {
         }

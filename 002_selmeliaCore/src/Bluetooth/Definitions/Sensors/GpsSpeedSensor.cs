@@ -29,7 +29,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
         protected override string ValueFormatSpecifier => "N0";
 
 
-        public GpsSpeedSensor(int sensorId, RawValueCache cache)
+        public GpsSpeedSensor(int sensorId, RawValueCache cache = null)
             : base(sensorId, cache)
         {
         }

@@ -29,7 +29,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
         public override Color MinCautionColor => Color.Blue;
         public override Color MaxCautionColor => Color.Red;
 
-        public HighTemperature1Sensor(int sensorId, RawValueCache cache)
+        public HighTemperature1Sensor(int sensorId, RawValueCache cache = null)
             : base(sensorId, cache)
         {
         }

@@ -7,7 +7,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
     {
         public override SensorTypeOption SensorType => SensorTypeOption.Lambda1Analog;
 
-        public Lambda1Sensor(int sensorId, RawValueCache cache) : base(sensorId, cache)
+        public Lambda1Sensor(int sensorId, RawValueCache cache = null) : base(sensorId, cache)
         {
         }
 

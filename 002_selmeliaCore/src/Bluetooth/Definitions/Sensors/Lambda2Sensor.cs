@@ -10,7 +10,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
     {
         public override SensorTypeOption SensorType => SensorTypeOption.Lambda2Analog;
 
-        public Lambda2Sensor(int sensorId, RawValueCache cache) : base(sensorId, cache)
+        public Lambda2Sensor(int sensorId, RawValueCache cache = null) : base(sensorId, cache)
         {
         }
 

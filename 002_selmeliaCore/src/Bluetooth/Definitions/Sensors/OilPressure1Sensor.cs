@@ -13,7 +13,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
 
         public override SensorTypeOption SensorType => SensorTypeOption.OilPressure1Analog;
 
-        public OilPressure1Sensor(int sensorId, RawValueCache cache) : base(sensorId, cache)
+        public OilPressure1Sensor(int sensorId, RawValueCache cache = null) : base(sensorId, cache)
         {
         }
     }

@@ -13,7 +13,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
 
         public override SensorTypeOption SensorType => SensorTypeOption.OilPressure2Analog;
 
-        public OilPressure2Sensor(int sensorId, RawValueCache cache) : base(sensorId, cache)
+        public OilPressure2Sensor(int sensorId, RawValueCache cache = null) : base(sensorId, cache)
         {
         }
     }

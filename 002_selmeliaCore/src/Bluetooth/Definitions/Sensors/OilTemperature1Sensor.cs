@@ -25,7 +25,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
         public override Color MinCautionColor => Color.Blue;
         public override Color MaxCautionColor => Color.Red;
 
-        public OilTemperature1Sensor(int sensorId, RawValueCache cache)
+        public OilTemperature1Sensor(int sensorId, RawValueCache cache = null)
             : base(sensorId, cache)
         {
         }

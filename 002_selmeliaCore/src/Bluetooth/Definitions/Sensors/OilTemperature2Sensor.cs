@@ -27,7 +27,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
         public override Color MinCautionColor => Color.Blue;
         public override Color MaxCautionColor => Color.Red;
 
-        public OilTemperature2Sensor(int sensorId, RawValueCache cache)
+        public OilTemperature2Sensor(int sensorId, RawValueCache cache = null)
             : base(sensorId, cache)
         {
         }

@@ -15,7 +15,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors
     {
         protected override string ValueFormatSpecifier { get; } = "N0";
 
-        public RpmSensor(int sensorId, RawValueCache cache) : base(sensorId, cache)
+        public RpmSensor(int sensorId, RawValueCache cache = null) : base(sensorId, cache)
         {
         }
 

@@ -38,8 +38,8 @@ namespace selmelia.Data.Services
                     Name = "Demo Fahrzeug",
                     Make = "VW",
                     Model = "T1 Kastenwagen",
-                    Stroke = StrokeOption.FourStroke,
-                    Combustion = CombustionOption.Gas,
+                    Stroke = StrokeOption.Four,
+                    Combustion = CombustionOption.Gasoline,
                     Cylinder = 4,
                     ConstructionYear = 1963,
                     Capacity = "1300",
@@ -258,13 +258,13 @@ namespace selmelia.Data.Services
             // Runs straight against the database, bypassing the change tracker and the scope's
             // save; the interpolated date is sent as a parameter. Returns the number of rows
             // deleted, and values stamped exactly at beforeDate are kept.
-            return await DbContext.Database.ExecuteSqlCommandAsync($"DELETE FROM SensorValues WHERE Time < {beforeDate}");
+            return await DbContext.Database.ExecuteSqlInterpolatedAsync($"DELETE FROM SensorValues WHERE Time < {beforeDate}");
         }
 
         public async Task RemoveAllSensorValues(SensorTypeOption sensorType)
         {
             // Also runs at once on the database, outside the scope's save.
-            await DbContext.Database.ExecuteSqlCommandAsync($"DELETE FROM SensorValues WHERE SensorType = {sensorType}");
+            await DbContext.Database.ExecuteSqlInterpolatedAsync($"DELETE FROM SensorValues WHERE SensorType = {sensorType}");
         }
 
         public async Task<Box> GetBoxAsync(int id)

@@ -16,6 +16,7 @@ namespace selmelia.Dfu.Utilities.DFUPackage.Mainfest {
         [JsonProperty("bootloader")]
         public ManifestFirmwareInfo Bootloader;
 
+        [JsonProperty("softdevice_bootloader")]
         public SoftdeviceBootloaderInfo SoftdeviceBootloader;
 
         /// <summary>

@@ -4,6 +4,7 @@ using selmelia.Core.CharacteristicsConverter;
 using selmelia.Core.Enums;
 using selmelia.Core.Model.Sensor;
 using selmelia.Data.Entities;
+using SensorConfig = selmelia.Data.Entities.SensorConfig;
 using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Collections.Generic;

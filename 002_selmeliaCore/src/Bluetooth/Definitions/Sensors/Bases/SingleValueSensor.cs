@@ -27,7 +27,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors.Bases
     /// Single reading sensor: converts the raw value, filters spikes, fills the chart cache and
     /// raises cautions.
     /// </summary>
-    public abstract class SingleValueSensor<TDefinition> : Sensor<TDefinition>, ICautionSensor
+    public abstract class SingleValueSensor<TDefinition> : Sensor<TDefinition>, ICautionSensor, IDiagramSensor
         where TDefinition : CharacteristicDefinition
     {
         private RawValueCache _cache;
@@ -129,7 +129,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors.Bases
             var rawValue = ReadRawValue(bytes);
             if (rawValue != null)
             {
-                var sensorConfig = SensorConfig.DefaultSensorConfig(SensorType);
+                var sensorConfig = Model.Sensor.SensorConfig.DefaultSensorConfig(SensorType);
                 return sensorConfig.ValueFromRawValue(rawValue.Value);
             }
 
