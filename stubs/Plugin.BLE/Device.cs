@@ -40,13 +40,20 @@ namespace Plugin.BLE
         public bool IsScanning { get; private set; }
         public ScanMode ScanMode { get; set; }
         public int ScanTimeout { get; set; } = 10000;
-        public IReadOnlyList<IDevice> DiscoveredDevices => _discovered.ToList();
-        public IReadOnlyList<IDevice> ConnectedDevices => _devices.Where(d => d.State == DeviceState.Connected).ToList<IDevice>();
+        public IReadOnlyList<IDevice> DiscoveredDevices
+        {
+            get { lock (_devices) return _discovered.ToList(); }
+        }
+
+        public IReadOnlyList<IDevice> ConnectedDevices
+        {
+            get { lock (_devices) return _devices.Where(d => d.State == DeviceState.Connected).ToList<IDevice>(); }
+        }
 
         /// <summary>Brings a device into reach; a running scan finds it at once.</summary>
         public void AddDevice(Device device)
         {
-            _devices.Add(device);
+            lock (_devices) _devices.Add(device);
             Discover(device);
         }
 
@@ -60,14 +67,16 @@ namespace Plugin.BLE
 
         public async Task StartScanningForDevicesAsync(Guid[] serviceUuids = null, Func<IDevice, bool> deviceFilter = null, bool allowDuplicatesKey = false, CancellationToken cancellationToken = default)
         {
-            _discovered.Clear();
+            lock (_devices) _discovered.Clear();
             _scanUuids = serviceUuids;
             _scanFilter = deviceFilter;
             _scanStop = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
             IsScanning = true;
             try
             {
-                foreach (var device in _devices.ToList()) Discover(device);
+                List<Device> inReach;
+                lock (_devices) inReach = _devices.ToList();
+                foreach (var device in inReach) Discover(device);
                 await Task.Delay(ScanTimeout, _scanStop.Token);
             }
             catch (OperationCanceledException)
@@ -87,7 +96,7 @@ namespace Plugin.BLE
 
         public async Task ConnectToDeviceAsync(IDevice device, ConnectParameters connectParameters = default, CancellationToken cancellationToken = default)
         {
-            if (!(device is Device known) || !_devices.Contains(known))
+            if (!(device is Device known) || !InReach(known))
                 throw new DeviceConnectionException($"Device {device?.Name} is not in reach");
             if (known.State == DeviceState.Connected) return;
             known.SetState(DeviceState.Connected);
@@ -96,8 +105,9 @@ namespace Plugin.BLE
 
         public async Task<IDevice> ConnectToKnownDeviceAsync(Guid deviceGuid, ConnectParameters connectParameters = default, CancellationToken cancellationToken = default)
         {
-            var device = _devices.FirstOrDefault(d => d.Id == deviceGuid)
-                         ?? throw new DeviceConnectionException($"Device {deviceGuid} is not in reach");
+            Device device;
+            lock (_devices) device = _devices.FirstOrDefault(d => d.Id == deviceGuid);
+            if (device == null) throw new DeviceConnectionException($"Device {deviceGuid} is not in reach");
             await ConnectToDeviceAsync(device, connectParameters, cancellationToken);
             return device;
         }
@@ -112,12 +122,21 @@ namespace Plugin.BLE
             return Task.CompletedTask;
         }
 
+        private bool InReach(Device device)
+        {
+            lock (_devices) return _devices.Contains(device);
+        }
+
         private void Discover(Device device)
         {
-            if (!IsScanning || _discovered.Contains(device)) return;
+            if (!IsScanning) return;
             if (_scanUuids != null && _scanUuids.Length > 0 && !device.Services.Any(s => _scanUuids.Contains(s.Id))) return;
             if (_scanFilter != null && !_scanFilter(device)) return;
-            _discovered.Add(device);
+            lock (_devices)
+            {
+                if (_discovered.Contains(device)) return;
+                _discovered.Add(device);
+            }
             DeviceDiscovered?.Invoke(this, new DeviceEventArgs { Device = device });
         }
     }

@@ -27,6 +27,7 @@ namespace selmelia.Tests.Dfu
         private readonly List<byte> _command = new List<byte>(), _data = new List<byte>();
         private List<byte> _current;
         private byte _createDataStatus = 1;
+        private TaskCompletionSource<bool> _stalled;
         private readonly List<DFUState> _states = new List<DFUState>();
         private readonly List<int> _progress = new List<int>();
         private readonly TaskCompletionSource<object> _end = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -56,6 +57,7 @@ namespace selmelia.Tests.Dfu
                     _current = request[1] == 1 ? _command : _data;
                     if (request[1] == 1) _command.Clear();
                     Reply(request[0], request[1] == 2 ? _createDataStatus : (byte)1);
+                    if (request[1] == 2) _stalled?.TrySetResult(true);
                     break;
                 case 0x03:
                     Reply(request[0], 1, (uint)_current.Count, Crc32Algorithm.Compute(_current.ToArray()));
@@ -148,6 +150,21 @@ namespace selmelia.Tests.Dfu
 
             Assert.Equal(DFUState.Aborted, await End());
             Assert.True(_data.Count < _image.Length);
+        }
+
+        [Fact]
+        public async Task Paused_upload_resumes_and_completes()
+        {
+            var controller = Start();
+            await _uploading.Task.WaitAsync(TimeSpan.FromSeconds(30));
+            controller.Pause();
+            _stalled = new TaskCompletionSource<bool>();
+            await _stalled.Task.WaitAsync(TimeSpan.FromSeconds(30));
+
+            await controller.Resume();
+
+            Assert.False(controller.Paused);
+            Assert.Equal(DFUState.Completed, await End());
         }
 
         [Fact]

@@ -98,7 +98,8 @@ namespace selmelia.Dfu.GenericDFU
 
         public bool Pause() => DfuService?.Pause() ?? false;
 
-        public Task<bool> Resume() => DfuService?.Resume() ?? Task.FromResult(false);
+        /// <summary>The service answers whether it is still paused; the executor is told whether it resumed.</summary>
+        public async Task<bool> Resume() => DfuService != null && !await DfuService.Resume();
 
         public async Task<bool> Abort()
         {

@@ -9,9 +9,9 @@ namespace MvvmCross
 {
     public static class Mvx
     {
-        private static IMvxIoCProvider _ioCProvider;
+        private static IoC.IMvxIoCProvider _ioCProvider;
 
-        public static IMvxIoCProvider IoCProvider
+        public static IoC.IMvxIoCProvider IoCProvider
         {
             get => _ioCProvider ??= new IoC.MvxIoCProvider();
             internal set => _ioCProvider = value;
@@ -32,7 +32,6 @@ namespace MvvmCross.IoC
         void RegisterSingleton<TInterface>(TInterface theObject) where TInterface : class;
         void RegisterSingleton<TInterface>(Func<TInterface> theConstructor) where TInterface : class;
         void RegisterSingleton(Type interfaceType, Func<object> theConstructor);
-        void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom;
     }
 
     public class MvxIoCResolveException : Exception
@@ -94,9 +93,6 @@ namespace MvvmCross.IoC
         public void RegisterSingleton(Type interfaceType, Func<object> theConstructor)
             => Register(interfaceType, new LazySingleton(theConstructor).Get);
 
-        public void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom
-            => Register(typeof(TFrom), () => IoCConstruct(typeof(TTo)));
-
         private void Register(Type type, Func<object> resolver)
         {
             lock (_resolvers)
@@ -145,7 +141,7 @@ namespace MvvmCross.IoC
 
         public static void LazyConstructAndRegisterSingleton<TInterface>(this IMvxIoCProvider ioc, Func<TInterface> constructor)
             where TInterface : class
-            => ioc.RegisterSingleton(constructor);
+            => ioc.RegisterSingleton<TInterface>(constructor);
     }
 
     public class ServiceTypeAndImplementationTypePair
@@ -164,7 +160,8 @@ namespace MvvmCross.IoC
     public static class MvxTypeExtensions
     {
         public static IEnumerable<Type> CreatableTypes(this Assembly assembly)
-            => assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && t.GetConstructors().Any());
+            => assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && t.GetConstructors().Any()
+                && !t.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false));
 
         public static IEnumerable<Type> EndingWith(this IEnumerable<Type> types, string endingWith)
             => types.Where(t => t.Name.EndsWith(endingWith, StringComparison.Ordinal));

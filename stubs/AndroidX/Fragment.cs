@@ -1,0 +1,185 @@
+// Stand-in for AndroidX.Fragment, AndroidX.AppCompat and AndroidX.Core: plain declarations, no Android runtime behind them.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace AndroidX.Fragment.App
+{
+    public class Fragment : Java.Lang.Object
+    {
+        public Fragment() { }
+        public Fragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public FragmentActivity Activity { get; set; }
+        public Context Context => Activity;
+        public virtual View View { get; set; }
+        public Resources Resources => Activity?.Resources ?? Resources.System;
+        public FragmentManager FragmentManager { get; set; }
+        public FragmentManager ChildFragmentManager { get; } = new FragmentManager();
+        public bool IsAdded => Activity != null;
+        public virtual void OnCreate(Bundle savedInstanceState) { }
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
+        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
+        public virtual void OnStart() { }
+        public virtual void OnResume() { }
+        public virtual void OnPause() { }
+        public virtual void OnStop() { }
+        public virtual void OnDestroyView() { }
+        public virtual void OnDestroy() { }
+        public virtual void OnSaveInstanceState(Bundle outState) { }
+        public virtual void OnConfigurationChanged(Configuration newConfig) { }
+    }
+    public class DialogFragment : Fragment
+    {
+        public const int StyleNoTitle = 1;
+        public DialogFragment() { }
+        public DialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public Dialog Dialog { get; private set; }
+        public bool Cancelable { get; set; } = true;
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
+        public void SetStyle(int style, int theme) { }
+        public virtual void Show(FragmentManager manager, string tag) => Dialog = OnCreateDialog(null);
+        public virtual void Dismiss() { Dialog?.Dismiss(); }
+    }
+    public class FragmentManager : Java.Lang.Object
+    {
+        public IList<Fragment> Fragments { get; } = new List<Fragment>();
+        public Fragment FindFragmentById(int id) => null;
+        public Fragment FindFragmentByTag(string tag) => null;
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction();
+    }
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        public FragmentTransaction Remove(Fragment fragment) => this;
+        public int Commit() => 0;
+    }
+    public class FragmentActivity : Android.App.Activity
+    {
+        public FragmentActivity() { }
+        public FragmentActivity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public virtual FragmentManager SupportFragmentManager { get; } = new FragmentManager();
+    }
+}
+
+namespace AndroidX.AppCompat.App
+{
+    public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
+    {
+        public AppCompatActivity() { }
+        public AppCompatActivity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+    public class AlertDialog : Dialog
+    {
+        public AlertDialog(Context context) : base(context) { }
+        public class Builder : Java.Lang.Object
+        {
+            readonly Context _context;
+            public Builder(Context context) => _context = context;
+            public Builder(Context context, int themeResId) => _context = context;
+            public Builder SetTitle(string title) => this;
+            public Builder SetMessage(string message) => this;
+            public Builder SetView(View view) => this;
+            public Builder SetCancelable(bool cancelable) => this;
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public AlertDialog Create() => new AlertDialog(_context);
+            public AlertDialog Show() { var d = Create(); d.Show(); return d; }
+        }
+    }
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+    public class AppCompatButton : Button
+    {
+        public AppCompatButton(Context context) : base(context) { }
+        public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AppCompatButton(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+    public class AppCompatEditText : EditText
+    {
+        public AppCompatEditText(Context context) : base(context) { }
+        public AppCompatEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AppCompatEditText(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+    public class SwitchCompat : CompoundButton
+    {
+        public SwitchCompat(Context context) : base(context) { }
+        public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+}
+
+namespace AndroidX.ConstraintLayout.Widget
+{
+    public class ConstraintLayout : ViewGroup
+    {
+        public ConstraintLayout(Context context) : base(context) { }
+        public ConstraintLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+        }
+    }
+    public class Guideline : View
+    {
+        public Guideline(Context context) : base(context) { }
+        public Guideline(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public float GuidelinePercent { get; private set; }
+        public void SetGuidelinePercent(float ratio) => GuidelinePercent = ratio;
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    public static class ContextCompat
+    {
+        public static int GetColor(Context context, int id) => 0;
+        public static Drawable GetDrawable(Context context, int id) => new BitmapDrawable(context?.Resources, Bitmap.CreateScaledBitmap(null, 1, 1, false));
+    }
+    public class FileProvider : Java.Lang.Object
+    {
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) => Android.Net.Uri.Parse("content://" + authority + "/" + file.Path);
+    }
+}
+
+namespace AndroidX.Core.App
+{
+    public static class NotificationCompat
+    {
+        public abstract class Style : Java.Lang.Object { }
+        public class BigTextStyle : Style
+        {
+            public BigTextStyle SetBigContentTitle(string title) => this;
+            public BigTextStyle BigText(string text) => this;
+        }
+        public class Builder : Java.Lang.Object
+        {
+            public Builder(Context context) { }
+            public Builder(Context context, string channelId) { }
+            public Builder SetContentTitle(string title) => this;
+            public Builder SetContentText(string text) => this;
+            public Builder SetSmallIcon(int icon) => this;
+            public Builder SetLargeIcon(Bitmap icon) => this;
+            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetBadgeIconType(int icon) => this;
+            public Builder SetContentIntent(PendingIntent intent) => this;
+            public Builder SetSound(Android.Net.Uri sound) => this;
+            public Builder SetColor(int argb) => this;
+            public Builder SetVibrate(long[] pattern) => this;
+            public Builder SetLights(int argb, int onMs, int offMs) => this;
+            public Builder SetStyle(Style style) => this;
+            public Builder SetPriority(int pri) => this;
+            public Notification Build() => new Notification();
+        }
+    }
+}

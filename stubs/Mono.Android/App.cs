@@ -1,0 +1,350 @@
+// Stand-in for Mono.Android's Android.App, Android.Content, Android.OS: plain declarations, no Android runtime behind them.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.Content
+{
+    public abstract class Context : Java.Lang.Object
+    {
+        public const string AudioService = "audio", InputMethodService = "input_method", LayoutInflaterService = "layout_inflater",
+            LocationService = "location", NotificationService = "notification", WindowService = "window";
+        protected Context() { }
+        protected Context(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public virtual Context ApplicationContext => this;
+        public virtual ContentResolver ContentResolver { get; } = new ContentResolver();
+        public virtual Resources Resources { get; } = new Resources();
+        public virtual PackageManager PackageManager { get; } = new PackageManager();
+        public virtual string PackageName => "selmelia.droid";
+        public virtual Java.Lang.Object GetSystemService(string name) => null;
+        public virtual Java.IO.File GetExternalFilesDir(string type) => new Java.IO.File(System.IO.Path.Combine(System.IO.Path.GetTempPath(), type ?? ""));
+        public virtual void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) { }
+        public virtual TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray();
+        public virtual void StartActivity(Intent intent) { }
+        public void StartActivity(Type type) { }
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => null;
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) { }
+        public virtual void RegisterComponentCallbacks(IComponentCallbacks callback) { }
+        public string GetString(int resId) => "";
+    }
+    public class ContextWrapper : Context
+    {
+        public ContextWrapper() { }
+        public ContextWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+    public class ContentResolver : Java.Lang.Object { }
+    public interface IComponentCallbacks : IJavaObject { void OnConfigurationChanged(Configuration newConfig); void OnLowMemory(); }
+    public interface IComponentCallbacks2 : IComponentCallbacks { void OnTrimMemory(TrimMemory level); }
+    public enum TrimMemory { Complete = 80, Moderate = 60, Background = 40, UiHidden = 20, RunningCritical = 15, RunningLow = 10, RunningModerate = 5 }
+    [Flags]
+    public enum ActivityFlags { GrantReadUriPermission = 1, GrantWriteUriPermission = 2, SingleTop = 0x20000000, NewTask = 0x10000000, ClearTop = 0x4000000, ClearTask = 0x8000, TaskOnHome = 0x4000 }
+    public class Intent : Java.Lang.Object
+    {
+        public const string ActionDial = "android.intent.action.DIAL", ActionSendMultiple = "android.intent.action.SEND_MULTIPLE", ActionView = "android.intent.action.VIEW",
+            ExtraEmail = "android.intent.extra.EMAIL", ExtraStream = "android.intent.extra.STREAM", ExtraSubject = "android.intent.extra.SUBJECT", ExtraText = "android.intent.extra.TEXT";
+        public Intent() { }
+        public Intent(string action) => Action = action;
+        public Intent(string action, Android.Net.Uri uri) { Action = action; Data = uri; }
+        public Intent(Context context, Type type) { }
+        public string Action { get; set; }
+        public Android.Net.Uri Data { get; set; }
+        public ActivityFlags Flags { get; set; }
+        public Bundle Extras { get; } = new Bundle();
+        public static Intent CreateChooser(Intent target, string title) => target;
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
+        public Intent SetType(string type) => this;
+        public Intent PutExtra(string name, string value) => this;
+        public Intent PutExtra(string name, string[] value) => this;
+        public Intent PutExtra(string name, int value) => this;
+        public Intent PutExtra(string name, bool value) => this;
+        public Intent PutExtra(string name, IParcelable value) => this;
+        public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value) => this;
+        public Java.Lang.Object GetParcelableExtra(string name) => null;
+        public int GetIntExtra(string name, int defaultValue) => defaultValue;
+    }
+    public class IntentFilter : Java.Lang.Object
+    {
+        public IntentFilter() { }
+        public IntentFilter(string action) { }
+    }
+    public abstract class BroadcastReceiver : Java.Lang.Object
+    {
+        protected BroadcastReceiver() { }
+        protected BroadcastReceiver(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public abstract void OnReceive(Context context, Intent intent);
+    }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute { public bool Enabled { get; set; } public bool Exported { get; set; } public string Name { get; set; } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) => Actions = actions;
+        public string[] Actions { get; }
+        public string[] Categories { get; set; }
+        public int Priority { get; set; }
+    }
+    public class ActivityNotFoundException : Java.Lang.RuntimeException { }
+    public interface IDialogInterface : IJavaObject { void Cancel(); void Dismiss(); }
+    public class DialogClickEventArgs : EventArgs { public int Which { get; } }
+}
+
+namespace Android.Content.PM
+{
+    public class PackageManager : Java.Lang.Object
+    {
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo();
+    }
+    public class PackageInfo : Java.Lang.Object { public string VersionName { get; set; } = "1.0"; public int VersionCode { get; set; } = 1; public long LongVersionCode { get; set; } = 1; }
+    [Flags] public enum PackageInfoFlags { None = 0, MetaData = 128 }
+    [Flags] public enum ConfigChanges { Orientation = 128, ScreenSize = 1024, KeyboardHidden = 32, Keyboard = 16 }
+    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4, FullSensor = 10, Locked = 14 }
+    public enum Permission { Denied = -1, Granted = 0 }
+    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+}
+
+namespace Android.Content.Res
+{
+    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2, Square = 3 }
+    public class Configuration : Java.Lang.Object
+    {
+        public Orientation Orientation { get; set; } = Orientation.Portrait;
+        public int ScreenLayout { get; set; }
+        public int ScreenWidthDp { get; set; }
+        public int SmallestScreenWidthDp { get; set; }
+    }
+    public class Resources : Java.Lang.Object
+    {
+        public static Resources System { get; } = new Resources();
+        public Configuration Configuration { get; } = new Configuration();
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
+        public float GetDimension(int id) => 0;
+        public int GetDimensionPixelSize(int id) => 0;
+        public int GetIdentifier(string name, string defType, string defPackage) => 0;
+        public Android.Graphics.Drawables.Drawable GetDrawable(int id) => new Android.Graphics.Drawables.Drawable();
+        public string GetString(int id) => "";
+        public Android.Graphics.Color GetColor(int id) => default;
+    }
+    public class TypedArray : Java.Lang.Object
+    {
+        public int GetInt(int index, int defValue) => defValue;
+        public string GetString(int index) => null;
+        public bool GetBoolean(int index, bool defValue) => defValue;
+        public void Recycle() { }
+    }
+}
+
+namespace Android.OS
+{
+    public class Bundle : Java.Lang.Object
+    {
+        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        public void PutFloat(string key, float value) => _values[key] = value;
+        public void PutIntArray(string key, int[] value) => _values[key] = value;
+        public void PutInt(string key, int value) => _values[key] = value;
+        public void PutString(string key, string value) => _values[key] = value;
+        public float GetFloat(string key) => _values.TryGetValue(key, out var v) ? (float)v : 0;
+        public int[] GetIntArray(string key) => _values.TryGetValue(key, out var v) ? (int[])v : null;
+        public int GetInt(string key) => _values.TryGetValue(key, out var v) ? (int)v : 0;
+        public string GetString(string key) => _values.TryGetValue(key, out var v) ? (string)v : null;
+        public bool ContainsKey(string key) => _values.ContainsKey(key);
+    }
+    public interface IParcelable : IJavaObject { }
+    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29 }
+    public static class Build
+    {
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.Q;
+            public static string Release { get; set; } = "10";
+        }
+        public static string Manufacturer { get; set; } = "";
+        public static string Model { get; set; } = "";
+    }
+    public static class Environment
+    {
+        public const string DirectoryDownloads = "Download";
+    }
+    public abstract class AsyncTask : Java.Lang.Object
+    {
+        protected virtual void OnPreExecute() { }
+        protected abstract Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params);
+        protected virtual void OnPostExecute(Java.Lang.Object result) { }
+        public AsyncTask Execute(params Java.Lang.Object[] @params) => this;
+    }
+    public class Handler : Java.Lang.Object
+    {
+        public Handler() { }
+        public Handler(Looper looper) { }
+        public bool Post(Action action) { action(); return true; }
+        public bool PostDelayed(Action action, long delayMillis) => true;
+    }
+    public sealed class Looper : Java.Lang.Object { public static Looper MainLooper { get; } = new Looper(); }
+}
+
+namespace Android.App
+{
+    public class Activity : ContextWrapper
+    {
+        public Activity() { }
+        public Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public virtual Application Application { get; } = Application.Shared;
+        public virtual FragmentManager FragmentManager { get; } = new FragmentManager();
+        public virtual LayoutInflater LayoutInflater => new LayoutInflater();
+        public virtual ScreenOrientation RequestedOrientation { get; set; }
+        public virtual Window Window { get; } = new Window();
+        public virtual IWindowManager WindowManager { get; } = new WindowManagerImpl();
+        public virtual Intent Intent { get; set; } = new Intent();
+        public bool IsFinishing => false;
+        public virtual View FindViewById(int id) => null;
+        public T FindViewById<T>(int id) where T : View => null;
+        public virtual void OnBackPressed() { }
+        public void RunOnUiThread(Action action) => action();
+        public virtual void SetContentView(int layoutResId) { }
+        public virtual void Finish() { }
+        public virtual void FinishAffinity() { }
+        public void StartActivityForResult(Intent intent, int requestCode) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
+        public virtual void OnConfigurationChanged(Configuration newConfig) { }
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager { public Display DefaultDisplay { get; } = new Display(); }
+    }
+    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public class Application : ContextWrapper
+    {
+        internal static readonly Application Shared = new Application();
+        public Application() { }
+        public Application(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public static Context Context => Shared;
+        public virtual void OnCreate() { }
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) { }
+        public interface IActivityLifecycleCallbacks : IJavaObject
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+            void OnActivityDestroyed(Activity activity);
+            void OnActivityPaused(Activity activity);
+            void OnActivityResumed(Activity activity);
+            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+            void OnActivityStarted(Activity activity);
+            void OnActivityStopped(Activity activity);
+        }
+    }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public bool MainLauncher { get; set; }
+        public string Theme { get; set; }
+        public string Icon { get; set; }
+        public string Name { get; set; }
+        public bool NoHistory { get; set; }
+        public bool Exported { get; set; }
+        public ConfigChanges ConfigurationChanges { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+        public LaunchMode LaunchMode { get; set; }
+        public SoftInput WindowSoftInputMode { get; set; }
+    }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ApplicationAttribute : Attribute { public string Label { get; set; } public string Icon { get; set; } public string Theme { get; set; } }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute { public bool Exported { get; set; } public bool Enabled { get; set; } public string Name { get; set; } }
+    public class Service : ContextWrapper
+    {
+        public Service() { }
+        public Service(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+    }
+    public class Dialog : Java.Lang.Object, IDialogInterface
+    {
+        public Dialog(Context context) { }
+        public Dialog(Context context, int themeResId) { }
+        public virtual Window Window { get; } = new Window();
+        public bool IsShowing { get; private set; }
+        public virtual void Show() => IsShowing = true;
+        public virtual void Dismiss() => IsShowing = false;
+        public virtual void Cancel() => IsShowing = false;
+        public void SetContentView(View view) { }
+        public void SetContentView(int layoutResId) { }
+        public void SetCancelable(bool flag) { }
+        public void SetCanceledOnTouchOutside(bool cancel) { }
+        public void RequestWindowFeature(int featureId) { }
+    }
+    public class AlertDialog : Dialog
+    {
+        public AlertDialog(Context context) : base(context) { }
+        public void SetMessage(string message) { }
+        public void SetTitle(string title) { }
+        public class Builder : Java.Lang.Object
+        {
+            readonly Context _context;
+            public Builder(Context context) => _context = context;
+            public Builder(Context context, int themeResId) => _context = context;
+            public Builder SetView(View view) => this;
+            public Builder SetView(int layoutResId) => this;
+            public Builder SetCancelable(bool cancelable) => this;
+            public Builder SetTitle(string title) => this;
+            public Builder SetMessage(string message) => this;
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
+            public AlertDialog Create() => new AlertDialog(_context);
+            public AlertDialog Show() { var d = Create(); d.Show(); return d; }
+        }
+    }
+    public class Fragment : Java.Lang.Object
+    {
+        public Fragment() { }
+        public Fragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public Activity Activity { get; set; }
+        public View View { get; set; }
+    }
+    public class FragmentManager : Java.Lang.Object
+    {
+        public Fragment FindFragmentById(int id) => null;
+        public Fragment FindFragmentByTag(string tag) => null;
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction();
+    }
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        public FragmentTransaction Remove(Fragment fragment) => this;
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment) => this;
+        public int Commit() => 0;
+        public int CommitAllowingStateLoss() => 0;
+    }
+    public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
+    public class NotificationChannel : Java.Lang.Object
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance) => Id = id;
+        public string Id { get; }
+        public string Description { get; set; }
+        public int LightColor { get; set; }
+        public void EnableLights(bool lights) { }
+        public void EnableVibration(bool vibration) { }
+        public void SetVibrationPattern(long[] pattern) { }
+        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }
+    }
+    public class Notification : Java.Lang.Object { }
+    public class NotificationManager : Java.Lang.Object
+    {
+        public void CreateNotificationChannel(NotificationChannel channel) { }
+        public void DeleteNotificationChannel(string channelId) { }
+        public void Notify(int id, Notification notification) { }
+        public void Cancel(int id) { }
+    }
+    [Flags] public enum PendingIntentFlags { OneShot = 0x40000000, UpdateCurrent = 0x8000000, Immutable = 0x4000000 }
+    public sealed class PendingIntent : Java.Lang.Object
+    {
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
+    }
+}
