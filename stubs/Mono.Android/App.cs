@@ -21,7 +21,12 @@ namespace Android.Content
         public virtual Resources Resources { get; } = new Resources();
         public virtual PackageManager PackageManager { get; } = new PackageManager();
         public virtual string PackageName => "selmelia.droid";
-        public virtual Java.Lang.Object GetSystemService(string name) => null;
+        public virtual Java.Lang.Object GetSystemService(string name) => name switch
+        {
+            AudioService => new Android.Media.AudioManager(), InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
+            LayoutInflaterService => new LayoutInflater(), LocationService => new Android.Locations.LocationManager(),
+            NotificationService => new Android.App.NotificationManager(), WindowService => new Android.App.Activity.WindowManagerImpl(), _ => null
+        };
         public virtual Java.IO.File GetExternalFilesDir(string type) => new Java.IO.File(System.IO.Path.Combine(System.IO.Path.GetTempPath(), type ?? ""));
         public virtual void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) { }
         public virtual TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray();
@@ -142,7 +147,7 @@ namespace Android.Content.Res
 
 namespace Android.OS
 {
-    public class Bundle : Java.Lang.Object
+    public class Bundle : Java.Lang.Object, IParcelable
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         public void PutFloat(string key, float value) => _values[key] = value;
@@ -219,7 +224,7 @@ namespace Android.App
         protected virtual void OnDestroy() { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
-        sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager { public Display DefaultDisplay { get; } = new Display(); }
+        internal sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager { public Display DefaultDisplay { get; } = new Display(); }
     }
     public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
     public class Application : ContextWrapper

@@ -14,6 +14,7 @@ namespace Android.Runtime
         public string Name { get; }
         public bool DoNotGenerateAcw { get; set; }
     }
+    public static class Extensions { public static T JavaCast<T>(this IJavaObject instance) where T : class, IJavaObject => (T)instance; }
     [AttributeUsage(AttributeTargets.All)] public sealed class GeneratedEnumAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.All)] public sealed class PreserveAttribute : Attribute { public bool AllMembers { get; set; } }
 }
