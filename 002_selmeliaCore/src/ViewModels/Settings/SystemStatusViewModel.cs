@@ -74,17 +74,9 @@ namespace selmelia.Core.ViewModels.Settings
 
         private async Task HandleFirmwareUpdateCheckBarClickCommand()
         {
-            try
-            {
-                // No device id: the update screen takes the current box, or offers recovery
-                // without one.
-                await _navigationService.Navigate<DFUViewModel, string, bool>(string.Empty);
-            }
-            catch (TaskCanceledException)
-            {
-                // The update screen closes without a result, which cancels the awaited one.
-            }
-
+            // No device id: the update screen takes the current box, or offers recovery without
+            // one. It returns when the update screen closes.
+            await _navigationService.Navigate<DFUViewModel, string, bool>(string.Empty);
             await UpdateFirmwareVersion();
         }
 
