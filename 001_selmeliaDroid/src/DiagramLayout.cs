@@ -29,6 +29,7 @@ using SciChart.Data.Model;
 using SciChart.Drawing.Canvas;
 using SciChart.Drawing.Common;
 using Orientation = Android.Content.Res.Orientation;
+using DoubleRange = SciChart.Data.Model.DoubleRange;
 
 namespace selmelia.Droid
 {

@@ -25,6 +25,8 @@ namespace AndroidX.Fragment.App
         public FragmentManager FragmentManager { get; set; }
         public FragmentManager ChildFragmentManager { get; } = new FragmentManager();
         public bool IsAdded => Activity != null;
+        public bool RetainInstance { get; set; }
+        public void StartActivity(Intent intent) => Activity?.StartActivity(intent);
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
@@ -105,6 +107,7 @@ namespace AndroidX.AppCompat.Widget
         public AppCompatButton(Context context) : base(context) { }
         public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected AppCompatButton(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
+        public PorterDuff.Mode SupportBackgroundTintMode { get; set; }
     }
     public class AppCompatEditText : EditText
     {

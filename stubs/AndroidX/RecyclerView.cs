@@ -50,6 +50,7 @@ namespace AndroidX.RecyclerView.Widget
             protected ViewHolder(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
             public View ItemView { get; }
             public int AdapterPosition { get; set; } = NoPosition;
+            public bool IsRecyclable { get; set; } = true;
         }
         public abstract class AdapterDataObserver : Java.Lang.Object
         {

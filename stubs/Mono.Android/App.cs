@@ -105,9 +105,13 @@ namespace Android.Content.PM
     public class PackageManager : Java.Lang.Object
     {
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo();
+        public Intent GetLaunchIntentForPackage(string packageName) => new Intent(Intent.ActionView);
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
     }
     public class PackageInfo : Java.Lang.Object { public string VersionName { get; set; } = "1.0"; public int VersionCode { get; set; } = 1; public long LongVersionCode { get; set; } = 1; }
-    [Flags] public enum PackageInfoFlags { None = 0, MetaData = 128 }
+    [Flags] public enum PackageInfoFlags { None = 0, MetaData = 128, MatchDefaultOnly = 65536 }
+    public class ResolveInfo : Java.Lang.Object { public ActivityInfo ActivityInfo { get; set; } }
+    public class ActivityInfo : Java.Lang.Object { public string PackageName { get; set; } }
     [Flags] public enum ConfigChanges { Orientation = 128, ScreenSize = 1024, KeyboardHidden = 32, Keyboard = 16 }
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4, FullSensor = 10, Locked = 14 }
     public enum Permission { Denied = -1, Granted = 0 }
@@ -307,6 +311,7 @@ namespace Android.App
             public AlertDialog Show() { var d = Create(); d.Show(); return d; }
         }
     }
+    public enum DialogFragmentStyle { Normal = 0, NoTitle = 1, NoFrame = 2, NoInput = 3 }
     public class Fragment : Java.Lang.Object
     {
         public Fragment() { }
@@ -316,16 +321,13 @@ namespace Android.App
     }
     public class FragmentManager : Java.Lang.Object
     {
-        public Fragment FindFragmentById(int id) => null;
-        public Fragment FindFragmentByTag(string tag) => null;
+        public T FindFragmentById<T>(int id) where T : Fragment => null;
         public FragmentTransaction BeginTransaction() => new FragmentTransaction();
     }
     public class FragmentTransaction : Java.Lang.Object
     {
         public FragmentTransaction Remove(Fragment fragment) => this;
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment) => this;
         public int Commit() => 0;
-        public int CommitAllowingStateLoss() => 0;
     }
     public enum NotificationImportance { None = 0, Min = 1, Low = 2, Default = 3, High = 4, Max = 5 }
     public class NotificationChannel : Java.Lang.Object

@@ -67,6 +67,7 @@ namespace Java.IO
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
         public bool CreateNewFile() => false;
+        public bool Mkdir() => System.IO.Directory.CreateDirectory(Path) != null;
         public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
     }
 }

@@ -36,7 +36,7 @@ namespace Android.Text
 
 namespace Android.Net
 {
-    public class Uri : Java.Lang.Object
+    public class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         readonly string _value;
         protected Uri(string value) => _value = value;
@@ -67,6 +67,7 @@ namespace Android.Webkit
         public WebSettings Settings { get; } = new WebSettings();
         public string Url { get; private set; }
         public virtual void LoadUrl(string url) => Url = url;
+        public virtual void LoadUrl(string url, IDictionary<string, string> additionalHttpHeaders) => Url = url;
         public void SetWebViewClient(WebViewClient client) { }
         public void ClearCache(bool includeDiskFiles) { }
         public void EvaluateJavascript(string script, IValueCallback resultCallback) { }

@@ -82,7 +82,7 @@ namespace Android.Views
         public virtual IViewParent Parent { get; set; }
         public virtual View RootView => this;
         public bool IsShown => Visibility == ViewStates.Visible;
-        public virtual SystemUiFlags SystemUiVisibility { get; set; }
+        public virtual StatusBarVisibility SystemUiVisibility { get; set; }
         public event EventHandler Click;
         public event EventHandler<TouchEventArgs> Touch;
         public event EventHandler<FocusChangeEventArgs> FocusChange;

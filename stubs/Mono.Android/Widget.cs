@@ -26,6 +26,7 @@ namespace Android.Widget
         string _text = "";
         public virtual string Text { get => _text; set { _text = value ?? ""; TextChanged?.Invoke(this, new TextChangedEventArgs(_text)); } }
         public virtual string Hint { get; set; }
+        public virtual string Error { get; set; }
         public virtual InputTypes InputType { get; set; }
         public virtual GravityFlags Gravity { get; set; }
         public virtual PaintFlags PaintFlags { get; set; }

@@ -12,8 +12,8 @@ namespace selmelia.Droid.Extensions
                 case KeyboardInputType.Text:
                     return InputTypes.ClassText;
 
-                case KeyboardInputType.Numerical:
-                    // Numerical maps to the phone keypad class, not the number class.
+                case KeyboardInputType.PhoneNumber:
+                    // PhoneNumber maps to the phone keypad class, not the number class.
                     return InputTypes.ClassPhone;
                     
 

@@ -57,7 +57,7 @@ namespace selmelia.Droid.Fragments
 
 				cards.ItemTemplateSelector = new VehicleTemplateSelector();
 
-				var adapter = new VehiclesAdapter(BindingContext, Context, TopActivity.WindowManager);
+				var adapter = new VehiclesAdapter((IMvxAndroidBindingContext)BindingContext, Context, TopActivity.WindowManager);
 				cards.AddItemDecoration(new HorizonalSpaceItemDecoration(Resources.Configuration.Orientation, TopActivity.WindowManager));
 				cards.SetLayoutManager(new CarouselHorizontalLayoutManager(Context));
 				cards.Adapter = adapter;

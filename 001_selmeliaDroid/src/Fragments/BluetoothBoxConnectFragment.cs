@@ -60,7 +60,7 @@ namespace selmelia.Droid.Fragments
             var boxListContainer = view.FindViewById<View>(Resource.Id.BoxListAvailableContainer);
 
             var availableBoxList = view.FindViewById<MvxRecyclerView>(Resource.Id.BluetoothBoxList);
-            var availableBoxListAdapter = new BluetoothBoxConnectAdapter(BindingContext);
+            var availableBoxListAdapter = new BluetoothBoxConnectAdapter((IMvxAndroidBindingContext)BindingContext);
             availableBoxList.Adapter = availableBoxListAdapter;
 
             var connectHeaderLabel = view.FindViewById<TextView>(Resource.Id.BoxConnectHeaderLabel);

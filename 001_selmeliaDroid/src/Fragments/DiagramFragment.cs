@@ -21,6 +21,7 @@ using MvvmCross.Binding.Extensions;
 using MvvmCross.Droid.Support.V7.RecyclerView;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using selmelia.Core.Helpers;
+using Orientation = Android.Content.Res.Orientation;
 
 namespace selmelia.Droid.Fragments
 {
@@ -140,7 +141,7 @@ namespace selmelia.Droid.Fragments
 
             // Restores the chart shown before, saved in OnDestroyView; with position 0 the left
             // arrow is hidden, and with Count - 1 the right arrow.
-            _viewPagerWithAdapterDiagram.CurrentItem = Settings.DiagramCurvePosition;
+            _viewPagerWithAdapterDiagram.CurrentItem = Core.Helpers.Settings.DiagramCurvePosition;
 
             if (_viewPagerWithAdapterDiagram.CurrentItem == 0)
                 arrowLeft.Visibility = ViewStates.Gone;
@@ -298,7 +299,7 @@ namespace selmelia.Droid.Fragments
                 await Task.Run<int>(() =>
                 {
                     int currentItem = _viewPagerWithAdapterDiagram.CurrentItem;
-                    Settings.DiagramCurvePosition = currentItem;
+                    Core.Helpers.Settings.DiagramCurvePosition = currentItem;
                     return currentItem;
                 });
             }

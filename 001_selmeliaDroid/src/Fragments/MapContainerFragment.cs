@@ -26,6 +26,7 @@ using Android.Webkit;
 using selmelia.Droid.Helpers;
 using Com.Google.Maps.Android;
 using GoogleMap = Android.Gms.Maps.GoogleMap;
+using Orientation = Android.Content.Res.Orientation;
 
 namespace selmelia.Droid.Fragments
 {

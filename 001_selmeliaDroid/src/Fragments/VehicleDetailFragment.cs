@@ -10,6 +10,7 @@ using selmelia.Droid.Converter;
 using selmelia.Droid.Infrastructure;
 using MvvmCross.Base;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.Binding.BindingContext;
 using MvvmCross.Presenters;
 using Stroke = selmelia.Droid.Converter.StrokeOptionStringPickerItemsValueConverter;
 using Cylinder = selmelia.Droid.Converter.IntStringPickerItemsValueConverter;

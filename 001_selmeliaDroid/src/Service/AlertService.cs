@@ -117,7 +117,7 @@ namespace selmelia.Droid.Service
             {
                 case AlertStyle.Alert:
                     return ShowAlert(alert);
-                case AlertStyle.ActionSheet:
+                case AlertStyle.Sheet:
                     return ShowSheet(alert);
                 case AlertStyle.Notification:
                     return ShowNotification(alert);

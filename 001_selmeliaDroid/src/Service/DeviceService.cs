@@ -61,7 +61,7 @@ namespace selmelia.Droid.Service
         {
             get
             {
-                return Core.API.Models.Platform.ANDROID;
+                return Core.API.Models.Platform.Android;
             }
         }
 
@@ -173,7 +173,7 @@ namespace selmelia.Droid.Service
         async void BuildAlertMessageNoGps()
         {
             var alert = Core.Alerts.Alert<bool>.CreateAlert(
-                heading: Core.Resources.Strings.GpsActivateHeading,
+                title: Core.Resources.Strings.GpsActivateHeading,
                 message: Core.Resources.Strings.GpsActivateMessage,
                 actions: new System.Collections.Generic.List<Core.Alerts.AlertAction<bool>>{
                     new Core.Alerts.AlertAction<bool>( Core.Resources.Strings.AlertNo, Core.Alerts.AlertActionStyle.Cancel, false),

@@ -95,7 +95,7 @@ namespace selmelia.Droid.Service
                 notificationChannelWithFrequency.SetVibrationPattern(new long[] { 0L, 1000L, 500L, 1000L });
                 notificationChannelWithFrequency.EnableVibration(true);
                 notificationChannelWithFrequency.EnableLights(true);
-                notificationChannelWithFrequency.LightColor = (int)Color.Red;
+                notificationChannelWithFrequency.LightColor = (int)Android.Graphics.Color.Red;
                 notificationChannelWithFrequency.SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification), audioAttributes);
                 if (notificationManager != null)
                 {

@@ -21,6 +21,7 @@ using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Xamarin.Essentials;
 using FileAccess = PCLStorage.FileAccess;
+using FileSystem = PCLStorage.FileSystem;
 
 namespace selmelia.Core.ViewModels
 {

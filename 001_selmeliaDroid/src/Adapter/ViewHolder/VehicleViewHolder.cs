@@ -6,6 +6,7 @@ using selmelia.Core.Resources;
 using selmelia.Core.ViewModels.Vehicle;
 using selmelia.Droid.Bindings;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.Binding.BindingContext;
 using FFImageLoading.Cross;
 using System.Linq.Expressions;
 using Android.Graphics;

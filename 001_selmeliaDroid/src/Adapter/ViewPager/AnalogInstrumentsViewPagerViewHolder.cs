@@ -6,10 +6,10 @@ using Android.Widget;
 using selmelia.Core.Model.Instruments;
 using selmelia.Droid.Bindings;
 using selmelia.Droid.Converter;
-using selmelia.Droid.Widget;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Views;
 using System;
+using Orientation = Android.Content.Res.Orientation;
 
 namespace selmelia.Droid.Adapter.ViewPager
 {

@@ -6,6 +6,7 @@ using selmelia.Core.ViewModels;
 using selmelia.Core.Resources;
 using selmelia.Droid.Infrastructure;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.Binding.BindingContext;
 
 namespace selmelia.Droid.Fragments.Init
 {

@@ -32,37 +32,37 @@ namespace selmelia.Droid.Fragments.Settings
             container.RemoveAllViewsInLayout();
 
             base.OnCreateView(inflater, container, savedInstanceState);
-            var view = this.BindingInflate(Mvvmcross.Droid.Resource.Layout.fragment_box_settings, null);
+            var view = this.BindingInflate(Resource.Layout.fragment_box_settings, null);
 
-            view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.heading).Text = Strings.SettingsBoxHeading;
+            view.FindViewById<TextView>(Resource.Id.heading).Text = Strings.SettingsBoxHeading;
             
-            view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.subHeading).Text = Strings.SettingsBoxSubHeading;
+            view.FindViewById<TextView>(Resource.Id.subHeading).Text = Strings.SettingsBoxSubHeading;
             
             // TextViewHeadingBoxSerialNumber
-            view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.tvBoxSerialNumberHeading).Text = Strings.SettingsBoxSerialNumberDescription;
-            var serialNumber = view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.tvBoxSerialNumberValue);
+            view.FindViewById<TextView>(Resource.Id.tvBoxSerialNumberHeading).Text = Strings.SettingsBoxSerialNumberDescription;
+            var serialNumber = view.FindViewById<TextView>(Resource.Id.tvBoxSerialNumberValue);
 
             // TextViewHeadingBoxName
-            view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.tvBoxNameHeading).Text = Strings.SettingsBoxNameDescription;
-            var name = view.FindViewById<AndroidX.AppCompat.Widget.AppCompatEditText>(Mvvmcross.Droid.Resource.Id.etBoxName);
+            view.FindViewById<TextView>(Resource.Id.tvBoxNameHeading).Text = Strings.SettingsBoxNameDescription;
+            var name = view.FindViewById<AndroidX.AppCompat.Widget.AppCompatEditText>(Resource.Id.etBoxName);
             // The cursor goes to the end of the name text as it is at inflation, before the Name
             // binding is applied below.
             name.SetSelection(name.Text.Length);
 
             // TextViewHeadingLastBoxAccess
-            view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.tvBoxLastAccessHeading).Text = Strings.SettingsBoxLasstAccessDescription;
-            var lasstAccess = view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.tvBoxLastAccessValue);
+            view.FindViewById<TextView>(Resource.Id.tvBoxLastAccessHeading).Text = Strings.SettingsBoxLasstAccessDescription;
+            var lasstAccess = view.FindViewById<TextView>(Resource.Id.tvBoxLastAccessValue);
 
             // TextViewHeadingBluetoothState
-            view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.tvBoxBluetoothState).Text = Strings.SettingsBoxBluetoothStateName;
-            var bluetoothStateText = view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.tvBoxBluetoothStateText);
+            view.FindViewById<TextView>(Resource.Id.tvBoxBluetoothState).Text = Strings.SettingsBoxBluetoothStateName;
+            var bluetoothStateText = view.FindViewById<TextView>(Resource.Id.tvBoxBluetoothStateText);
 
             // ButtonBoxShutdown
-            var btnShutdownBox = view.FindViewById<Button>(Mvvmcross.Droid.Resource.Id.btnBoxShutdown);
+            var btnShutdownBox = view.FindViewById<Button>(Resource.Id.btnBoxShutdown);
             btnShutdownBox.Text = Strings.SettingsBoxShutdownButton;
 
             // ButtonBoxSave
-            var btnSaveBoxSettings = view.FindViewById<Button>(Mvvmcross.Droid.Resource.Id.btnBoxSave);
+            var btnSaveBoxSettings = view.FindViewById<Button>(Resource.Id.btnBoxSave);
             btnSaveBoxSettings.Text = Strings.Save;
 
             var boxBindingSet = this.CreateBindingSet<SettingsBoxFragment, BoxViewModel>();

@@ -59,18 +59,18 @@ namespace selmelia.Droid.Fragments.Settings
 
             // The layout is inflated with no parent and returned to the framework, which attaches
             // it to the container itself.
-            view = this.BindingInflate(Mvvmcross.Droid.Resource.Layout.fragment_sensor_settings, null);
+            view = this.BindingInflate(Resource.Layout.fragment_sensor_settings, null);
 
             //    sensorTeaser
-            sensorTeaser = view.FindViewById<MvxRecyclerView>(Mvvmcross.Droid.Resource.Id.sensorTeasers);
+            sensorTeaser = view.FindViewById<MvxRecyclerView>(Resource.Id.sensorTeasers);
 
-            heading = view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.heading);
+            heading = view.FindViewById<TextView>(Resource.Id.heading);
             heading.Text = Strings.SettingsSensorsText;
 
-            subHeading = view.FindViewById<TextView>(Mvvmcross.Droid.Resource.Id.subHeading);
+            subHeading = view.FindViewById<TextView>(Resource.Id.subHeading);
             subHeading.Text = Strings.SensorInfoViewTitle;
 
-            _scrollViewSensorSettings = view.FindViewById<ScrollView>(Mvvmcross.Droid.Resource.Id.scrollViewSensorSettings);
+            _scrollViewSensorSettings = view.FindViewById<ScrollView>(Resource.Id.scrollViewSensorSettings);
 
             // The adapter shares the fragment's binding context, so item templates bind against
             // the same view model context.

@@ -5,7 +5,7 @@ using Android.Views;
 
 using AndroidX.RecyclerView.Widget;
 
-using Bindings = selmelia.Droid.Bindings.BindingNames;
+using BindingNames = selmelia.Droid.Bindings.BindingNames;
 
 using Strings = selmelia.Core.Resources.Strings;
 
@@ -29,10 +29,9 @@ namespace selmelia.Droid.Fragments.Settings
 {
 
 	/// <summary>
-	/// Shown inside content_frame as the screen for the general settings view model, so it takes
-	/// the place of that screen's content.
+	/// Shown in the main screen's bottom sheet, like the other settings screens.
 	/// </summary>
-	[FragmentPresentation(typeof(SettingsViewModel), Resource.Id.content_frame, true)]
+	[FragmentPresentation]
 	public class SettingsWarningFragment : BaseFragment<SettingsWarningViewModel>
 	{
 
@@ -163,8 +162,8 @@ namespace selmelia.Droid.Fragments.Settings
 			set.Bind(_textInAppSound).To(vm => vm.InAppSoundName);
 
 			// Tapping either row runs the view model command that opens the sound list.
-			set.Bind(_chooseSoundSettingsBar).For(Bindings.Click).To(vm => vm.SelectInAppSoundCommand);
-			set.Bind(_chooseNotificationSoundSettingsBar).For(Bindings.Click).To(vm => vm.SelectNotificationSoundCommand);
+			set.Bind(_chooseSoundSettingsBar).For(BindingNames.Click).To(vm => vm.SelectInAppSoundCommand);
+			set.Bind(_chooseNotificationSoundSettingsBar).For(BindingNames.Click).To(vm => vm.SelectNotificationSoundCommand);
 
 			// Nothing is bound until Apply runs, so it must come after the last Bind.
 			set.Apply();

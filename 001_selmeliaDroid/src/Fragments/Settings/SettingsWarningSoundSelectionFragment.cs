@@ -14,10 +14,9 @@ using selmelia.Droid.Infrastructure;
 namespace selmelia.Droid.Fragments.Settings
 {
     /// <summary>
-    /// Shown in content_frame for the sound selection view model, replacing the warning settings
-    /// screen.
+    /// Shown in the main screen's bottom sheet, replacing the warning settings screen.
     /// </summary>
-    [FragmentPresentation(typeof(SettingsWarningSoundSelectionViewModel), Resource.Id.content_frame, true)]
+    [FragmentPresentation]
     public class SettingsWarningSoundSelectionFragment : BaseFragment<SoundSelectionViewModel>
     {
         private ViewGroup _container;

@@ -21,6 +21,7 @@ using EntityFrameworkCore.DbContextScope;
 using Xamarin.Essentials;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
+using FileSystem = PCLStorage.FileSystem;
 
 namespace selmelia.Core.ViewModels.Vehicle
 {

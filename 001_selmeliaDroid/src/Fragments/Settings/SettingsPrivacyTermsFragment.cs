@@ -8,7 +8,7 @@ using selmelia.Droid.Infrastructure;
 using selmelia.Core.ViewModels.Settings;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 
-namespace selmelia.Droid.Fragments.Settings.selmelia.Droid.Fragments.Settings
+namespace selmelia.Droid.Fragments.Settings
 {
     /// <summary>
     /// Shows the privacy and terms page from a bundled HTML asset inside a scroll view.
