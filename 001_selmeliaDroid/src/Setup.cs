@@ -3,7 +3,6 @@ using Google.Android.Material.BottomNavigation;
 using selmelia.Core;
 using selmelia.Core.Services;
 using selmelia.Data;
-using selmelia.Data.Logging;
 using selmelia.Droid.Bindings;
 using selmelia.Droid.Extensions;
 using selmelia.Droid.Infrastructure;

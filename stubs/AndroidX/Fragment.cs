@@ -23,13 +23,10 @@ namespace AndroidX.Fragment.App
         public virtual View View { get; set; }
         public Resources Resources => Activity?.Resources ?? Resources.System;
         public FragmentManager FragmentManager { get; set; }
-        public FragmentManager ChildFragmentManager { get; } = new FragmentManager();
-        public bool IsAdded => Activity != null;
         public bool RetainInstance { get; set; }
         public void StartActivity(Intent intent) => Activity?.StartActivity(intent);
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
@@ -42,11 +39,9 @@ namespace AndroidX.Fragment.App
     }
     public class DialogFragment : Fragment
     {
-        public const int StyleNoTitle = 1;
         public DialogFragment() { }
         public DialogFragment(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         public Dialog Dialog { get; private set; }
-        public bool Cancelable { get; set; } = true;
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
         public void SetStyle(int style, int theme) { }
         public virtual void Show(FragmentManager manager, string tag) => Dialog = OnCreateDialog(null);
@@ -55,8 +50,9 @@ namespace AndroidX.Fragment.App
     public class FragmentManager : Java.Lang.Object
     {
         public IList<Fragment> Fragments { get; } = new List<Fragment>();
+        public int BackStackEntryCount { get; set; }
+        public bool PopBackStackImmediate() { if (BackStackEntryCount == 0) return false; BackStackEntryCount--; return true; }
         public Fragment FindFragmentById(int id) => null;
-        public Fragment FindFragmentByTag(string tag) => null;
         public FragmentTransaction BeginTransaction() => new FragmentTransaction();
     }
     public class FragmentTransaction : Java.Lang.Object

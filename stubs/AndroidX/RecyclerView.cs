@@ -12,7 +12,6 @@ namespace AndroidX.RecyclerView.Widget
     public class RecyclerView : ViewGroup
     {
         public const int NoPosition = -1;
-        public const int ScrollStateIdle = 0;
         Adapter _adapter;
         LayoutManager _layout;
         public RecyclerView(Context context) : base(context) { }
@@ -24,8 +23,6 @@ namespace AndroidX.RecyclerView.Widget
         public virtual void SetLayoutManager(LayoutManager layout) => _layout = layout;
         public LayoutManager GetLayoutManager() => _layout;
         public void AddItemDecoration(ItemDecoration decor) { }
-        public bool HasFixedSize { get; set; }
-        public bool NestedScrollingEnabled { get; set; } = true;
         public virtual void ScrollToPosition(int position) => _layout?.ScrollToPosition(position);
         public virtual void SmoothScrollToPosition(int position) => _layout?.ScrollToPosition(position);
 
@@ -49,7 +46,6 @@ namespace AndroidX.RecyclerView.Widget
             protected ViewHolder(View itemView) => ItemView = itemView;
             protected ViewHolder(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
             public View ItemView { get; }
-            public int AdapterPosition { get; set; } = NoPosition;
             public bool IsRecyclable { get; set; } = true;
         }
         public abstract class AdapterDataObserver : Java.Lang.Object
@@ -105,13 +101,10 @@ namespace AndroidX.RecyclerView.Widget
     }
     public class GridLayoutManager : LinearLayoutManager
     {
-        public GridLayoutManager(Context context, int spanCount) : base(context) => SpanCount = spanCount;
-        public GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout) : base(context, orientation, reverseLayout) => SpanCount = spanCount;
-        public int SpanCount { get; set; }
+        public GridLayoutManager(Context context, int spanCount) : base(context) { }
     }
     public abstract class SnapHelper : Java.Lang.Object
     {
-        public void AttachToRecyclerView(RecyclerView recyclerView) { }
         public abstract int[] CalculateDistanceToFinalSnap(RecyclerView.LayoutManager layoutManager, View targetView);
     }
     public class LinearSnapHelper : SnapHelper
@@ -134,9 +127,9 @@ namespace AndroidX.ViewPager.Widget
         public abstract bool IsViewFromObject(View view, Java.Lang.Object @object);
         public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position) => null;
         public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) { }
+        public const int PositionNone = -2;
         public virtual float GetPageWidth(int position) => 1f;
         public virtual int GetItemPosition(Java.Lang.Object @object) => -1;
-        public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
         public void NotifyDataSetChanged() { }
     }
     public class ViewPager : ViewGroup
@@ -146,12 +139,9 @@ namespace AndroidX.ViewPager.Widget
         protected ViewPager(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         public virtual PagerAdapter Adapter { get; set; }
         public virtual int CurrentItem { get; set; }
-        public int OffscreenPageLimit { get; set; }
-        public event EventHandler<PageSelectedEventArgs> PageSelected;
         public virtual void SetCurrentItem(int item, bool smoothScroll) => CurrentItem = item;
         public override bool OnTouchEvent(MotionEvent e) => false;
         public virtual bool OnInterceptTouchEvent(MotionEvent e) => false;
-        public void SetPageTransformer(bool reverseDrawingOrder, IPageTransformer transformer) { }
         public interface IPageTransformer : IJavaObject { void TransformPage(View page, float position); }
         public class PageSelectedEventArgs : EventArgs
         {

@@ -9,7 +9,6 @@ namespace Firebase.Messaging
         public FirebaseMessagingService() { }
         protected FirebaseMessagingService(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         public virtual void OnMessageReceived(RemoteMessage message) { }
-        public virtual void OnNewToken(string token) { }
     }
     public class RemoteMessage : Java.Lang.Object
     {

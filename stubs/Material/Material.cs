@@ -18,8 +18,7 @@ namespace Google.Android.Material.BottomNavigation
         public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
         public class NavigationItemSelectedEventArgs : EventArgs
         {
-            public NavigationItemSelectedEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
-            public bool Handled { get; set; }
+            public NavigationItemSelectedEventArgs(bool handled, IMenuItem item) => Item = item;
             public IMenuItem Item { get; }
         }
         sealed class MenuImpl : Java.Lang.Object, IMenu

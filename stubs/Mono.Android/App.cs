@@ -35,7 +35,6 @@ namespace Android.Content
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => null;
         public virtual void UnregisterReceiver(BroadcastReceiver receiver) { }
         public virtual void RegisterComponentCallbacks(IComponentCallbacks callback) { }
-        public string GetString(int resId) => "";
     }
     public class ContextWrapper : Context
     {
@@ -59,7 +58,6 @@ namespace Android.Content
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
         public ActivityFlags Flags { get; set; }
-        public Bundle Extras { get; } = new Bundle();
         public static Intent CreateChooser(Intent target, string title) => target;
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
@@ -72,7 +70,6 @@ namespace Android.Content
         public Intent PutExtra(string name, IParcelable value) => this;
         public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value) => this;
         public Java.Lang.Object GetParcelableExtra(string name) => null;
-        public int GetIntExtra(string name, int defaultValue) => defaultValue;
     }
     public class IntentFilter : Java.Lang.Object
     {
@@ -85,15 +82,10 @@ namespace Android.Content
         protected BroadcastReceiver(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         public abstract void OnReceive(Context context, Intent intent);
     }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class BroadcastReceiverAttribute : Attribute { public bool Enabled { get; set; } public bool Exported { get; set; } public string Name { get; set; } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        public IntentFilterAttribute(string[] actions) => Actions = actions;
-        public string[] Actions { get; }
-        public string[] Categories { get; set; }
-        public int Priority { get; set; }
+        public IntentFilterAttribute(string[] actions) { }
     }
     public class ActivityNotFoundException : Java.Lang.RuntimeException { }
     public interface IDialogInterface : IJavaObject { void Cancel(); void Dismiss(); }
@@ -108,14 +100,13 @@ namespace Android.Content.PM
         public Intent GetLaunchIntentForPackage(string packageName) => new Intent(Intent.ActionView);
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
     }
-    public class PackageInfo : Java.Lang.Object { public string VersionName { get; set; } = "1.0"; public int VersionCode { get; set; } = 1; public long LongVersionCode { get; set; } = 1; }
+    public class PackageInfo : Java.Lang.Object { public string VersionName { get; set; } = "1.0"; public int VersionCode { get; set; } = 1; }
     [Flags] public enum PackageInfoFlags { None = 0, MetaData = 128, MatchDefaultOnly = 65536 }
     public class ResolveInfo : Java.Lang.Object { public ActivityInfo ActivityInfo { get; set; } }
     public class ActivityInfo : Java.Lang.Object { public string PackageName { get; set; } }
     [Flags] public enum ConfigChanges { Orientation = 128, ScreenSize = 1024, KeyboardHidden = 32, Keyboard = 16 }
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4, FullSensor = 10, Locked = 14 }
     public enum Permission { Denied = -1, Granted = 0 }
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
 }
 
 namespace Android.Content.Res
@@ -124,9 +115,6 @@ namespace Android.Content.Res
     public class Configuration : Java.Lang.Object
     {
         public Orientation Orientation { get; set; } = Orientation.Portrait;
-        public int ScreenLayout { get; set; }
-        public int ScreenWidthDp { get; set; }
-        public int SmallestScreenWidthDp { get; set; }
     }
     public class Resources : Java.Lang.Object
     {
@@ -134,17 +122,13 @@ namespace Android.Content.Res
         public Configuration Configuration { get; } = new Configuration();
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
         public float GetDimension(int id) => 0;
-        public int GetDimensionPixelSize(int id) => 0;
         public int GetIdentifier(string name, string defType, string defPackage) => 0;
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => new Android.Graphics.Drawables.Drawable();
-        public string GetString(int id) => "";
         public Android.Graphics.Color GetColor(int id) => default;
     }
     public class TypedArray : Java.Lang.Object
     {
         public int GetInt(int index, int defValue) => defValue;
-        public string GetString(int index) => null;
-        public bool GetBoolean(int index, bool defValue) => defValue;
         public void Recycle() { }
     }
 }
@@ -156,13 +140,8 @@ namespace Android.OS
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         public void PutFloat(string key, float value) => _values[key] = value;
         public void PutIntArray(string key, int[] value) => _values[key] = value;
-        public void PutInt(string key, int value) => _values[key] = value;
-        public void PutString(string key, string value) => _values[key] = value;
-        public float GetFloat(string key) => _values.TryGetValue(key, out var v) ? (float)v : 0;
         public int[] GetIntArray(string key) => _values.TryGetValue(key, out var v) ? (int[])v : null;
-        public int GetInt(string key) => _values.TryGetValue(key, out var v) ? (int)v : 0;
-        public string GetString(string key) => _values.TryGetValue(key, out var v) ? (string)v : null;
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
+        public float GetFloat(string key) => _values.TryGetValue(key, out var v) ? (float)v : 0;
     }
     public interface IParcelable : IJavaObject { }
     public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29 }
@@ -171,10 +150,7 @@ namespace Android.OS
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.Q;
-            public static string Release { get; set; } = "10";
         }
-        public static string Manufacturer { get; set; } = "";
-        public static string Model { get; set; } = "";
     }
     public static class Environment
     {
@@ -192,7 +168,6 @@ namespace Android.OS
         public Handler() { }
         public Handler(Looper looper) { }
         public bool Post(Action action) { action(); return true; }
-        public bool PostDelayed(Action action, long delayMillis) => true;
     }
     public sealed class Looper : Java.Lang.Object { public static Looper MainLooper { get; } = new Looper(); }
 }
@@ -210,15 +185,12 @@ namespace Android.App
         public virtual Window Window { get; } = new Window();
         public virtual IWindowManager WindowManager { get; } = new WindowManagerImpl();
         public virtual Intent Intent { get; set; } = new Intent();
-        public bool IsFinishing => false;
         public virtual View FindViewById(int id) => null;
         public T FindViewById<T>(int id) where T : View => null;
         public virtual void OnBackPressed() { }
         public void RunOnUiThread(Action action) => action();
         public virtual void SetContentView(int layoutResId) { }
         public virtual void Finish() { }
-        public virtual void FinishAffinity() { }
-        public void StartActivityForResult(Intent intent, int requestCode) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -227,10 +199,8 @@ namespace Android.App
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
-        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         internal sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager { public Display DefaultDisplay { get; } = new Display(); }
     }
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
     public class Application : ContextWrapper
     {
         internal static readonly Application Shared = new Application();
@@ -256,19 +226,12 @@ namespace Android.App
         public string Label { get; set; }
         public bool MainLauncher { get; set; }
         public string Theme { get; set; }
-        public string Icon { get; set; }
-        public string Name { get; set; }
         public bool NoHistory { get; set; }
-        public bool Exported { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
-        public LaunchMode LaunchMode { get; set; }
-        public SoftInput WindowSoftInputMode { get; set; }
     }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ApplicationAttribute : Attribute { public string Label { get; set; } public string Icon { get; set; } public string Theme { get; set; } }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ServiceAttribute : Attribute { public bool Exported { get; set; } public bool Enabled { get; set; } public string Name { get; set; } }
+    public sealed class ServiceAttribute : Attribute { }
     public class Service : ContextWrapper
     {
         public Service() { }
@@ -286,8 +249,6 @@ namespace Android.App
         public void SetContentView(View view) { }
         public void SetContentView(int layoutResId) { }
         public void SetCancelable(bool flag) { }
-        public void SetCanceledOnTouchOutside(bool cancel) { }
-        public void RequestWindowFeature(int featureId) { }
     }
     public class AlertDialog : Dialog
     {

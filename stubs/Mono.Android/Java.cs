@@ -12,7 +12,6 @@ namespace Android.Runtime
         public RegisterAttribute(string name) => Name = name;
         public RegisterAttribute(string name, string signature, string connector) => Name = name;
         public string Name { get; }
-        public bool DoNotGenerateAcw { get; set; }
     }
     public static class Extensions { public static T JavaCast<T>(this IJavaObject instance) where T : class, IJavaObject => (T)instance; }
     [AttributeUsage(AttributeTargets.All)] public sealed class GeneratedEnumAttribute : Attribute { }
@@ -48,7 +47,6 @@ namespace Java.Lang
         public static int ParseInt(string s) => int.Parse(s);
         public static Integer ValueOf(int i) => new Integer(i);
         public static Integer ValueOf(string s) => new Integer(int.Parse(s));
-        public int IntValue() => Value;
     }
     public sealed class Character : Object { public static string ToString(char c) => c.ToString(); }
     public sealed class Math : Object

@@ -82,7 +82,6 @@ namespace Android.Webkit
         public WebViewClient(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         public virtual void OnReceivedSslError(WebView view, SslErrorHandler handler, Android.Net.Http.SslError error) { }
         public virtual void OnPageStarted(WebView view, string url, Bitmap favicon) { }
-        public virtual void OnPageFinished(WebView view, string url) { }
     }
     public class SslErrorHandler : Java.Lang.Object { public void Cancel() { } public void Proceed() { } }
     public class CookieManager : Java.Lang.Object
@@ -120,7 +119,6 @@ namespace Android.Media
         public void SetStreamMute(Stream streamType, bool state) => _muted[streamType] = state;
         public void AdjustStreamVolume(Stream streamType, Adjust direction, int flags) { if (direction == Adjust.Mute || direction == Adjust.Unmute) _muted[streamType] = direction == Adjust.Mute; }
         public int GetStreamVolume(Stream streamType) => 0;
-        public void SetStreamVolume(Stream streamType, int index, int flags) { }
     }
     public class AudioAttributes : Java.Lang.Object
     {

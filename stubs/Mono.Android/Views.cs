@@ -32,12 +32,8 @@ namespace Android.Views
     public class MotionEvent : Java.Lang.Object
     {
         public MotionEventActions Action { get; set; }
-        public float GetX() => X; public float GetY() => Y;
         public float X { get; set; }
         public float Y { get; set; }
-        public float RawX { get; set; }
-        public float RawY { get; set; }
-        public int PointerCount { get; set; } = 1;
     }
 
     public class View : Java.Lang.Object
@@ -51,7 +47,6 @@ namespace Android.Views
         public virtual int Id { get; set; }
         public virtual ViewStates Visibility { get; set; }
         public virtual bool Enabled { get; set; } = true;
-        public virtual bool Clickable { get; set; }
         public virtual float Alpha { get; set; } = 1;
         public virtual ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams(-1, -2);
         public int Width { get; set; }
@@ -62,32 +57,19 @@ namespace Android.Views
         public int Bottom => Top + Height;
         public int MeasuredWidth { get; private set; }
         public int MeasuredHeight { get; private set; }
-        public int PaddingLeft { get; private set; }
-        public int PaddingTop { get; private set; }
-        public int PaddingRight { get; private set; }
-        public int PaddingBottom { get; private set; }
-        public virtual float Rotation { get; set; }
-        public virtual float TranslationX { get; set; }
-        public virtual float TranslationY { get; set; }
         public virtual float ScaleX { get; set; } = 1;
         public virtual float ScaleY { get; set; } = 1;
         public virtual bool ClipToOutline { get; set; }
         public virtual int ScrollX { get; set; }
         public virtual int ScrollY { get; set; }
-        public virtual Drawable Background { get; set; }
-        public virtual object Tag { get; set; }
         public virtual Resources Resources => Context?.Resources ?? Resources.System;
         public virtual ViewTreeObserver ViewTreeObserver { get; } = new ViewTreeObserver();
         public virtual IBinder WindowToken => null;
         public virtual IViewParent Parent { get; set; }
-        public virtual View RootView => this;
-        public bool IsShown => Visibility == ViewStates.Visible;
         public virtual StatusBarVisibility SystemUiVisibility { get; set; }
         public event EventHandler Click;
         public event EventHandler<TouchEventArgs> Touch;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
-        public event EventHandler<LayoutChangeEventArgs> LayoutChange;
-        public bool PerformClick() { Click?.Invoke(this, EventArgs.Empty); return Click != null; }
         public virtual View FindViewById(int id) => Id == id ? this : null;
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
         public virtual void Invalidate() { }
@@ -103,30 +85,20 @@ namespace Android.Views
         protected virtual void OnDraw(Canvas canvas) { }
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
         protected virtual void OnFinishInflate() { }
-        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh) { }
         protected virtual void OnConfigurationChanged(Configuration newConfig) { }
-        protected virtual void OnAttachedToWindow() { }
-        protected virtual void OnDetachedFromWindow() { }
         protected virtual void OnRestoreInstanceState(IParcelable state) { }
         protected virtual IParcelable OnSaveInstanceState() => null;
         public virtual bool OnTouchEvent(MotionEvent e) => false;
         public virtual bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
         public virtual void SetBackgroundColor(Color color) { }
         public virtual void SetBackgroundResource(int resid) { }
-        public void SetBackgroundDrawable(Drawable d) => Background = d;
-        public virtual void SetPadding(int left, int top, int right, int bottom) { PaddingLeft = left; PaddingTop = top; PaddingRight = right; PaddingBottom = bottom; }
+        public virtual void SetPadding(int left, int top, int right, int bottom) { }
         public virtual void SetPaddingRelative(int start, int top, int end, int bottom) => SetPadding(start, top, end, bottom);
         public void SetWillNotDraw(bool willNotDraw) { }
         public void SetY(float y) { }
-        public void SetX(float x) { }
         public virtual void BringToFront() { }
         public void SetOnTouchListener(IOnTouchListener l) { }
-        public void SetOnClickListener(IOnClickListener l) { }
-        public bool Post(Action action) { action(); return true; }
-        public bool PostDelayed(Action action, long delayMillis) => true;
         public void ScrollTo(int x, int y) { ScrollX = x; ScrollY = y; }
-        public void StartAnimation(Android.Views.Animations.Animation animation) { }
-        public void ClearAnimation() { }
         public static class MeasureSpec
         {
             public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
@@ -134,19 +106,15 @@ namespace Android.Views
             public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
         }
         public interface IOnTouchListener : IJavaObject { bool OnTouch(View v, MotionEvent e); }
-        public interface IOnClickListener : IJavaObject { void OnClick(View v); }
         public class TouchEventArgs : EventArgs
         {
-            public TouchEventArgs(bool handled, MotionEvent e) { Handled = handled; Event = e; }
-            public bool Handled { get; set; }
-            public MotionEvent Event { get; }
+            public TouchEventArgs(bool handled, MotionEvent e) { }
         }
         public class FocusChangeEventArgs : EventArgs
         {
             public FocusChangeEventArgs(bool hasFocus) => HasFocus = hasFocus;
             public bool HasFocus { get; }
         }
-        public class LayoutChangeEventArgs : EventArgs { }
     }
 
     public interface IViewParent : IJavaObject { }
@@ -220,7 +188,6 @@ namespace Android.Views
     {
         public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener listener) { }
         public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener listener) { }
-        public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener listener) { }
         public interface IOnGlobalLayoutListener : IJavaObject { void OnGlobalLayout(); }
     }
 
@@ -230,28 +197,23 @@ namespace Android.Views
         public View CurrentFocus { get; set; }
         public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
         public void AddFlags(WindowManagerFlags flags) { }
-        public void ClearFlags(WindowManagerFlags flags) { }
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { }
         public void SetBackgroundDrawableResource(int resId) { }
-        public void SetBackgroundDrawable(Drawable drawable) { }
         public void SetGravity(GravityFlags gravity) { }
         public void SetLayout(int width, int height) { }
         public void SetSoftInputMode(SoftInput mode) { }
         public void SetStatusBarColor(Color color) { }
-        public bool RequestFeature(WindowFeatures featureId) => true;
     }
     public class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {
         public WindowManagerLayoutParams() : base(MatchParent, MatchParent) { }
         public GravityFlags Gravity { get; set; }
-        public float DimAmount { get; set; }
     }
     public interface IWindowManager : IJavaObject { Display DefaultDisplay { get; } }
     public class Display : Java.Lang.Object
     {
         public void GetMetrics(DisplayMetrics outMetrics) { }
         public void GetSize(Point outSize) { }
-        public SurfaceOrientation Rotation => SurfaceOrientation.Rotation0;
     }
     public enum SurfaceOrientation { Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3 }
 
@@ -260,7 +222,6 @@ namespace Android.Views
         public GestureDetector(IOnGestureListener listener) { }
         public GestureDetector(Context context, IOnGestureListener listener) { }
         public virtual bool OnTouchEvent(MotionEvent e) => false;
-        public void SetOnDoubleTapListener(IOnDoubleTapListener listener) { }
         public interface IOnGestureListener : IJavaObject
         {
             bool OnDown(MotionEvent e);
@@ -289,8 +250,6 @@ namespace Android.Views.Animations
     public class Animation : Java.Lang.Object
     {
         public long Duration { get; set; }
-        public IInterpolator Interpolator { get; set; }
-        public bool FillAfter { get; set; }
     }
     public static class AnimationUtils
     {
@@ -305,7 +264,6 @@ namespace Android.Views.InputMethods
     public class InputMethodManager : Java.Lang.Object
     {
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags) => true;
-        public bool ShowSoftInput(View view, ShowFlags flags) => true;
         public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags) { }
     }
 }

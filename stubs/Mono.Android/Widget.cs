@@ -31,11 +31,10 @@ namespace Android.Widget
         public virtual GravityFlags Gravity { get; set; }
         public virtual PaintFlags PaintFlags { get; set; }
         public virtual Typeface Typeface { get; set; }
-        public virtual Color CurrentTextColor { get; private set; }
         public virtual float TextSize { get; set; }
         public int Length() => _text.Length;
         public event EventHandler<TextChangedEventArgs> TextChanged;
-        public virtual void SetTextColor(Color color) => CurrentTextColor = color;
+        public virtual void SetTextColor(Color color) { }
         public virtual void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
         public virtual void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
         public virtual void SetText(string text, BufferType type) => Text = text;
@@ -84,7 +83,6 @@ namespace Android.Widget
         public void SetScaleType(ScaleType scaleType) => _scaleType = scaleType;
         public virtual void SetImageDrawable(Drawable drawable) => Drawable = drawable;
         public virtual void SetImageResource(int resId) { }
-        public virtual void SetImageBitmap(Bitmap bm) { }
         public void SetColorFilter(Color color) { }
         public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
         public sealed class ScaleType : Java.Lang.Object
@@ -122,8 +120,6 @@ namespace Android.Widget
         public new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, float weight) : base(width, height) => Weight = weight;
-            public float Weight { get; set; }
             public GravityFlags Gravity { get; set; }
         }
     }
@@ -147,7 +143,6 @@ namespace Android.Widget
         public ScrollView(Context context) : base(context) { }
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected ScrollView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
-        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
     }
     public class ViewSwitcher : FrameLayout
     {
@@ -171,7 +166,6 @@ namespace Android.Widget
         public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public virtual int Progress { get; set; }
         public virtual int Max { get; set; } = 100;
-        public virtual bool Indeterminate { get; set; }
     }
     public class NumberPicker : LinearLayout
     {
@@ -180,7 +174,6 @@ namespace Android.Widget
         public int MaxValue { get; set; }
         public int MinValue { get; set; }
         public int Value { get; set; }
-        public bool WrapSelectorWheel { get; set; }
         public void SetDisplayedValues(string[] displayedValues) { }
     }
     public interface IListAdapter : IJavaObject { }

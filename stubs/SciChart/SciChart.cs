@@ -120,7 +120,6 @@ namespace SciChart.Charting.Visuals.RenderableSeries
     {
         public IDataSeries DataSeries { get; set; }
         public string YAxisId { get; set; }
-        public string XAxisId { get; set; }
         public PenStyle StrokeStyle { get; set; }
         public IRenderPassData CurrentRenderPassData { get; } = new XyRenderPassData();
     }
@@ -202,8 +201,7 @@ namespace SciChart.Charting.Modifiers
     }
     public class ModifierGroup : ChartModifierBase
     {
-        public ModifierGroup(params IChartModifier[] childModifiers) => Children = childModifiers;
-        public IChartModifier[] Children { get; }
+        public ModifierGroup(params IChartModifier[] childModifiers) { }
     }
 }
 

@@ -169,10 +169,13 @@ namespace selmelia.Api
                     if (vehicle == null && !_limits.ContainsKey(id.Value))
                         return Fail(ref status, 404, "no such sensor");
                     var limits = _limits.TryGetValue(id.Value, out var l) ? l.Values.ToList() : new List<JsonObject>();
+                    // Limits (ids 1-9) never put are listed as set at the earliest time, so the app's own values win.
+                    var unset = Enumerable.Range(1, 9).Where(i => l == null || !l.ContainsKey(i)).Select(i => new JsonObject
+                        { ["id"] = i, ["default"] = new JsonObject { ["min"] = 0, ["max"] = 0 }, ["updated_at"] = "0001-01-01T00:00:00Z" });
                     return new JsonObject
                     {
                         ["id"] = id.Value,
-                        ["limits"] = new JsonArray(limits.Select(x => x.DeepClone()).ToArray()),
+                        ["limits"] = new JsonArray(limits.Select(x => x.DeepClone()).Concat<JsonNode>(unset).ToArray()),
                         ["vehicle_id"] = (int?)vehicle?["id"] ?? 0,
                         ["updated_at"] = limits.Select(x => (string)x["updated_at"]).DefaultIfEmpty(NotDeleted).Max()
                     };

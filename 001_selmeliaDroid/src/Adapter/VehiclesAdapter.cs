@@ -28,9 +28,9 @@ namespace selmelia.Droid.Adapter
 
         protected override RecyclerView.ViewHolder GetViewHolder(int viewType, Android.Views.View view, IMvxAndroidBindingContext itemBindingContext)
         {
-            // Only the VehicleListItem layout gets a vehicle holder; every other view type becomes
+            // Only the vehicle teaser layout gets a vehicle holder; every other view type becomes
             // the add-vehicle entry.
-            if (viewType == Resource.Layout.VehicleListItem)
+            if (viewType == Resource.Layout.cell_vehicle_list_teaser_horizontal_snappy)
                 return new VehicleViewHolder(view, itemBindingContext, _context, width);
             else
                 return new AddVehicleViewHolder(view, itemBindingContext, width);

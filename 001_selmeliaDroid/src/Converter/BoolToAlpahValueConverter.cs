@@ -6,6 +6,8 @@ namespace selmelia.Droid.Converter
 {
     public class BoolToAlpahValueConverter : MvxValueConverter<bool, float>
     {
+        public static readonly BoolToAlpahValueConverter Instance = new BoolToAlpahValueConverter();
+
         protected override float Convert(bool value, Type targetType, object parameter, CultureInfo culture)
         {
             // false gives half opacity instead of hiding the view.

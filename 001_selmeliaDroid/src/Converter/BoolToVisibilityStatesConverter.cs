@@ -7,6 +7,8 @@ namespace selmelia.Droid.Converter
 {
     public class BoolToVisibilityStatesConverter : MvxValueConverter<bool, ViewStates>
     {
+        public static readonly BoolToVisibilityStatesConverter Instance = new BoolToVisibilityStatesConverter();
+
         protected override ViewStates Convert(bool value, Type targetType, object parameter, CultureInfo culture)
         {
             // Gone removes the view from layout entirely, not just hiding it.

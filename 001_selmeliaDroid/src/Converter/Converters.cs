@@ -13,7 +13,7 @@ namespace selmelia.Droid.Converter
         /// Each field is public and mutable, so replacing one affects every binding that reads it
         /// afterwards.
         /// </summary>
-        public static EnumSensorType_To_ImageURL_Converter EnumSensorTypeToImageUrlConverter = new EnumSensorType_To_ImageURL_Converter();
+        public static EnumSensorTypeToImageUrlConverter EnumSensorTypeToImageUrlConverter = new EnumSensorTypeToImageUrlConverter();
         public static EnumGaugeStyle_To_ImageID_Converter EnumGaugeStyleToImageIdConverter = new EnumGaugeStyle_To_ImageID_Converter();
         public static SensorTypeToImageIdConverter SensorTypeToImageIdConverter = new SensorTypeToImageIdConverter();
         public static ColorConverter ColorConverter = new ColorConverter();

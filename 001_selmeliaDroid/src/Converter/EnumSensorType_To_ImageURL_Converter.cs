@@ -9,8 +9,10 @@ namespace selmelia.Droid.Converter
 	/// <summary>
 	/// Maps a sensor type to the drawable named "icon_" plus its lower-cased enum name.
 	/// </summary>
-	public class EnumSensorType_To_ImageURL_Converter : MvxValueConverter<SensorTypeOption, int>
+	public class EnumSensorTypeToImageUrlConverter : MvxValueConverter<SensorTypeOption, int>
 	{
+		public static readonly EnumSensorTypeToImageUrlConverter Instance = new EnumSensorTypeToImageUrlConverter();
+
 		protected override int Convert(SensorTypeOption value, Type targetType, object parameter, CultureInfo culture)
 		{
 			string val = value.ToString().ToLower();

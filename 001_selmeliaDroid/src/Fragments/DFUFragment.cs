@@ -23,9 +23,6 @@ using selmelia.Core.ViewModels;
 using selmelia.Droid.Infrastructure;
 using selmelia.Droid.Activities;
 using selmelia.Droid.Extensions;
-using selmelia.Core.Infrastructure.RepositoryInterfaces;
-using selmelia.Data.Repositories;
-using selmelia.Droid.Infrastructure.ActionUiBuilder;
 using AndroidX.AppCompat.Widget;
 using MvvmCross.Base;
 

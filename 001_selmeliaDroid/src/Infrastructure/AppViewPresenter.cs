@@ -246,7 +246,7 @@ namespace selmelia.Droid.Infrastructure
 
 	public class DialogPresentationInitial : MvxDialogFragmentPresentationAttribute
 	{
-		public DialogPresentationInitial() : base(true, typeof(LoginContentViewModel), true)
+		public DialogPresentationInitial() : base(true, typeof(LoginContentViewModel), true, enterAnimation: int.MinValue)
 		{
 			// Sign-in dialogs are hosted in the sign-in frame.
 			FragmentContentId = Resource.Id.frame_sign_in;
@@ -255,7 +255,7 @@ namespace selmelia.Droid.Infrastructure
 
 	public class DialogPresentationMainViewModel : MvxDialogFragmentPresentationAttribute
 	{
-		public DialogPresentationMainViewModel() : base(false, typeof(MainViewModel), true)
+		public DialogPresentationMainViewModel() : base(false, typeof(MainViewModel), true, enterAnimation: int.MinValue)
 		{
 			// Main-screen dialogs are placed in the bottom sheet container.
 			FragmentContentId = Resource.Id.BottomSheetLayout;
@@ -282,7 +282,7 @@ namespace selmelia.Droid.Infrastructure
 
 	public class HelpViewDialogPresentation : MvxDialogFragmentPresentationAttribute
 	{
-		public HelpViewDialogPresentation() : base(true, typeof(MainViewModel))
+		public HelpViewDialogPresentation() : base(true, typeof(MainViewModel), enterAnimation: int.MinValue)
 		{
 			FragmentContentId = Resource.Id.frame_help;
 		}

@@ -10,7 +10,7 @@ namespace selmelia.Core.Extensions
         /// 1 bar is 14.5038 psi.
         /// </summary>
         public static double BarToPsiConverter = 14.5038;
-        public static double MBarToPsiConverter = 14503.8;
+        public static double MBarToPsiConverter = 0.0145038;
 
         public static double GradCelsiusToFahrenheit(double value)
         {

@@ -24,7 +24,7 @@ namespace selmelia.Core.Helpers
         {
             _log.Trace($"Start import of DemoSensorValues {sensor} from json");
             // The resource name comes from the enum name, for example
-            // selmelia.Core.Resources.Rpm.json for a value named Rpm. Renaming an enum member breaks
+            // selmelia.Core.Resources.RPMDigital.json for Rpm (ToString gives RPMDigital, its number's name). Renaming an enum member breaks
             // the lookup.
             string resourceName = $"selmelia.Core.Resources.{sensor}.json";
 

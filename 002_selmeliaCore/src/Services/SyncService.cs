@@ -148,14 +148,12 @@ namespace selmelia.Core.Services
 					localBoxes.Add(box);
 				}
 
-				// Holds local boxes the API does not list. newBoxesLocal intersects this with
-				// userBoxes, which keeps only boxes the API does list, so newBoxesLocal is always
-				// empty.
+				// Holds local boxes the API does not list; newBoxesLocal are sent to the server.
 				var allNewBoxesLocal = localBoxes.Where(x => !apiBoxes.Select(y => y.SerialNumber).Contains(x.SerialNumber)).ToList();
 				var newBoxesFromServer = apiBoxes.Where(x => !localBoxes.Select(y => y.SerialNumber).Contains(x.SerialNumber)).ToList();
 				// where local contains API
 				var userBoxes = localBoxes.Where(local => (apiBoxes.Any(api => api.SerialNumber == local.SerialNumber))).ToList();
-				var newBoxesLocal = userBoxes.Where(x => allNewBoxesLocal.Select(y => y.SerialNumber).Contains(x.SerialNumber)).ToList();
+				var newBoxesLocal = localBoxes.Where(x => allNewBoxesLocal.Select(y => y.SerialNumber).Contains(x.SerialNumber)).ToList();
 				// where api.UpdateAt < localUpdateAt and localUpdatedAt > lastSync
 				var localBoxesIsNewer = userBoxes.Where(user => apiBoxes.Any(api => api.UpdatedAt < user.UpdatedAt && user.UpdatedAt > lastSyncDate)).ToList();
 				// The Any test checks against every user box, not the box with the same serial

@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using selmelia.Core.Resources;
-using selmelia.Core.Tools.Configs;
 using selmelia.Core.ViewModels;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Views;

@@ -4,8 +4,6 @@ using FFImageLoading.Cross;
 using selmelia.Core.Model;
 using selmelia.Core.Resources;
 using selmelia.Core.ViewModels.Vehicle;
-using selmelia.Data.Declarations.Service;
-using selmelia.Data.Model;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 

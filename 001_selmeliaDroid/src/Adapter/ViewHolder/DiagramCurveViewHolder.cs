@@ -5,7 +5,6 @@ using Android.Graphics;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using selmelia.Core.DataInterface.Model;
 using selmelia.Core.Model.Diagram;
 using selmelia.Droid.Bindings;
 using selmelia.Droid.Converter;

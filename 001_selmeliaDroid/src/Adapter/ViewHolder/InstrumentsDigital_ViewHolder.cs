@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using selmelia.Core.DataInterface.Model;
 using selmelia.Core.Model;
 using selmelia.Core.Model.Instruments;
 using selmelia.Droid.Bindings;

@@ -3,7 +3,6 @@ using Android.Views;
 using Android.Widget;
 using selmelia.Core.Model;
 using selmelia.Droid.Converter;
-using selmelia.Droid.ViewModels;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Droid.Support.V7.RecyclerView;
 using MvvmCross.Platforms.Android.Binding.BindingContext;

@@ -10,7 +10,6 @@ using selmelia.Core.ViewModels.Settings;
 using selmelia.Droid.Activities;
 using selmelia.Droid.Bindings;
 using selmelia.Droid.Converter;
-using selmelia.Droid.Converter.Converters;
 using selmelia.Droid.Infrastructure;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;

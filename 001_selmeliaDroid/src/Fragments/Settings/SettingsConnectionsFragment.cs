@@ -8,6 +8,7 @@ using selmelia.Core.ViewModels.Settings;
 using selmelia.Droid.Bindings;
 using selmelia.Droid.Extensions;
 using selmelia.Droid.Infrastructure;
+using MvvmCross.Base;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using AndroidX.AppCompat.Widget;

@@ -12,7 +12,6 @@ namespace selmelia.Droid.Fragments.Settings
 	using MvvmCross.Droid.Support.V4;
 	using selmelia.Core.ViewModels.Settings;
 	using MvvmCross.Platforms.Android.Binding.BindingContext;
-	using Microsoft.AppCenter.Crashes;
 	using selmelia.Droid.Converter;
 	using Android.Graphics;
 	using selmelia.Droid.Helpers;
