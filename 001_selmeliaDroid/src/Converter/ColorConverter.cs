@@ -19,7 +19,6 @@ namespace selmelia.Droid.Converter
 
         protected override Color ConvertBack(Android.Graphics.Color value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The round trip loses alpha, since ToModelColor fills it from red.
             return value.ToModelColor();
         }
     }

@@ -10,9 +10,6 @@ namespace selmelia.Droid.Extensions
         /// </summary>
         public static Color ToColor(this ColorModel color) => Color.Argb((int)color.Alpha, (int)color.R, (int)color.G, (int)color.B);
 
-        /// <summary>
-        /// The fourth constructor argument is filled from the red channel.
-        /// </summary>
-        public static ColorModel ToModelColor(this Color color) => new ColorModel(color.R, color.G, color.B, color.R);
+        public static ColorModel ToModelColor(this Color color) => new ColorModel(color.R, color.G, color.B, color.A);
     }
 }
