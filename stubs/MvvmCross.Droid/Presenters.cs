@@ -1,5 +1,4 @@
-// Stand-in for MvvmCross's Android presenters and presentation attributes (not served here): finds the view for a view model and its
-// presentation attribute, runs the registered show/close action; showing runs the view model's view lifecycle and prints the screen.
+// Stand-in for MvvmCross's Android presenters and presentation attributes (not served here): showing a view model runs its view lifecycle and prints the screen.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Android.App;
 using AndroidX.Fragment.App;
+using MvvmCross.Navigation;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.Presenters;
 using MvvmCross.Presenters.Attributes;
@@ -151,8 +151,14 @@ namespace MvvmCross.Platforms.Android.Presenters
             return _screens.Show(new MvxViewModelInstanceRequest(viewModel));
         }
 
-        protected virtual Task<bool> ShowFragment(Type view, MvxFragmentPresentationAttribute attribute, MvxViewModelRequest request)
-            => _screens.Show(new MvxViewModelInstanceRequest(ViewModelFor(request)));
+        /// <summary>The host activity's view model is navigated to first when another activity (or none) is in front.</summary>
+        protected virtual async Task<bool> ShowFragment(Type view, MvxFragmentPresentationAttribute attribute, MvxViewModelRequest request)
+        {
+            var host = attribute.ActivityHostViewModelType;
+            if (host != null && (CurrentActivity as IMvxView)?.ViewModel?.GetType() != host && ViewTypeFor(host) != null)
+                await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate((IMvxViewModel)Mvx.IoCProvider.IoCConstruct(host));
+            return await _screens.Show(new MvxViewModelInstanceRequest(ViewModelFor(request)));
+        }
 
         protected virtual Task<bool> ShowDialogFragment(Type view, MvxDialogFragmentPresentationAttribute attribute, MvxViewModelRequest request)
             => ShowFragment(view, attribute, request);

@@ -1,5 +1,4 @@
-// Stand-in for MvvmCross's Android setup (MvxAndroidSetup) and the AppCompat setup helper (not served here): the Android view
-// presenter and the top-activity holder on top of the MvvmCross stand-in's setup sequence.
+// Stand-in for MvvmCross's MvxAndroidSetup and the AppCompat setup helper (not served here): Android presenter and top-activity holder over the MvvmCross stand-in's setup.
 using System.Collections.Generic;
 using System.Reflection;
 using MvvmCross.Binding.Bindings.Target.Construction;

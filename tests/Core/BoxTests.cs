@@ -129,7 +129,14 @@ namespace selmelia.Tests.Core
             Assert.Equal("55 mi/mph", fake.Sensor<GpsSpeedSensor>().ValueText);
             Assert.Equal("15 psi", fake.Sensor<Bme280PressureSensor>().ValueText);
 
-            await CoreTestHost.Resolve<ISelmeliaBoxService>().DisconnectFromBox();
+            // the theft alarm is switched off on the box (1: byte 3 = 0x11) and in the data
+            byte[] written = null;
+            fake.Characteristics[1].OnWrite = b => written = b;
+            var boxService = CoreTestHost.Resolve<ISelmeliaBoxService>();
+            await boxService.SetIsAlarmActivated(false);
+            Assert.Equal(0x11, written[3]);
+            Assert.False(box.IsAlarmActivated);
+            await boxService.DisconnectFromBox();
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using EntityFrameworkCore.DbContextScope;
 using MvvmCross.Navigation;
@@ -7,7 +6,6 @@ using MvvmCross.Presenters;
 using selmelia.Contracts.Enums;
 using selmelia.Core.Contracts;
 using selmelia.Core.Helpers;
-using selmelia.Core.ViewModels.Vehicle;
 using selmelia.Data.Contracts;
 using selmelia.Data.Entities;
 using Xunit;

@@ -28,7 +28,7 @@ namespace selmelia.Core.Model
                     )
                 },
                 {
-                    CategorySensorTypeOption.Temperature,
+                    CategorySensorTypeOption.Rotation,
                     new SensorConfigurationDetail(
                         135, 270, 4,
                         2000, 1000, 1000,
@@ -68,7 +68,7 @@ namespace selmelia.Core.Model
                     )
                 },
                 {
-                    CategorySensorTypeOption.Rotation,
+                    CategorySensorTypeOption.Temperature,
                     new SensorConfigurationDetail(
                         190, 160, 1,
                         200.0, 100.0, null,
