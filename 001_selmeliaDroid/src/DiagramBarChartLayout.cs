@@ -6,7 +6,6 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
-using Android.Text.Style;
 using Android.Util;
 using Android.Views;
 using Android.Widget;

@@ -87,6 +87,8 @@ namespace Android.Content
     {
         public IntentFilterAttribute(string[] actions) { }
     }
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute { public bool Enabled { get; set; } }
     public class ActivityNotFoundException : Java.Lang.RuntimeException { }
     public interface IDialogInterface : IJavaObject { void Cancel(); void Dismiss(); }
     public class DialogClickEventArgs : EventArgs { public int Which { get; } }
@@ -122,7 +124,14 @@ namespace Android.Content.Res
         public Configuration Configuration { get; } = new Configuration();
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
         public float GetDimension(int id) => 0;
-        public int GetIdentifier(string name, string defType, string defPackage) => 0;
+        // Looks the name up in the app's generated Resource class, as Android does in R.
+        public int GetIdentifier(string name, string defType, string defPackage)
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+                if (assembly.GetType(defPackage + ".Resource+" + defType, false, true)?.GetField(name)?.GetValue(null) is int id)
+                    return id;
+            return 0;
+        }
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) => new Android.Graphics.Drawables.Drawable();
         public Android.Graphics.Color GetColor(int id) => default;
     }

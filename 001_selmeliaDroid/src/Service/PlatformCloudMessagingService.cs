@@ -1,4 +1,3 @@
-using Android.Gms.Extensions;
 using Firebase.Iid;
 using selmelia.Core.Services;
 using System.Threading.Tasks;

@@ -59,9 +59,7 @@ namespace selmelia.Droid.Adapter.ViewPager
             holder.DataContext = null;
         }
 
-        /// <summary>
-        /// Every page is made again after a change, so no page keeps the item of another position.
-        /// </summary>
+        // Every page is made again after a change, so no page keeps the item of another position.
         public override int GetItemPosition(Java.Lang.Object @object)
         {
             return PositionNone;

@@ -27,9 +27,7 @@ namespace selmelia.Droid.Adapter.ViewPager
 
         public IMvxBindingContext BindingContext { get; set; }
 
-        /// <summary>
-        /// The inflated template (the page itself when there is none).
-        /// </summary>
+        // The inflated template (the page itself when there is none).
         public View View { get; }
 
         public object DataContext

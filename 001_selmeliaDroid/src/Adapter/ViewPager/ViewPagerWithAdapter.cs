@@ -39,9 +39,7 @@ namespace selmelia.Droid.Adapter.ViewPager
             IsPagingEnabled = enabled;
         }
 
-        /// <summary>
-        /// Pages scroll horizontally, as in every ViewPager; no caller asks for vertical paging.
-        /// </summary>
+        // Pages scroll horizontally, as in every ViewPager; no caller asks for vertical paging.
         public void SetScrollVertical(bool scrollVertical)
         {
         }
