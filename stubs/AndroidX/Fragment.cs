@@ -75,22 +75,42 @@ namespace AndroidX.AppCompat.App
         public AppCompatActivity() { }
         public AppCompatActivity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
+    /// <summary>A shown dialog stays in Showing until one of its buttons is clicked (as the user would tap it) or it is dismissed.</summary>
     public class AlertDialog : Dialog
     {
+        static readonly List<AlertDialog> _showing = new List<AlertDialog>();
         public AlertDialog(Context context) : base(context) { }
+        public static AlertDialog[] Showing { get { lock (_showing) return _showing.ToArray(); } }
+        public string Title { get; private set; }
+        public List<(string Text, EventHandler<DialogClickEventArgs> Handler)> Buttons { get; } = new List<(string, EventHandler<DialogClickEventArgs>)>();
+        public override void Show() { base.Show(); lock (_showing) _showing.Add(this); }
+        public override void Dismiss() { base.Dismiss(); lock (_showing) _showing.Remove(this); }
+        /// <summary>Taps Buttons[index] (in the order set: positive, negative, neutral).</summary>
+        public void Click(int index)
+        {
+            Dismiss();
+            Buttons[index].Handler?.Invoke(this, new DialogClickEventArgs());
+        }
         public class Builder : Java.Lang.Object
         {
             readonly Context _context;
+            string _title;
+            readonly List<(string, EventHandler<DialogClickEventArgs>)> _buttons = new List<(string, EventHandler<DialogClickEventArgs>)>();
             public Builder(Context context) => _context = context;
             public Builder(Context context, int themeResId) => _context = context;
-            public Builder SetTitle(string title) => this;
+            public Builder SetTitle(string title) { _title = title; return this; }
             public Builder SetMessage(string message) => this;
             public Builder SetView(View view) => this;
             public Builder SetCancelable(bool cancelable) => this;
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => this;
-            public AlertDialog Create() => new AlertDialog(_context);
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((text, handler)); return this; }
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((text, handler)); return this; }
+            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((text, handler)); return this; }
+            public AlertDialog Create()
+            {
+                var dialog = new AlertDialog(_context) { Title = _title };
+                dialog.Buttons.AddRange(_buttons);
+                return dialog;
+            }
             public AlertDialog Show() { var d = Create(); d.Show(); return d; }
         }
     }

@@ -15,6 +15,7 @@ namespace Google.Android.Material.BottomNavigation
         public BottomNavigationView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected BottomNavigationView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         public IMenu Menu { get; } = new MenuImpl();
+        public void InflateMenu(int resId) { }
         public event EventHandler<NavigationItemSelectedEventArgs> NavigationItemSelected;
         public class NavigationItemSelectedEventArgs : EventArgs
         {

@@ -138,7 +138,17 @@ namespace Android.Media
     public class RingtoneManager : Java.Lang.Object
     {
         public RingtoneManager(Context context) { }
-        public Android.Database.ICursor Cursor => null;
+        public Android.Database.ICursor Cursor { get; } = new EmptyCursor();
+        // No ringtones are installed here: a cursor without rows.
+        sealed class EmptyCursor : Java.Lang.Object, Android.Database.ICursor
+        {
+            public bool IsLast => false;
+            public bool MoveToFirst() => false;
+            public bool MoveToNext() => false;
+            public string[] GetColumnNames() => new[] { "_id", "title", "uri" };
+            public int GetColumnIndex(string columnName) => Array.IndexOf(GetColumnNames(), columnName);
+            public string GetString(int columnIndex) => null;
+        }
         public bool StopPreviousRingtone { get; set; }
         public void SetType(RingtoneType type) { }
         public Android.Net.Uri GetRingtoneUri(int position) => null;

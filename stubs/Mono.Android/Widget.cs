@@ -201,7 +201,7 @@ namespace Android.Widget
     }
     public class Toast : Java.Lang.Object
     {
-        public View View { get; set; } = new TextView(null);
+        public View View { get; set; } = new TextView(null) { Id = Android.Resource.Id.Message };
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast();
         public void SetGravity(GravityFlags gravity, int xOffset, int yOffset) { }
         public void Show() { }

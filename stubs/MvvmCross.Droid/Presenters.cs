@@ -86,6 +86,9 @@ namespace MvvmCross.Platforms.Android.Presenters
 
         protected IEnumerable<Assembly> AndroidViewAssemblies { get; }
 
+        /// <summary>The view model on screen (the last one shown and not closed).</summary>
+        public IMvxViewModel Current => _screens.Current;
+
         protected virtual Activity CurrentActivity => Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
 
         public IDictionary<Type, MvxPresentationAttributeAction> AttributeTypesToActionsDictionary

@@ -1,8 +1,9 @@
-// Stand-in for MvvmCross's MvxAndroidSetup and the AppCompat setup helper (not served here): Android presenter and top-activity holder over the MvvmCross stand-in's setup.
+// Stand-in for MvvmCross's MvxAndroidSetup, the AppCompat splash screen and setup helper (not served here): Android presenter and top-activity holder over the MvvmCross stand-in's setup.
 using System.Collections.Generic;
 using System.Reflection;
 using MvvmCross.Binding.Bindings.Target.Construction;
 using MvvmCross.Core;
+using MvvmCross.Platforms.Android.Core;
 using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Presenters;
 
@@ -26,6 +27,19 @@ namespace MvvmCross.Platforms.Android.Core
 
 namespace MvvmCross.Droid.Support.V7.AppCompat
 {
+    /// <summary>The launcher: runs the setup, becomes the top activity and starts the app (its first view model).</summary>
+    public abstract class MvxSplashScreenAppCompatActivity<TMvxAndroidSetup, TApplication> : MvxAppCompatActivity
+        where TMvxAndroidSetup : MvxAndroidSetup, new() where TApplication : class, MvvmCross.ViewModels.IMvxApplication
+    {
+        protected override void OnCreate(global::Android.OS.Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            new TMvxAndroidSetup().Initialize();
+            ((MvxAndroidCurrentTopActivity)Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>()).Activity = this;
+            Mvx.IoCProvider.Resolve<MvvmCross.ViewModels.IMvxAppStart>().Start();
+        }
+    }
+
     public static class MvxAppCompatSetupHelper
     {
         /// <summary>No AppCompat view needs a target binding of its own here.</summary>

@@ -15,7 +15,8 @@ namespace Plugin.BLE
 {
     public static class CrossBluetoothLE
     {
-        public static IBluetoothLE Current { get; } = new BluetoothLE();
+        /// <summary>Settable, so that each start of the app in one process gets a Bluetooth of its own.</summary>
+        public static IBluetoothLE Current { get; set; } = new BluetoothLE();
     }
 
     public class BluetoothLE : IBluetoothLE

@@ -33,11 +33,37 @@ namespace selmelia.Tests.Core
             return bytes;
         }
 
+        public Device Device { get; private set; }
+
         public static async Task<FakeBox> ConnectAsync(CoreTestHost host)
         {
             await host.SetupAsync();
-            var fake = new FakeBox();
-            var device = new Device(Guid.NewGuid(), "hts_" + Serial);
+            var fake = AddToAdapter();
+            var device = fake.Device;
+            var repository = CoreTestHost.Resolve<IVehicleDataRepository>();
+            var vehicle = new Vehicle { Name = "Bulli", Make = "VW", Model = "T2", Stroke = StrokeOption.Four, Cylinder = 4, Combustion = CombustionOption.Gasoline };
+            using (var scope = CoreTestHost.Resolve<IDbContextScopeFactory>().Create())
+            {
+                vehicle.LastBox = new Box { SerialNumber = Serial, BluetoothDeviceId = device.Id, Name = device.Name, LastAccess = DateTime.UtcNow };
+                await repository.AddVehicleAsync(vehicle);
+                await scope.SaveChangesAsync();
+            }
+            Settings.CurrentVehicleId = vehicle.Id;
+
+            var boxService = CoreTestHost.Resolve<ISelmeliaBoxService>();
+            await boxService.InitializeAutoStart();
+            for (var i = 0; i < 100 && !(boxService.CurrentBox?.IsConnected == true && boxService.CurrentBox.Sensors.Any(s => s.IsConnected)); i++)
+                await Task.Delay(100);
+            fake.Box = boxService.CurrentBox;
+            Assert.True(fake.Box?.IsConnected, "box not connected");
+            return fake;
+        }
+
+        /// <summary>The box in reach: its characteristics with values as a box sends them.</summary>
+        public static FakeBox AddToAdapter()
+        {
+            var fake = new FakeBox { Device = new Device(Guid.NewGuid(), "hts_" + Serial) };
+            var device = fake.Device;
             var service = device.AddService(new Guid("0000dcff-1212-efde-1523-785fef13d122"));
             var ids = new[] { 0, 0x01, 0x02, 0, 0x04, 0x0b, 0x0c, 0x15, 0x16, 0x1f, 0x20 };
             for (var n = 1; n <= 10; n++)
@@ -58,23 +84,6 @@ namespace selmelia.Tests.Core
             fake.Characteristics[9].Value = Bytes(19, (0, 100, 2), (2, -100, 2), (4, 0, 2), (12, 4546234, 3), (15, 428234, 3), (18, 88, 1));
             fake.Characteristics[10].Value = Bytes(4, (0, 2500, 3));
             ((Adapter)CrossBluetoothLE.Current.Adapter).AddDevice(device);
-
-            var repository = CoreTestHost.Resolve<IVehicleDataRepository>();
-            var vehicle = new Vehicle { Name = "Bulli", Make = "VW", Model = "T2", Stroke = StrokeOption.Four, Cylinder = 4, Combustion = CombustionOption.Gasoline };
-            using (var scope = CoreTestHost.Resolve<IDbContextScopeFactory>().Create())
-            {
-                vehicle.LastBox = new Box { SerialNumber = Serial, BluetoothDeviceId = device.Id, Name = device.Name, LastAccess = DateTime.UtcNow };
-                await repository.AddVehicleAsync(vehicle);
-                await scope.SaveChangesAsync();
-            }
-            Settings.CurrentVehicleId = vehicle.Id;
-
-            var boxService = CoreTestHost.Resolve<ISelmeliaBoxService>();
-            await boxService.InitializeAutoStart();
-            for (var i = 0; i < 100 && !(boxService.CurrentBox?.IsConnected == true && boxService.CurrentBox.Sensors.Any(s => s.IsConnected)); i++)
-                await Task.Delay(100);
-            fake.Box = boxService.CurrentBox;
-            Assert.True(fake.Box?.IsConnected, "box not connected");
             return fake;
         }
 

@@ -1,11 +1,22 @@
+using Android.App;
+using Android.OS;
 using selmelia.Core.ViewModels;
+using selmelia.Droid.Infrastructure;
 
 namespace selmelia.Droid.Activities
 {
     /// <summary>
-    /// Minimal declaration: the start screen's view; it is built with the start issue.
+    /// The start screen while InitialViewModel sets the app up; it opens onboarding or the main screen.
     /// </summary>
+    [Activity(Theme = "@style/selmelia_theme", NoHistory = true)]
+    [InitActivityPresentation]
     public class InitialView : BaseActivity<InitialViewModel>
     {
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            Window.SetBackgroundDrawableResource(Resources.Configuration.Orientation == Android.Content.Res.Orientation.Portrait
+                ? Resource.Drawable.backgroud_gradient_portrait : Resource.Drawable.backgroud_gradient_landscape);
+        }
     }
 }
