@@ -82,6 +82,7 @@ namespace AndroidX.AppCompat.App
         public AlertDialog(Context context) : base(context) { }
         public static AlertDialog[] Showing { get { lock (_showing) return _showing.ToArray(); } }
         public string Title { get; private set; }
+        public View View { get; private set; }
         public List<(string Text, EventHandler<DialogClickEventArgs> Handler)> Buttons { get; } = new List<(string, EventHandler<DialogClickEventArgs>)>();
         public override void Show() { base.Show(); lock (_showing) _showing.Add(this); }
         public override void Dismiss() { base.Dismiss(); lock (_showing) _showing.Remove(this); }
@@ -95,19 +96,20 @@ namespace AndroidX.AppCompat.App
         {
             readonly Context _context;
             string _title;
+            View _view;
             readonly List<(string, EventHandler<DialogClickEventArgs>)> _buttons = new List<(string, EventHandler<DialogClickEventArgs>)>();
             public Builder(Context context) => _context = context;
             public Builder(Context context, int themeResId) => _context = context;
             public Builder SetTitle(string title) { _title = title; return this; }
             public Builder SetMessage(string message) => this;
-            public Builder SetView(View view) => this;
+            public Builder SetView(View view) { _view = view; return this; }
             public Builder SetCancelable(bool cancelable) => this;
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((text, handler)); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((text, handler)); return this; }
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((text, handler)); return this; }
             public AlertDialog Create()
             {
-                var dialog = new AlertDialog(_context) { Title = _title };
+                var dialog = new AlertDialog(_context) { Title = _title, View = _view };
                 dialog.Buttons.AddRange(_buttons);
                 return dialog;
             }

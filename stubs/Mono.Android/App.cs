@@ -30,7 +30,9 @@ namespace Android.Content
         public virtual Java.IO.File GetExternalFilesDir(string type) => new Java.IO.File(System.IO.Path.Combine(System.IO.Path.GetTempPath(), type ?? ""));
         public virtual void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags) { }
         public virtual TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray();
-        public virtual void StartActivity(Intent intent) { }
+        /// <summary>The intent last started, as the system would receive it (a caller can look at it).</summary>
+        public static Intent LastStarted { get; private set; }
+        public virtual void StartActivity(Intent intent) => LastStarted = intent;
         public void StartActivity(Type type) { }
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => null;
         public virtual void UnregisterReceiver(BroadcastReceiver receiver) { }
@@ -63,8 +65,9 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
         public Intent SetType(string type) => this;
-        public Intent PutExtra(string name, string value) => this;
-        public Intent PutExtra(string name, string[] value) => this;
+        public Dictionary<string, object> Extras { get; } = new Dictionary<string, object>();
+        public Intent PutExtra(string name, string value) { Extras[name] = value; return this; }
+        public Intent PutExtra(string name, string[] value) { Extras[name] = value; return this; }
         public Intent PutExtra(string name, int value) => this;
         public Intent PutExtra(string name, bool value) => this;
         public Intent PutExtra(string name, IParcelable value) => this;

@@ -138,28 +138,30 @@ namespace Android.Media
     public class RingtoneManager : Java.Lang.Object
     {
         public RingtoneManager(Context context) { }
-        public Android.Database.ICursor Cursor { get; } = new EmptyCursor();
-        // No ringtones are installed here: a cursor without rows.
-        sealed class EmptyCursor : Java.Lang.Object, Android.Database.ICursor
+        public Android.Database.ICursor Cursor { get; } = new RingtoneCursor();
+        // The installed ringtones: a few plain rows (_id, title, uri).
+        sealed class RingtoneCursor : Java.Lang.Object, Android.Database.ICursor
         {
-            public bool IsLast => false;
-            public bool MoveToFirst() => false;
-            public bool MoveToNext() => false;
+            static readonly string[] Titles = { "Alarm", "Beep", "Chime", "Ring" };
+            int _row = -1;
+            public bool IsLast => _row == Titles.Length - 1;
+            public bool MoveToFirst() => (_row = 0) < Titles.Length;
+            public bool MoveToNext() => ++_row < Titles.Length;
             public string[] GetColumnNames() => new[] { "_id", "title", "uri" };
             public int GetColumnIndex(string columnName) => Array.IndexOf(GetColumnNames(), columnName);
-            public string GetString(int columnIndex) => null;
+            public string GetString(int columnIndex) => columnIndex == 1 ? Titles[_row] : columnIndex == 2 ? "content://media/alarm/" + _row : _row.ToString();
         }
         public bool StopPreviousRingtone { get; set; }
         public void SetType(RingtoneType type) { }
         public Android.Net.Uri GetRingtoneUri(int position) => null;
-        public Ringtone GetRingtone(int position) => null;
+        public Ringtone GetRingtone(int position) => new Ringtone();
         public void InvokeStopPreviousRingtone() { }
         public static Android.Net.Uri GetDefaultUri(RingtoneType type) => Android.Net.Uri.Parse("content://settings/system/notification_sound");
     }
     public class MediaMetadataRetriever : Java.Lang.Object
     {
         public void SetDataSource(Context context, Android.Net.Uri uri) { }
-        public string ExtractMetadata(MetadataKey keyCode) => "0";
+        public string ExtractMetadata(MetadataKey keyCode) => "1000"; // every ringtone here lasts 1 s
     }
 }
 

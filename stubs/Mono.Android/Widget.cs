@@ -188,6 +188,12 @@ namespace Android.Widget
         public ListView(Context context) : base(context) { }
         public IListAdapter Adapter { get; set; }
         public event EventHandler<AdapterView.ItemClickEventArgs> ItemClick;
+        /// <summary>Taps the item at position, as a user would.</summary>
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            ItemClick?.Invoke(this, new AdapterView.ItemClickEventArgs(view, position, id));
+            return ItemClick != null;
+        }
     }
     public static class AdapterView
     {

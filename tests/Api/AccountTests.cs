@@ -1,87 +1,72 @@
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using EntityFrameworkCore.DbContextScope;
-using MvvmCross;
+using Firebase.Iid;
 using MvvmCross.Commands;
-using selmelia.Api;
+using MvvmCross.Platforms.Android;
 using selmelia.Core.API;
 using selmelia.Core.Resources;
 using selmelia.Core.Services;
+using selmelia.Core.ViewModels;
 using selmelia.Core.ViewModels.Settings;
 using selmelia.Data.Contracts;
-using selmelia.Tests.Core;
+using selmelia.Tests.Start;
 using Xunit;
 
 namespace selmelia.Tests.Api
 {
-    /// <summary>Sign-in through the login screen, push token and logout through the user settings screen, theft alarm.</summary>
+    /// <summary>Push token registered at login, logout through the user settings screen; the theft alarm from the map tab and the server.</summary>
     [Collection("Core")]
     public class AccountTests
     {
-        private static ISelmeliaApiService ApiService => CoreTestHost.Resolve<ISelmeliaApiService>();
-
-        private static async Task<LoginViewModel> LogIn(string mail, string password)
-        {
-            var login = Mvx.IoCProvider.IoCConstruct<LoginViewModel>();
-            login.Mail = mail;
-            login.Pw = password;
-            await login.LoginCommand.ExecuteAsync();
-            return login;
-        }
-
-        [Fact]
-        public async Task WrongPassword_IsRefused()
-        {
-            using var api = ApiStandIn.Start(0);
-            using var host = CoreTestHost.Start(api.Url);
-            await host.SetupAsync();
-
-            var login = await LogIn(api.Email, api.Password + "x");
-
-            Assert.Equal(Strings.LoginFailed, login.PasswordErrorText);
-            Assert.False(ApiService.IsAuthenticated);
-        }
+        private static ISelmeliaApiService ApiService => StartHost.Resolve<ISelmeliaApiService>();
 
         [Fact]
         public async Task Login_StoresTokenAndRegistersPushToken_Logout_EndsSession()
         {
-            using var api = ApiStandIn.Start(0);
-            using var host = CoreTestHost.Start(api.Url);
-            await host.SetupAsync();
+            FirebaseInstanceId.Instance.Token = "push-token";
+            using var host = StartHost.Start();
+            var main = await host.OnboardAsync();
 
-            var login = await LogIn(api.Email, api.Password);
-
-            Assert.Null(login.PasswordErrorText);
             var token = ApiService.AuthenticationToken;
-            Assert.NotNull(token);
-            using (CoreTestHost.Resolve<IDbContextScopeFactory>().CreateReadOnly())
-                Assert.Equal(token, (await CoreTestHost.Resolve<IUserRepository>().GetUserAsync()).ApiToken);
-            Assert.Equal(new[] { "test-push-token" }, api.PushTokens.ToArray());
+            using (StartHost.Resolve<IDbContextScopeFactory>().CreateReadOnly())
+                Assert.Equal(token, (await StartHost.Resolve<IUserRepository>().GetUserAsync()).ApiToken);
+            Assert.Equal(new[] { "push-token" }, host.Api.PushTokens.ToArray());
 
-            var settings = Mvx.IoCProvider.IoCConstruct<UserSettingsViewModel>();
-            await ((IMvxAsyncCommand)settings.LogoutUserCommand).ExecuteAsync();
+            main.BottomNavigationItemSelectedCommand.Execute("settings");
+            var settings = await StartHost.Screen<AppSettings_ViewModel>();
+            await StartHost.Until(() => settings.UserName != Strings.Login);
+            settings.UserSettingsClickCommand.Execute();
+            await ((IMvxAsyncCommand)(await StartHost.Screen<UserSettingsViewModel>()).LogoutUserCommand).ExecuteAsync();
 
             Assert.False(ApiService.IsAuthenticated);
-            Assert.Empty(api.PushTokens);
-            using (CoreTestHost.Resolve<IDbContextScopeFactory>().CreateReadOnly())
-                Assert.Null(await CoreTestHost.Resolve<IUserRepository>().GetUserAsync());
+            Assert.Empty(host.Api.PushTokens);
+            await StartHost.Until(() => settings.UserName == Strings.Login);
             ApiService.Authenticate(token); // the server no longer takes the old token
             await Assert.ThrowsAsync<RestClientException>(() => ApiService.GetDevices());
         }
 
         [Fact]
-        public async Task TheftAlarm_IsShownAndAcknowledged()
+        public async Task TheftAlarm_MapToggleSwitchesBoxAlarm_ServerAlarmShownAndAcknowledged()
         {
-            using var api = ApiStandIn.Start(0);
-            using var host = CoreTestHost.Start(api.Url);
-            await host.SetupAsync();
-            api.RaiseAlarm(7);
-            await ApiService.Login(api.Email, api.Password);
+            using var host = StartHost.Start();
+            var main = await host.OnboardAsync();
+            main.BottomNavigationItemSelectedCommand.Execute("map");
+            var map = (await StartHost.Screen<MapViewModel>()).OfflineMapModel;
+            await StartHost.Until(() => map.CanSetAlarm && map.IsActivated); // the box reports its alarm on
 
-            CoreTestHost.Resolve<IGtaService>().StartCheckActiveAlarms();
+            map.ToggleIsActivatedCommand.Execute();
+            (await StartHost.Dialog(Strings.AlertAlarmNotificationConfirmTitle)).Click(0);
+            Assert.Equal(0x11, host.Box.Characteristics[1].Value[3]);
 
-            await Eventually.True(async () => (await ApiService.GetActiveAlarms()).Count == 0);
-            Assert.Contains(Strings.AlertAlarmNotificationConfirmTitle + ": " + Strings.AlertAlarmNotificationConfirmMessage, host.Alerts.Shown);
+            host.Api.RaiseAlarm(7);
+            // The main activity as Android runs it (the presenter stand-in only makes it): started, the user leaves the app and comes back.
+            var activity = StartHost.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
+            foreach (var name in new[] { "OnStart", "OnResume", "OnPause", "OnResume" })
+                activity.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(activity, null);
+            (await StartHost.Dialog(Strings.AlertAlarmNotificationConfirmTitle)).Click(0);
+            await StartHost.Until(() => ApiService.GetActiveAlarms().Result.Count == 0);
         }
     }
 }

@@ -1,59 +1,71 @@
-using System.Collections.Generic;
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using EntityFrameworkCore.DbContextScope;
+using MvvmCross.Commands;
 using selmelia.Api;
 using selmelia.Contracts.Enums;
-using selmelia.Core.SelmeliaBox.Contracts;
-using selmelia.Core.Services;
+using selmelia.Core.Resources;
+using selmelia.Core.ViewModels;
+using selmelia.Core.ViewModels.Settings;
 using selmelia.Data.Contracts;
-using selmelia.Data.Entities;
-using selmelia.Tests.Core;
+using selmelia.Tests.Start;
 using Xunit;
+using Settings = selmelia.Core.Helpers.Settings;
 
 namespace selmelia.Tests.Api
 {
     [Collection("Core")]
     public class SyncTests
     {
-        private static async Task LogInAndSync(ApiStandIn api)
+        // The vehicle with its box and caution limits, as the restore must bring them back (the onboarding vehicle has no name
+        // or model: the API takes "n/a" for them).
+        private static async Task<object> Saved()
         {
-            await CoreTestHost.Resolve<ISelmeliaApiService>().Login(api.Email, api.Password);
-            await CoreTestHost.Resolve<ISyncService>().SyncAsync();
+            using (StartHost.Resolve<IDbContextScopeFactory>().CreateReadOnly())
+            {
+                var v = Assert.Single(await StartHost.Resolve<IVehicleDataRepository>().ListVehiclesWithRelationsAsync(), x => !x.IsDemoEntry);
+                var limits = string.Join(";", v.Sensors.OrderBy(s => s.SensorType).Select(s => $"{s.SensorType} {s.SensorId} {s.CautionMin} {s.CautionMax}"));
+                return (v.Make, v.Stroke, v.Cylinder, v.LastBox?.SerialNumber, v.LastBox?.Name, v.LastBox?.MacAddress, limits);
+            }
         }
 
         [Fact]
-        public async Task Sync_UploadsVehicleBoxAndLimits_AndRestoresThemIntoEmptyDatabase()
+        public async Task Sync_UploadsVehicleBoxAndLimits_LoginOnNewInstallRestoresThem()
         {
             using var api = ApiStandIn.Start(0);
-            using (var phone = CoreTestHost.Start(api.Url))
+            object saved;
+            using (var phone = StartHost.Start(api: api))
             {
-                await phone.SetupAsync();
-                using (var scope = CoreTestHost.Resolve<IDbContextScopeFactory>().Create())
-                {
-                    var box = new Box { SerialNumber = "001-00042", Name = "Garage box", MacAddress = "aabbccddeeff" };
-                    var vehicle = new Vehicle { Name = "Racer", Make = "Audi", Model = "A4", Stroke = StrokeOption.Four, Cylinder = 4, LastBox = box, Sensors = new List<Sensor>() };
-                    await CoreTestHost.Resolve<IVehicleDataRepository>().AddVehicleAsync(vehicle);
-                    var rpm = await CoreTestHost.Resolve<ISensorRepository>().CreateDataSensor(vehicle, 7, SensorTypeOption.RPM);
-                    rpm.CautionMin = 900;
-                    rpm.CautionMax = 6500;
-                    await scope.SaveChangesAsync();
-                }
-                await LogInAndSync(api);
+                (await phone.OnboardAsync()).BottomNavigationItemSelectedCommand.Execute("settings");
+                (await StartHost.Screen<AppSettings_ViewModel>()).SensorsClickCommand.Execute();
+                var list = await StartHost.Screen<SensorSettingsViewModel>();
+                await StartHost.Until(() => list.Items.Any(i => i.SensorType == SensorTypeOption.RPMDigital));
+                _ = list.NavigateToDetailCommand.ExecuteAsync(list.Items.First(i => i.SensorType == SensorTypeOption.RPMDigital));
+                var detail = await StartHost.Screen<SensorSettingsDetailViewModel>();
+                detail.CautionMin += 1;
+                detail.CautionMax -= 1;
+                var before = Settings.LastSync;
+                await ((IMvxAsyncCommand)detail.SaveCommand).ExecuteAsync();
+                await StartHost.Until(() => Settings.LastSync > before);
+                saved = await Saved();
             }
 
-            using var newPhone = CoreTestHost.Start(api.Url);
-            await newPhone.SetupAsync();
-            await LogInAndSync(api);
+            using var newPhone = StartHost.Start(api: api);
+            var welcome = await StartHost.Screen<WelcomeViewModel>();
+            (await StartHost.Dialog(Strings.PrivacyDialogHead)).Click(1);
+            welcome.ClickCheckCommand.Execute();
+            (await StartHost.Screen<BluetoothBoxStartViewModel>()).RestoreAccountCommand.Execute();
+            (await StartHost.Dialog(Strings.AccountSyncHintHeader)).Click(1);
+            var login = await StartHost.Screen<LoginViewModel>();
+            login.Mail = api.Email;
+            login.Pw = api.Password;
+            await login.LoginCommand.ExecuteAsync();
+            (await StartHost.Screen<SuccessfullyOnboardingViewModel>()).StartCommand.Execute();
+            await StartHost.Screen<MainViewModel>();
 
-            using (CoreTestHost.Resolve<IDbContextScopeFactory>().CreateReadOnly())
-            {
-                var restored = Assert.Single(await CoreTestHost.Resolve<IVehicleDataRepository>().ListVehiclesWithRelationsAsync());
-                Assert.Equal(("Racer", "Audi", "A4", StrokeOption.Four), (restored.Name, restored.Make, restored.Model, restored.Stroke));
-                Assert.Equal(("001-00042", "Garage box", "aabbccddeeff"), (restored.LastBox?.SerialNumber, restored.LastBox?.Name, restored.LastBox?.MacAddress));
-                var rpm = restored.Sensors.Single(s => s.SensorType == SensorTypeOption.RPM);
-                Assert.Equal(((int?)7, 900.0, 6500.0), (rpm.SensorId, rpm.CautionMin, rpm.CautionMax));
-            }
+            Assert.Contains("RPMDigital 262150 1 4999;", saved.ToString());
+            Assert.Equal(saved, await Saved());
         }
     }
 }

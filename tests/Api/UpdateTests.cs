@@ -1,108 +1,112 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using MvvmCross;
-using MvvmCross.Navigation;
-using MvvmCross.Presenters;
+using Force.Crc32;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions;
-using Plugin.BLE.Abstractions.Contracts;
-using selmelia.Api;
-using selmelia.Core.Contracts;
 using selmelia.Core.Resources;
 using selmelia.Core.ViewModels;
-using selmelia.Tests.Core;
+using selmelia.Core.ViewModels.Settings;
+using selmelia.Tests.Start;
 using Xunit;
 
 namespace selmelia.Tests.Api
 {
-    /// <summary>App update hint and the firmware screen (check against the box's version, download) from the stand-in's data.</summary>
+    /// <summary>App update hint; system status and the firmware update (download, Secure DFU upload) opened from it.</summary>
     [Collection("Core")]
     public class UpdateTests
     {
         [Fact]
         public async Task AppUpdateCheck_ShowsHint_WhenServerBuildIsNewer()
         {
-            using var api = ApiStandIn.Start(0);
-            using var host = CoreTestHost.Start(api.Url);
-            api.AppBuild = 2; // the app is build 1
+            using var host = StartHost.Start(api => api.AppBuild = int.MaxValue);
 
-            CoreTestHost.Resolve<IAppUpdateService>().StartCheckAppVersionAndShowUpdateHint();
+            await host.OnboardAsync();
 
-            await Eventually.True(() => host.Alerts.Shown.Contains(Strings.AppVersionCheckUpdateHintTitle + ": " + Strings.AppVersionCheckUpdateHintMessage));
-        }
-
-        // A connected box whose characteristic 1 reports firmware 1.2.0; the DFU screen is opened for it.
-        private static async Task<Task<bool>> OpenDfuScreen(CoreTestHost host)
-        {
-            await host.SetupAsync();
-            var ble = new BluetoothLE();
-            var box = new Device(Guid.NewGuid(), "Box");
-            box.AddService(Guid.NewGuid()).AddCharacteristic(Guid.Parse("00000001-1212-efde-1523-785fef13d122"), CharacteristicPropertyType.Read)
-                .Value = new byte[] { 1, 42, 0, 0, 1, 2, 0, 0 };
-            // Its DFU service takes the upload's first request and never answers, so the upload stays at its start.
-            var dfu = box.AddService(Guid.Parse("0000fe59-0000-1000-8000-00805f9b34fb"));
-            dfu.AddCharacteristic(Guid.Parse("8EC90001-F315-4F60-9FB8-838830DAEA50"), CharacteristicPropertyType.Write | CharacteristicPropertyType.Notify);
-            dfu.AddCharacteristic(Guid.Parse("8EC90002-F315-4F60-9FB8-838830DAEA50"), CharacteristicPropertyType.WriteWithoutResponse);
-            ((Adapter)ble.Adapter).AddDevice(box);
-            await ble.Adapter.ConnectToDeviceAsync(box);
-            Mvx.IoCProvider.RegisterSingleton<IBluetoothLE>(ble);
-            return CoreTestHost.Resolve<IMvxNavigationService>().Navigate<DFUViewModel, string, bool>(box.Id.ToString());
-        }
-
-        private static string FirmwareZip(CoreTestHost host) => Path.Combine(host.DataDir, "Firmware", "firmware.zip");
-
-        [Fact]
-        public async Task DfuScreen_Closes_WhenBoxHasServerVersion()
-        {
-            using var api = ApiStandIn.Start(0);
-            using var host = CoreTestHost.Start(api.Url);
-            api.FirmwareVersion = "v1.2.0";
-
-            await (await OpenDfuScreen(host)).WaitAsync(TimeSpan.FromSeconds(20));
-
-            Assert.Contains(host.Alerts.Shown, s => s.EndsWith(Strings.AlertLatestFirmwareInstalled));
-            Assert.False(File.Exists(FirmwareZip(host)));
+            (await StartHost.Dialog(Strings.AppVersionCheckUpdateHintTitle)).Click(0);
         }
 
         [Fact]
-        public async Task DfuScreen_DownloadsNewerFirmware_AndStartsUploadFromTheZip()
+        public async Task SystemStatus_ShowsVersions_FirmwareUpdate_DownloadsAndUploadsThePackage()
         {
-            using var api = ApiStandIn.Start(0);
-            using var host = CoreTestHost.Start(api.Url);
-            api.FirmwareVersion = "1.3.0";
-            api.Firmware = Package();
-            host.Alerts.AnswerLast = message => message.StartsWith(Strings.AlertDownloadVersion);
+            var image = Enumerable.Range(0, 600).Select(i => (byte)i).ToArray();
+            using var host = StartHost.Start(api => { api.FirmwareVersion = "1.3.0"; api.Firmware = Package(image); });
+            var hold = new TaskCompletionSource<bool>();
+            var data = ActAsDfuTarget(host.Box.Device, hold.Task);
+            var main = await host.OnboardAsync();
+            main.BottomNavigationItemSelectedCommand.Execute("settings");
+            (await StartHost.Screen<AppSettings_ViewModel>()).SystemStatusClickCommand.Execute();
 
-            _ = await OpenDfuScreen(host);
+            var status = await StartHost.Screen<SystemStatusViewModel>();
+            Assert.Equal(StartHost.Resolve<selmelia.Core.Services.IDeviceService>().Version, status.AppVersion);
+            await StartHost.Until(() => status.FirmwareVersion == "1.0.20");
 
-            var presenter = (MvxConsoleViewPresenter)CoreTestHost.Resolve<IMvxViewPresenter>();
-            await Eventually.True(() => presenter.Current is DFUViewModel { PauseVisible: true } dfu && dfu.DFUStateText == Strings.DfuStateStarting);
-            Assert.Contains(host.Alerts.Shown, s => s.EndsWith(Strings.AlertDownloadVersion + "1.3.0"));
-            using var zip = new FileStream(FirmwareZip(host), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            var written = new MemoryStream();
-            zip.CopyTo(written);
-            Assert.Equal(api.Firmware, written.ToArray());
+            status.FirmwareUpdateCheckBarClickCommand.Execute();
+            var dfu = await StartHost.Screen<DFUViewModel>();
+            (await StartHost.Dialog(Strings.DfuUpdateHintTitle)).Click(0);
+            (await StartHost.Dialog(Strings.Info)).Click(1); // download 1.3.0: yes
+            await StartHost.Until(() => dfu.PauseCommand.CanExecute(null) && dfu.PartProgress > 0);
+            dfu.PauseCommand.Execute();
+            Assert.True(dfu.ResumeVisible && !dfu.PauseVisible);
+            hold.SetResult(true);
+            await Task.Delay(300);
+            Assert.Equal(256, data.Count); // paused after the first object
+            dfu.ResumeCommand.Execute();
+            (await StartHost.Dialog(Strings.Info)).Click(0); // firmware updated
+
+            Assert.Equal(image, data);
+            Assert.Equal((1f, Strings.DfuStateCompleted), (dfu.TotalProgress, dfu.DFUStateText));
+            Assert.Same(status, await StartHost.Screen<SystemStatusViewModel>());
         }
 
-        private static byte[] Package()
+        // The box's DFU bootloader: objects of at most 256 bytes, CRC over the object type's bytes so far; drops the link when all is in.
+        // It answers the second data object's create once hold ends.
+        private static List<byte> ActAsDfuTarget(Device device, Task hold)
+        {
+            var service = device.AddService(Guid.Parse("0000fe59-0000-1000-8000-00805f9b34fb"));
+            var control = service.AddCharacteristic(Guid.Parse("8EC90001-F315-4F60-9FB8-838830DAEA50"), CharacteristicPropertyType.Write | CharacteristicPropertyType.Notify);
+            var command = new List<byte>();
+            var data = new List<byte>();
+            var current = command;
+            void Reply(byte op, params uint[] values) => control.Notify(new byte[] { 0x60, op, 1 }.Concat(values.SelectMany(BitConverter.GetBytes)).ToArray());
+            control.OnWrite = request =>
+            {
+                var type = request.Length > 1 && request[1] == 1 ? command : data;
+                switch (request[0])
+                {
+                    case 0x06: Reply(0x06, 256, (uint)type.Count, Crc32Algorithm.Compute(type.ToArray())); break;
+                    case 0x01:
+                        current = type;
+                        if (type == data && data.Count > 0) hold.ContinueWith(_ => Reply(0x01)); else Reply(0x01);
+                        break;
+                    case 0x03: Reply(0x03, (uint)current.Count, Crc32Algorithm.Compute(current.ToArray())); break;
+                    case 0x04:
+                        Reply(0x04);
+                        if (current == data && data.Count == 600) ((Adapter)CrossBluetoothLE.Current.Adapter).LoseConnection(device);
+                        break;
+                    default: Reply(request[0]); break;
+                }
+            };
+            service.AddCharacteristic(Guid.Parse("8EC90002-F315-4F60-9FB8-838830DAEA50"), CharacteristicPropertyType.WriteWithoutResponse)
+                .OnWrite = bytes => current.AddRange(bytes);
+            return data;
+        }
+
+        private static byte[] Package(byte[] image)
         {
             var package = new MemoryStream();
             using (var zip = new ZipArchive(package, ZipArchiveMode.Create, true))
-            {
-                Add(zip, "manifest.json", Encoding.UTF8.GetBytes("{\"manifest\":{\"application\":{\"bin_file\":\"app.bin\",\"dat_file\":\"app.dat\"}}}"));
-                Add(zip, "app.bin", new byte[512]);
-                Add(zip, "app.dat", new byte[30]);
-            }
+                foreach (var (name, content) in new[] { ("manifest.json", Encoding.UTF8.GetBytes("{\"manifest\":{\"application\":{\"bin_file\":\"app.bin\",\"dat_file\":\"app.dat\"}}}")),
+                             ("app.bin", image), ("app.dat", new byte[30]) })
+                {
+                    using var entry = zip.CreateEntry(name).Open();
+                    entry.Write(content, 0, content.Length);
+                }
             return package.ToArray();
-        }
-
-        private static void Add(ZipArchive zip, string name, byte[] content)
-        {
-            using var entry = zip.CreateEntry(name).Open();
-            entry.Write(content, 0, content.Length);
         }
     }
 }

@@ -7,7 +7,6 @@ using Plugin.BLE.Abstractions;
 using selmelia.Contracts.Enums;
 using selmelia.Core.Bluetooth.Definitions.Sensors;
 using selmelia.Core.Bluetooth.Definitions.Sensors.Bases;
-using selmelia.Core.Enums;
 using selmelia.Core.Helpers;
 using selmelia.Core.SelmeliaBox.Contracts;
 using selmelia.Data.Contracts;
@@ -130,13 +129,8 @@ namespace selmelia.Tests.Core
             var oil = fake.Sensor<OilTemperature1Sensor>();
             Assert.Equal(100, oil.Value.Value, 3);
 
-            // units: metric, then imperial
             Assert.Equal("100 °C", oil.ValueText);
             Assert.Equal("88 km/h", fake.Sensor<GpsSpeedSensor>().ValueText);
-            Settings.Unit = UnitTypeOption.Other;
-            Assert.Equal("212 °F", oil.ValueText);
-            Assert.Equal("55 mi/mph", fake.Sensor<GpsSpeedSensor>().ValueText);
-            Assert.Equal("15 psi", fake.Sensor<Bme280PressureSensor>().ValueText);
 
             // the theft alarm is switched off on the box (1: byte 3 = 0x11) and in the data
             byte[] written = null;

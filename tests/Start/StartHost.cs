@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Android.Widget;
 using AndroidX.AppCompat.App;
 using MvvmCross;
 using MvvmCross.Platforms.Android.Presenters;
@@ -33,12 +34,16 @@ namespace selmelia.Tests.Start
         public ApiStandIn Api { get; }
         public FakeBox Box { get; }
 
-        /// <summary>Before the start, the API stand-in can be set up through configureApi (user, app build, firmware).</summary>
-        public static StartHost Start(Action<ApiStandIn> configureApi = null) => new StartHost(configureApi);
+        private readonly bool _ownsApi;
 
-        private StartHost(Action<ApiStandIn> configureApi)
+        /// <summary>Before the start, the API stand-in can be set up through configureApi (user, app build, firmware);
+        /// an API stand-in given (as an earlier host's, for a new install) is used and left running.</summary>
+        public static StartHost Start(Action<ApiStandIn> configureApi = null, ApiStandIn api = null) => new StartHost(configureApi, api);
+
+        private StartHost(Action<ApiStandIn> configureApi, ApiStandIn api)
         {
-            Api = ApiStandIn.Start(0);
+            _ownsApi = api == null;
+            Api = api ?? ApiStandIn.Start(0);
             configureApi?.Invoke(Api);
             Directory.CreateDirectory(DataDir);
             Environment.SetEnvironmentVariable("SELMELIA_DATA_DIR", DataDir);
@@ -60,12 +65,7 @@ namespace selmelia.Tests.Start
         /// </summary>
         public async Task<MainViewModel> OnboardAsync(Func<LoginViewModel, Task> login = null)
         {
-            var welcome = await Screen<WelcomeViewModel>();
-            (await Dialog(Strings.PrivacyDialogHead)).Click(1); // confirm (both buttons read "Privacy Policy")
-            welcome.ClickCheckCommand.Execute();
-
-            (await Screen<BluetoothBoxStartViewModel>()).StartCommand.Execute();
-            var connect = await Screen<BluetoothBoxConnectViewModel>();
+            var connect = await BoxConnectAsync();
             await Until(() => connect.Boxes.Any(b => b.Device == Box.Device));
             connect.BoxSelectedCommand.Execute(connect.Boxes.First(b => b.Device == Box.Device));
 
@@ -90,6 +90,16 @@ namespace selmelia.Tests.Start
             return await Screen<MainViewModel>();
         }
 
+        /// <summary>First start up to the box search: privacy confirmed, welcome, box start.</summary>
+        public static async Task<BluetoothBoxConnectViewModel> BoxConnectAsync()
+        {
+            var welcome = await Screen<WelcomeViewModel>();
+            (await Dialog(Strings.PrivacyDialogHead)).Click(1); // confirm (both buttons read "Privacy Policy")
+            welcome.ClickCheckCommand.Execute();
+            (await Screen<BluetoothBoxStartViewModel>()).StartCommand.Execute();
+            return await Screen<BluetoothBoxConnectViewModel>();
+        }
+
         public static T Resolve<T>() where T : class => Mvx.IoCProvider.Resolve<T>();
 
         public static MvxAndroidViewPresenter Presenter => (MvxAndroidViewPresenter)Resolve<IMvxViewPresenter>();
@@ -109,13 +119,17 @@ namespace selmelia.Tests.Start
             return AlertDialog.Showing.First(d => d.Title == title);
         }
 
-        /// <summary>Waits for a shown dialog with a button of that text and taps the button.</summary>
+        /// <summary>Waits for a shown dialog with a button (or list item) of that text and taps it.</summary>
         public static async Task Tap(string button, int seconds = 20)
         {
-            AlertDialog Find() => AlertDialog.Showing.FirstOrDefault(d => d.Buttons.Any(b => b.Text == button));
+            static int Item(AlertDialog d, string text) => d.View is ListView l ? ((ArrayAdapter<string>)l.Adapter).Items.IndexOf(text) : -1;
+            AlertDialog Find() => AlertDialog.Showing.FirstOrDefault(d => d.Buttons.Any(b => b.Text == button) || Item(d, button) >= 0);
             await Until(() => Find() != null, seconds, () => $"no dialog with '{button}'; shown: {Shown()}");
             var dialog = Find();
-            dialog.Click(dialog.Buttons.FindIndex(b => b.Text == button));
+            if (dialog.View is ListView list)
+                list.PerformItemClick(null, Item(dialog, button), 0);
+            else
+                dialog.Click(dialog.Buttons.FindIndex(b => b.Text == button));
         }
 
         private static string Shown() => string.Join(", ", AlertDialog.Showing.Select(d => d.Title));
@@ -128,18 +142,22 @@ namespace selmelia.Tests.Start
         }
 
         /// <summary>
-        /// The app is left running (nothing in it stops) and its Store follows HOME: the box is disconnected, so its value log
-        /// (every 2 s) has nothing more to write, and HOME points at an empty folder, not at the working directory.
+        /// The app is left running and its Store follows HOME. What the app offers stops what it started: demo mode ends
+        /// auto-connect and the box connection, the reset stops the demo values, so the value log (every 2 s) has nothing
+        /// more to write; HOME points at an empty folder, not at the working directory.
         /// </summary>
         public void Dispose()
         {
-            Resolve<ISelmeliaBoxService>().DisconnectFromBox().Wait(TimeSpan.FromSeconds(10));
+            var boxes = Resolve<ISelmeliaBoxService>();
+            boxes.InitializeWithDemoVehicle().Wait(TimeSpan.FromSeconds(10));
+            boxes.ResetToFactorySettings().Wait(TimeSpan.FromSeconds(10));
             var ended = Path.Combine(Path.GetTempPath(), "selmelia-start-ended");
             Directory.CreateDirectory(Path.Combine(ended, "Documents"));
             Environment.SetEnvironmentVariable("HOME", ended);
             foreach (var dialog in AlertDialog.Showing)
                 dialog.Dismiss();
-            Api.Dispose();
+            if (_ownsApi)
+                Api.Dispose();
             Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
             try { Directory.Delete(DataDir, true); } catch (IOException) { }
         }

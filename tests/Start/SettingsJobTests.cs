@@ -1,0 +1,207 @@
+using System.Linq;
+using System.Threading.Tasks;
+using EntityFrameworkCore.DbContextScope;
+using selmelia.Contracts.Enums;
+using selmelia.Core.Enums;
+using selmelia.Core.Bluetooth.Definitions.Sensors;
+using selmelia.Core.Bluetooth.Definitions.Sensors.Bases;
+using selmelia.Core.Helpers;
+using selmelia.Core.Resources;
+using selmelia.Core.SelmeliaBox.Contracts;
+using selmelia.Core.SelmeliaBox.Fake;
+using selmelia.Core.ViewModels;
+using selmelia.Core.ViewModels.Settings;
+using selmelia.Core.ViewModels.Vehicle;
+using selmelia.Data.Contracts;
+using selmelia.Tests.Core;
+using Xunit;
+using static selmelia.Tests.Start.StartHost;
+
+namespace selmelia.Tests.Start
+{
+    /// <summary>The jobs behind the main screen, from where the app leads to them.</summary>
+    [Collection("Core")]
+    public class SettingsJobTests
+    {
+        private static async Task<AppSettings_ViewModel> SettingsTab(MainViewModel main)
+        {
+            main.BottomNavigationItemSelectedCommand.Execute("settings");
+            return await Screen<AppSettings_ViewModel>();
+        }
+
+        private static async Task<T> Load<T>(System.Func<IVehicleDataRepository, Task<T>> load)
+        {
+            using (Resolve<IDbContextScopeFactory>().CreateReadOnly())
+                return await load(Resolve<IVehicleDataRepository>());
+        }
+
+        [Fact]
+        public async Task DemoMode_BoxSearchCancelled_LiveShowsTheDemoValues()
+        {
+            using var host = StartHost.Start();
+            (await BoxConnectAsync()).CancelCommand.Execute();
+            (await Screen<MainViewModel>()).BottomNavigationItemSelectedCommand.Execute("live");
+            var live = await Screen<LiveViewModel>();
+
+            Assert.True(live.ShowDemoModeHint);
+            var sensors = Resolve<ISelmeliaBoxService>().CurrentBoxOrDemoBox.Sensors.Cast<IDigitalSensor>().ToList();
+            Assert.Equal(FakeSelmeliaBox.DefaultSensors().Count, sensors.Count);
+            await Until(() => sensors.All(s => !s.ValueText.TrimStart().StartsWith("-")), 10,
+                () => string.Join(", ", sensors.Select(s => $"{s.GetType().Name}: {s.ValueText}")));
+            Assert.True(DemoGpsCoordinateSensor.ValueCount > 1);
+            Assert.NotEmpty(live.DigitalInstruments);
+            Assert.All(live.DigitalInstruments, i => Assert.DoesNotMatch("^ *-", i.ValueText));
+        }
+
+        [Fact]
+        public async Task Vehicles_AddEditSelectDelete()
+        {
+            using var host = StartHost.Start();
+            var main = await host.OnboardAsync();
+            var first = Settings.CurrentVehicleId.Value;
+            (await SettingsTab(main)).CarSettingsClickCommand.Execute();
+            var list = await Screen<VehiclesViewModel>();
+            Assert.Equal(3, list.Items.Count); // the onboarded vehicle, add, demo
+
+            // add: stroke and cylinders are required
+            list.NavigateToDetailCommand.Execute(list.Items.OfType<AddVehicleTeaserModel>().Single());
+            var add = await Screen<VehicleDetailViewModel>();
+            (add.Name, add.Make, add.Model, add.Stroke) = ("Monster", "Ducati", "Monster", StrokeOption.Four);
+            _ = add.SaveCommand.ExecuteAsync();
+            (await Dialog(Strings.VehicleDetailNotValidTitle)).Click(0);
+            add.Cylinder = 2;
+            await add.SaveCommand.ExecuteAsync();
+            await Screen<VehiclesViewModel>();
+            await Until(() => list.Items.Count == 4);
+            var added = list.Items.OfType<VehicleTeaserModel>().Single(v => v.Id != first && !v.IsDemo);
+
+            // edit
+            list.NavigateToDetailCommand.Execute(added);
+            var edit = await Screen<VehicleDetailViewModel>();
+            await Until(() => edit.Make == "Ducati");
+            Assert.Equal(2, edit.Cylinder);
+            (edit.Stroke, edit.Combustion) = (StrokeOption.Two, CombustionOption.Diesel);
+            await edit.SaveCommand.ExecuteAsync();
+            var vehicle = await Load(r => r.GetVehicleAsync(added.Id));
+            Assert.Equal((StrokeOption.Two, CombustionOption.Diesel, "Monster", 2), (vehicle.Stroke, vehicle.Combustion, vehicle.Name, vehicle.Cylinder));
+
+            // select: the demo vehicle ends the box connection; the onboarded one (on the box) connects to its box again
+            await Screen<VehiclesViewModel>();
+            var boxes = Resolve<ISelmeliaBoxService>();
+            var demo = list.Items.OfType<VehicleTeaserModel>().Single(v => v.IsDemo);
+            demo.SelectVehicleCommand.Execute();
+            await Until(() => boxes.CurrentBox == null && Settings.CurrentVehicleId == demo.Id);
+            list.Items.OfType<VehicleTeaserModel>().Single(v => v.Id == first).SelectVehicleCommand.Execute();
+            await Until(() => boxes.CurrentBox?.IsConnected == true && Settings.CurrentVehicleId == first, 30);
+            Assert.Equal(FakeBox.Serial, (await Load(r => r.GetVehicleAsync(first))).LastBox.SerialNumber);
+
+            // delete (after a yes); the current vehicle falls back to another one
+            list.NavigateToDetailCommand.Execute(added);
+            var delete = await Screen<VehicleDetailViewModel>();
+            delete.DeleteCommand.Execute();
+            (await Dialog(Strings.AlertDeleteVehicleTitle)).Click(1);
+            await Until(() => list.Items.Count == 3);
+            Assert.Equal(first, Settings.CurrentVehicleId);
+            Assert.Null(await Load(r => r.GetVehicleAsync(added.Id)));
+        }
+
+        [Fact]
+        public async Task SensorSettings_ListDetailSavedResetDeleted()
+        {
+            using var host = StartHost.Start();
+            var main = await host.OnboardAsync();
+            (await SettingsTab(main)).SensorsClickCommand.Execute();
+            var list = await Screen<SensorSettingsViewModel>();
+            await Until(() => list.Items.Any());
+            var coolant = list.Items.Single(s => s.SensorType == SensorTypeOption.CoolantTemperature1);
+
+            coolant.NavigateToDetailCommand.Execute();
+            var vm = await Screen<SensorSettingsDetailViewModel>();
+            Assert.Equal((180d, -20d, 0d, 100d), (vm.ValueMax, vm.ValueMin, vm.CautionMin, vm.CautionMax));
+            (vm.ValueMax, vm.CautionMin, vm.CautionMax, vm.SensorNamedByUser) = (150, -10, 90, "Radiator");
+            await ((MvvmCross.Commands.IMvxAsyncCommand)vm.SaveCommand).ExecuteAsync();
+            var saved = await Load(r => r.GetSensorAsync(coolant.Id));
+            Assert.Equal((150d, -10d, 90d, "Radiator"), (saved.MaxValue, saved.CautionMin, saved.CautionMax, saved.SensorNamedByUser));
+            var live = Resolve<ISelmeliaBoxService>().CurrentBox.Sensors.OfType<CoolantTemperature1Sensor>().Single();
+            Assert.Equal(90, live.SensorConfig.CautionMax, 6); // the running sensor takes the new limit
+
+            // reset to the factory values
+            coolant.NavigateToDetailCommand.Execute();
+            vm = await Screen<SensorSettingsDetailViewModel>();
+            await ((MvvmCross.Commands.IMvxAsyncCommand)vm.FactorySettingsCommand).ExecuteAsync();
+            await ((MvvmCross.Commands.IMvxAsyncCommand)vm.SaveCommand).ExecuteAsync();
+            saved = await Load(r => r.GetSensorAsync(coolant.Id));
+            Assert.Equal((180d, 0d, 100d, ""), (saved.MaxValue, saved.CautionMin, saved.CautionMax, saved.SensorNamedByUser));
+
+            // a sensor the box reports is not deleted; once the box no longer reports it, it is (after a yes)
+            Assert.False(vm.DeleteCommand.CanExecute(null));
+            host.Box.Characteristics[2].Notify(Enumerable.Repeat((byte)0xFF, 36).ToArray());
+            coolant.NavigateToDetailCommand.Execute();
+            vm = await Screen<SensorSettingsDetailViewModel>();
+            await Until(() => vm.DeleteCommand.CanExecute(null));
+            vm.DeleteCommand.Execute();
+            (await Dialog(Strings.SettingsSensorDetailDeleteAlertTitle)).Click(1);
+            await Until(() => Load(r => r.GetSensorAsync(coolant.Id)).Result == null);
+        }
+
+        [Fact]
+        public async Task Warnings_SettingsAndSound_ValuePastItsLimitRaisesTheCaution()
+        {
+            using var host = StartHost.Start();
+            var main = await host.OnboardAsync();
+            var settled = Task.Delay(5200); // no caution in the first 5 s after the first value
+            (await SettingsTab(main)).WarningSettingsClickCommand.Execute();
+            var warnings = await Screen<SettingsWarningViewModel>();
+            warnings.SwitchVibrate = false;
+            Assert.False(Settings.Vibration);
+            warnings.SwitchVibrate = true;
+            Assert.Equal("Beep", warnings.InAppSoundName); // the first ringtone, while none is chosen
+
+            warnings.SelectInAppSoundCommand.Execute();
+            var sounds = await Screen<SoundSelectionViewModel>();
+            Assert.Equal(new[] { "Beep", "Chime" }, sounds.Sounds.Select(s => s.Sound.Name));
+            await sounds.SoundSelectedCommand.ExecuteAsync(sounds.Sounds[1]);
+            Assert.Equal(("Chime", true), (Settings.SelectedInAppSound, sounds.Sounds[1].IsSelected));
+            await Resolve<MvvmCross.Navigation.IMvxNavigationService>().Close(sounds);
+            Assert.Equal("Chime", (await Screen<SettingsWarningViewModel>()).InAppSoundName);
+
+            // coolant 85 °C, caution limits 0..100: 110 °C raises the alert (with sound and vibration), 95 °C ends the caution
+            var coolant = Resolve<ISelmeliaBoxService>().CurrentBox.Sensors.OfType<CoolantTemperature1Sensor>().Single();
+            Assert.False(coolant.IsCaution);
+            await settled;
+            byte[] Coolant(int tenths) => FakeBox.Bytes(22, (0, 3500, 2), (2, 900, 2), (6, tenths, 2));
+            host.Box.Characteristics[8].Notify(Coolant(1100));
+            Assert.Equal(CautionOption.TooHigh, coolant.Caution);
+            (await Dialog(Strings.CautionAlertTitle)).Click(0);
+            host.Box.Characteristics[8].Notify(Coolant(950));
+            Assert.False(coolant.IsCaution);
+
+            // in the background it is a notification instead
+            selmelia.Droid.Service.DeviceService.Shared.IsInBackground = true;
+            host.Box.Characteristics[8].Notify(Coolant(1100));
+            Assert.True(coolant.IsCaution);
+            await Task.Delay(300);
+            Assert.DoesNotContain(AndroidX.AppCompat.App.AlertDialog.Showing, d => d.Title == Strings.CautionAlertTitle);
+            selmelia.Droid.Service.DeviceService.Shared.IsInBackground = false;
+        }
+
+        [Fact]
+        public async Task Units_ImperialSaved_LiveValuesConverted()
+        {
+            using var host = StartHost.Start();
+            var main = await host.OnboardAsync();
+            (await SettingsTab(main)).UnitsSettingsClickCommand.Execute();
+            var units = await Screen<UnitSettingsViewModel>();
+            Assert.True(units.CheckedSi);
+            units.CheckedOther = true;
+            Assert.Equal((UnitTypeOption.Other, false), (Settings.Unit, units.CheckedSi));
+
+            main.BottomNavigationItemSelectedCommand.Execute("live");
+            var live = await Screen<LiveViewModel>();
+            Assert.Contains(live.DigitalInstruments, i => i.ValueText == "194 °F");
+            var sensors = Resolve<ISelmeliaBoxService>().CurrentBox.Sensors;
+            Assert.Equal("55 mi/mph", sensors.OfType<GpsSpeedSensor>().Single().ValueText);
+            Assert.Equal("15 psi", sensors.OfType<Bme280PressureSensor>().Single().ValueText);
+        }
+    }
+}
