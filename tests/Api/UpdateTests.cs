@@ -9,6 +9,7 @@ using Force.Crc32;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions;
 using selmelia.Core.Resources;
+using selmelia.Core.Services;
 using selmelia.Core.ViewModels;
 using selmelia.Core.ViewModels.Settings;
 using selmelia.Tests.Start;
@@ -31,10 +32,10 @@ namespace selmelia.Tests.Api
         }
 
         [Fact]
-        public async Task SystemStatus_ShowsVersions_FirmwareUpdate_DownloadsAndUploadsThePackage()
+        public async Task SystemStatus_ShowsVersions_FirmwareUpdate_ClosesWhenLatest_UploadsNewerWithPauseResume()
         {
             var image = Enumerable.Range(0, 600).Select(i => (byte)i).ToArray();
-            using var host = StartHost.Start(api => { api.FirmwareVersion = "1.3.0"; api.Firmware = Package(image); });
+            using var host = StartHost.Start(api => { api.FirmwareVersion = "v1.0.20"; api.Firmware = Package(image); });
             var hold = new TaskCompletionSource<bool>();
             var data = ActAsDfuTarget(host.Box.Device, hold.Task);
             var main = await host.OnboardAsync();
@@ -42,9 +43,15 @@ namespace selmelia.Tests.Api
             (await StartHost.Screen<AppSettings_ViewModel>()).SystemStatusClickCommand.Execute();
 
             var status = await StartHost.Screen<SystemStatusViewModel>();
-            Assert.Equal(StartHost.Resolve<selmelia.Core.Services.IDeviceService>().Version, status.AppVersion);
+            Assert.Equal(StartHost.Resolve<IDeviceService>().Version, status.AppVersion);
             await StartHost.Until(() => status.FirmwareVersion == "1.0.20");
 
+            status.FirmwareUpdateCheckBarClickCommand.Execute(); // the server has the box's version
+            (await StartHost.Dialog(Strings.DfuUpdateHintTitle)).Click(0);
+            (await StartHost.Dialog(Strings.SelmeliaOne)).Click(0); // latest firmware installed
+            Assert.Same(status, await StartHost.Screen<SystemStatusViewModel>());
+
+            host.Api.FirmwareVersion = "1.3.0";
             status.FirmwareUpdateCheckBarClickCommand.Execute();
             var dfu = await StartHost.Screen<DFUViewModel>();
             (await StartHost.Dialog(Strings.DfuUpdateHintTitle)).Click(0);
@@ -58,9 +65,10 @@ namespace selmelia.Tests.Api
             dfu.ResumeCommand.Execute();
             (await StartHost.Dialog(Strings.Info)).Click(0); // firmware updated
 
-            Assert.Equal(image, data);
-            Assert.Equal((1f, Strings.DfuStateCompleted), (dfu.TotalProgress, dfu.DFUStateText));
             Assert.Same(status, await StartHost.Screen<SystemStatusViewModel>());
+            await StartHost.Until(() => dfu.DFUStateText == Strings.DfuStateCompleted);
+            Assert.Equal(image, data);
+            Assert.Equal(1f, dfu.TotalProgress);
         }
 
         // The box's DFU bootloader: objects of at most 256 bytes, CRC over the object type's bytes so far; drops the link when all is in.
