@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.App, Android.Content, Android.OS: plain declarations, no Android runtime behind them.
+// Stand-in for Mono.Android's Android.App, Android.Content, Android.OS: plain declarations, no Android runtime behind them; an activity steps through its lifecycle when told (as the system would) and gives a plain view per id.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -197,12 +197,38 @@ namespace Android.App
         public virtual Window Window { get; } = new Window();
         public virtual IWindowManager WindowManager { get; } = new WindowManagerImpl();
         public virtual Intent Intent { get; set; } = new Intent();
-        public virtual View FindViewById(int id) => null;
-        public T FindViewById<T>(int id) where T : View => null;
+        // After SetContentView, each id gives one plain view of the type first asked for (made with its (Context) or parameterless constructor).
+        Dictionary<int, View> _views;
+        public virtual View FindViewById(int id) => FindViewById<View>(id);
+        public T FindViewById<T>(int id) where T : View
+        {
+            if (_views == null)
+                return null;
+            lock (_views)
+            {
+                if (!(_views.TryGetValue(id, out var view) && view is T))
+                {
+                    view = (View)(typeof(T).GetConstructor(new[] { typeof(Context) }) is { } ctor ? ctor.Invoke(new object[] { this }) : Activator.CreateInstance(typeof(T)));
+                    view.Id = id;
+                    _views[id] = view;
+                }
+                return (T)view;
+            }
+        }
         public virtual void OnBackPressed() { }
         public void RunOnUiThread(Action action) => action();
-        public virtual void SetContentView(int layoutResId) { }
-        public virtual void Finish() { }
+        public virtual void SetContentView(int layoutResId) => _views = new Dictionary<int, View>();
+        public virtual void Finish() => MoveToState(0);
+        /// <summary>0 not created or destroyed, 1 created or stopped, 2 started or paused, 3 resumed.</summary>
+        public int LifecycleState { get; private set; }
+        /// <summary>Android's part: runs the lifecycle steps up to the state (OnCreate(null), OnStart, OnResume) or down to it (OnPause, OnStop, OnDestroy).</summary>
+        public void MoveToState(int state)
+        {
+            while (LifecycleState < state)
+                switch (++LifecycleState) { case 1: OnCreate(null); break; case 2: OnStart(); break; default: OnResume(); break; }
+            while (LifecycleState > state)
+                switch (LifecycleState--) { case 3: OnPause(); break; case 2: OnStop(); break; default: OnDestroy(); break; }
+        }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }

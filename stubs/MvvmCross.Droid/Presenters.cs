@@ -142,16 +142,26 @@ namespace MvvmCross.Platforms.Android.Presenters
             return attribute == null ? _screens.Close(viewModel) : ActionFor(attribute).CloseAction(viewModel, attribute);
         }
 
-        /// <summary>The activity is made (not created on screen), gets the view model and becomes the top activity.</summary>
+        /// <summary>
+        /// The activity is made, gets the view model and becomes the top activity; once its view model is shown, it runs its
+        /// lifecycle as Android would: the one in front pauses, the new one is created, started and resumed, then the one
+        /// it covers stops (or is destroyed when it keeps no history).
+        /// </summary>
         protected virtual Task<bool> ShowActivity(Type view, MvxActivityPresentationAttribute attribute, MvxViewModelRequest request)
         {
             var viewModel = ViewModelFor(request);
+            var covered = CurrentActivity;
             var activity = (Activity)Activator.CreateInstance(view);
             if (activity is IMvxView mvxView)
                 mvxView.ViewModel = viewModel;
             if (Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>() is MvxAndroidCurrentTopActivity top)
                 top.Activity = activity;
-            return _screens.Show(new MvxViewModelInstanceRequest(viewModel));
+            var shown = _screens.Show(new MvxViewModelInstanceRequest(viewModel));
+            covered?.MoveToState(Math.Min(covered.LifecycleState, 2));
+            activity.MoveToState(3);
+            var noHistory = covered?.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true;
+            covered?.MoveToState(Math.Min(covered.LifecycleState, noHistory ? 0 : 1));
+            return shown;
         }
 
         /// <summary>The host activity's view model is navigated to first when another activity (or none) is in front.</summary>

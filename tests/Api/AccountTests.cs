@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using EntityFrameworkCore.DbContextScope;
 using Firebase.Iid;
@@ -61,10 +60,10 @@ namespace selmelia.Tests.Api
             Assert.Equal(0x11, host.Box.Characteristics[1].Value[3]);
 
             host.Api.RaiseAlarm(7);
-            // The main activity as Android runs it (the presenter stand-in only makes it): started, the user leaves the app and comes back.
+            // The user leaves the app (the main activity is paused and stopped) and comes back to it.
             var activity = StartHost.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
-            foreach (var name in new[] { "OnStart", "OnResume", "OnPause", "OnResume" })
-                activity.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(activity, null);
+            activity.MoveToState(1);
+            activity.MoveToState(3);
             (await StartHost.Dialog(Strings.AlertAlarmNotificationConfirmTitle)).Click(0);
             await StartHost.Until(() => ApiService.GetActiveAlarms().Result.Count == 0);
         }

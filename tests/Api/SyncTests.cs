@@ -62,7 +62,7 @@ namespace selmelia.Tests.Api
             login.Pw = api.Password;
             await login.LoginCommand.ExecuteAsync();
             (await StartHost.Screen<SuccessfullyOnboardingViewModel>()).StartCommand.Execute();
-            await StartHost.Screen<MainViewModel>();
+            await StartHost.Screen<LiveViewModel>(); // the main screen opens its live tab
 
             Assert.Contains("RPMDigital 262150 1 4999;", saved.ToString());
             Assert.Equal(saved, await Saved());

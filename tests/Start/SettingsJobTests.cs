@@ -40,8 +40,7 @@ namespace selmelia.Tests.Start
         {
             using var host = StartHost.Start();
             (await BoxConnectAsync()).CancelCommand.Execute();
-            (await Screen<MainViewModel>()).BottomNavigationItemSelectedCommand.Execute("live");
-            var live = await Screen<LiveViewModel>();
+            var live = await Screen<LiveViewModel>(); // the main screen opens its live tab
 
             Assert.True(live.ShowDemoModeHint);
             var sensors = Resolve<ISelmeliaBoxService>().CurrentBoxOrDemoBox.Sensors.Cast<IDigitalSensor>().ToList();
@@ -95,13 +94,27 @@ namespace selmelia.Tests.Start
             await Until(() => boxes.CurrentBox?.IsConnected == true && Settings.CurrentVehicleId == first, 30);
             Assert.Equal(FakeBox.Serial, (await Load(r => r.GetVehicleAsync(first))).LastBox.SerialNumber);
 
-            // delete (after a yes); the current vehicle falls back to another one
+            // assign: the added vehicle (no box yet) is selected while the box is connected, the box now reading a sensor no
+            // vehicle knows: the box is searched and picked, the user says which vehicle it is in, which gets the box and sensor
+            var ids = Enumerable.Repeat((byte)0xFF, 36).ToArray();
+            FakeBox.Bytes(3, (0, 262151, 3)).CopyTo(ids, 0);
+            host.Box.Characteristics[2].Value = ids;
+            list.Items.OfType<VehicleTeaserModel>().Single(v => v.Id == added.Id).SelectVehicleCommand.Execute();
+            await Tap(FakeBox.Serial);
+            var select = await Screen<VehiclesSelectViewModel>();
+            (await Dialog(Strings.VehicleNewSensorCongigHeading)).Click(0);
+            await Until(() => select.Items.OfType<VehicleTeaserModel>().Any(v => v.Id == added.Id));
+            select.Items.OfType<VehicleTeaserModel>().Single(v => v.Id == added.Id).SelectVehicleCommand.Execute();
+            await Until(() => boxes.CurrentBox?.IsConnected == true && Load(r => r.GetVehicleAsync(added.Id)).Result.LastBox != null, 30);
+            var assigned = await Load(r => r.GetVehicleAsync(added.Id));
+            Assert.Equal((FakeBox.Serial, 262151), (assigned.LastBox.SerialNumber, assigned.Sensors.Single(x => x.SensorId.HasValue).SensorId));
+
+            // delete (after a yes); the current vehicle falls back to one with a box or the demo
             list.NavigateToDetailCommand.Execute(added);
             var delete = await Screen<VehicleDetailViewModel>();
             delete.DeleteCommand.Execute();
             (await Dialog(Strings.AlertDeleteVehicleTitle)).Click(1);
-            await Until(() => list.Items.Count == 3);
-            Assert.Equal(first, Settings.CurrentVehicleId);
+            await Until(() => list.Items.Count == 3 && Settings.CurrentVehicleId == demo.Id);
             Assert.Null(await Load(r => r.GetVehicleAsync(added.Id)));
         }
 

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Android.Widget;
 using AndroidX.AppCompat.App;
 using MvvmCross;
+using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Presenters;
 using MvvmCross.Presenters;
 using MvvmCross.ViewModels;
@@ -61,7 +62,7 @@ namespace selmelia.Tests.Start
         /// <summary>
         /// First start as a user goes through it: privacy confirmed, box start, this host's box picked, login (by login, else
         /// with the API stand-in's account), a new vehicle with 4 cylinders, four-stroke, sensor settings closed, success.
-        /// Returns the main screen.
+        /// Returns the main screen's view model.
         /// </summary>
         public async Task<MainViewModel> OnboardAsync(Func<LoginViewModel, Task> login = null)
         {
@@ -87,7 +88,8 @@ namespace selmelia.Tests.Start
 
             await (await Screen<SensorInitialSettingsViewModel>()).CloseInitialSettingsViewCommand.ExecuteAsync();
             (await Screen<SuccessfullyOnboardingViewModel>()).StartCommand.Execute();
-            return await Screen<MainViewModel>();
+            await Screen<LiveViewModel>(); // the main screen opens its live tab
+            return ((MainView)Resolve<IMvxAndroidCurrentTopActivity>().Activity).ViewModel;
         }
 
         /// <summary>First start up to the box search: privacy confirmed, welcome, box start.</summary>
