@@ -67,5 +67,33 @@ namespace selmelia.Tests.Api
             (await StartHost.Dialog(Strings.AlertAlarmNotificationConfirmTitle)).Click(0);
             await StartHost.Until(() => ApiService.GetActiveAlarms().Result.Count == 0);
         }
+
+        [Fact]
+        public async Task UserNameSaved_SessionExpired_LoggedOutWithAlert()
+        {
+            using var host = StartHost.Start();
+            var main = await host.OnboardAsync();
+            main.BottomNavigationItemSelectedCommand.Execute("settings");
+            var settings = await StartHost.Screen<AppSettings_ViewModel>();
+            await StartHost.Until(() => settings.UserName != Strings.Login);
+            settings.UserSettingsClickCommand.Execute();
+            var user = await StartHost.Screen<UserSettingsViewModel>();
+            user.Name = "Ann";
+            await StartHost.Resolve<MvvmCross.Navigation.IMvxNavigationService>().Close(user);
+            await StartHost.Until(() => settings.UserName == "Ann");
+
+            // the server forgets the token: the sync after a sensor's reset gets a 401
+            var token = ApiService.AuthenticationToken;
+            await ApiService.Logout();
+            ApiService.Authenticate(token);
+            settings.SensorsClickCommand.Execute();
+            var sensors = await StartHost.Screen<SensorSettingsViewModel>();
+            await StartHost.Until(() => sensors.Items.Any());
+            sensors.Items.First().NavigateToDetailCommand.Execute();
+            _ = ((IMvxAsyncCommand)(await StartHost.Screen<SensorSettingsDetailViewModel>()).FactorySettingsCommand).ExecuteAsync();
+            (await StartHost.Dialog(Strings.AlertLoggedOutTitle)).Click(0);
+            Assert.False(ApiService.IsAuthenticated);
+            await StartHost.Until(() => settings.UserName == Strings.Login);
+        }
     }
 }

@@ -216,5 +216,63 @@ namespace selmelia.Tests.Start
             Assert.Equal("55 mi/mph", sensors.OfType<GpsSpeedSensor>().Single().ValueText);
             Assert.Equal("15 psi", sensors.OfType<Bme280PressureSensor>().Single().ValueText);
         }
+
+        [Fact]
+        public async Task DemoMode_DiagramsAndMapGetTheDemoValues()
+        {
+            using var host = StartHost.Start();
+            (await BoxConnectAsync()).CancelCommand.Execute();
+            var main = ((selmelia.Droid.Activities.MainView)Resolve<MvvmCross.Platforms.Android.IMvxAndroidCurrentTopActivity>().Activity).ViewModel;
+            await Screen<LiveViewModel>();
+            main.BottomNavigationItemSelectedCommand.Execute("graph");
+            var diagrams = await Screen<DiagramsViewModel>();
+            Assert.True(diagrams.ShowDemoModeHint);
+            Assert.NotEmpty(diagrams.CurveDiagrams);
+            Assert.NotEmpty(diagrams.BarDiagrams);
+            await Until(() => diagrams.CurveDiagrams.SelectMany(c => c.DataSeries).All(d => d.ValuesSince(null, true).Count > 1)
+                && diagrams.BarDiagrams.All(b => !b.ValueText.TrimStart().StartsWith("-")), 10);
+
+            // demo mode shows the offline map with the demo GPS track
+            main.BottomNavigationItemSelectedCommand.Execute("map");
+            var map = (await Screen<MapViewModel>()).OfflineMapModel;
+            Assert.True(map.ShowDemoModeHint);
+            await Until(() => map.Coordinates.Count > 1 && !map.GpsIsNotAvailable, 10);
+            Assert.Equal(map.Coordinates.Last(), map.GpsCoordinate);
+        }
+
+        [Fact]
+        public async Task Box_RenameSaved_Shutdown_ConnectionsSwitch()
+        {
+            using var host = StartHost.Start();
+            var main = await host.OnboardAsync();
+            var settings = await SettingsTab(main);
+            settings.BoxSettingsClickCommand.Execute();
+            var box = await Screen<BoxViewModel>();
+            box.Name = "Garage";
+            await ((MvvmCross.Commands.IMvxAsyncCommand)box.SaveCommand).ExecuteAsync();
+            var boxes = Resolve<ISelmeliaBoxService>();
+            Assert.Equal(("Garage", "Garage"), ((await Load(r => r.GetBoxAsync(box.Id))).Name, boxes.CurrentBox.DataBox.Name));
+
+            // shutdown (after an Ok): byte 19 of characteristic 1 set to 0xCD
+            settings.BoxSettingsClickCommand.Execute();
+            box = await Screen<BoxViewModel>();
+            byte[] written = null;
+            host.Box.Characteristics[1].OnWrite = b => written = b;
+            box.ShutdownBoxCommand.Execute();
+            (await Dialog(Strings.SettingsBoxShutdownAlertTitle)).Click(0);
+            await Until(() => written != null);
+            Assert.Equal(0xCD, written[19]);
+
+            // the connections switch ends the box connection and connects again
+            await Resolve<MvvmCross.Navigation.IMvxNavigationService>().Close(box);
+            (await SettingsTab(main)).ConnectionsSettingsClickCommand.Execute();
+            var connections = await Screen<SettingsConnectionsViewModel>();
+            Assert.True(connections.IsConnectedToBox);
+            connections.IsConnectedToBox = false;
+            await Until(() => boxes.CurrentBox?.IsConnected != true);
+            connections.IsConnectedToBox = true;
+            await Tap(FakeBox.Serial);
+            await Until(() => boxes.CurrentBox?.IsConnected == true && connections.IsConnectedToBox, 30);
+        }
     }
 }
