@@ -185,22 +185,23 @@ namespace AndroidX.Core.App
         }
         public class Builder : Java.Lang.Object
         {
+            readonly Notification _notification = new Notification();
             public Builder(Context context) { }
             public Builder(Context context, string channelId) { }
-            public Builder SetContentTitle(string title) => this;
-            public Builder SetContentText(string text) => this;
+            public Builder SetContentTitle(string title) { _notification.Title = title; return this; }
+            public Builder SetContentText(string text) { _notification.Text = text; return this; }
             public Builder SetSmallIcon(int icon) => this;
             public Builder SetLargeIcon(Bitmap icon) => this;
             public Builder SetAutoCancel(bool autoCancel) => this;
             public Builder SetBadgeIconType(int icon) => this;
             public Builder SetContentIntent(PendingIntent intent) => this;
-            public Builder SetSound(Android.Net.Uri sound) => this;
+            public Builder SetSound(Android.Net.Uri sound) { _notification.Sound = sound; return this; }
             public Builder SetColor(int argb) => this;
             public Builder SetVibrate(long[] pattern) => this;
             public Builder SetLights(int argb, int onMs, int offMs) => this;
             public Builder SetStyle(Style style) => this;
             public Builder SetPriority(int pri) => this;
-            public Notification Build() => new Notification();
+            public Notification Build() => _notification;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Firebase Cloud Messaging (Firebase.Messaging, Firebase.Iid): plain declarations; no message ever arrives.
+// Stand-in for Firebase Cloud Messaging (Firebase.Messaging, Firebase.Iid): plain declarations; a caller acting as Firebase builds a message and hands it to a service.
 using System;
 using Android.Runtime;
 
@@ -12,7 +12,9 @@ namespace Firebase.Messaging
     }
     public class RemoteMessage : Java.Lang.Object
     {
-        public Notification GetNotification() => null;
+        readonly Notification _notification;
+        public RemoteMessage(Notification notification) => _notification = notification;
+        public Notification GetNotification() => _notification;
         public class Notification : Java.Lang.Object
         {
             public string Title { get; set; }

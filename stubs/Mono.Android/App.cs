@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.App, Android.Content, Android.OS: plain declarations, no Android runtime behind them; an activity steps through its lifecycle when told (as the system would) and gives a plain view per id.
+// Stand-in for Mono.Android's Android.App, Android.Content, Android.OS: plain declarations, no Android runtime behind them; an activity steps through its lifecycle when told (as the system would, telling the registered lifecycle callbacks) and gives a plain view per id; posted notifications are kept.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -221,13 +221,25 @@ namespace Android.App
         public virtual void Finish() => MoveToState(0);
         /// <summary>0 not created or destroyed, 1 created or stopped, 2 started or paused, 3 resumed.</summary>
         public int LifecycleState { get; private set; }
-        /// <summary>Android's part: runs the lifecycle steps up to the state (OnCreate(null), OnStart, OnResume) or down to it (OnPause, OnStop, OnDestroy).</summary>
+        /// <summary>Android's part: runs the lifecycle steps up to the state (OnCreate(null), OnStart, OnResume) or down to it (OnPause, OnStop, OnDestroy),
+        /// each followed by the application's registered lifecycle callbacks.</summary>
         public void MoveToState(int state)
         {
+            var callbacks = Application.LifecycleCallbacks;
             while (LifecycleState < state)
-                switch (++LifecycleState) { case 1: OnCreate(null); break; case 2: OnStart(); break; default: OnResume(); break; }
+                switch (++LifecycleState)
+                {
+                    case 1: OnCreate(null); callbacks.ForEach(c => c.OnActivityCreated(this, null)); break;
+                    case 2: OnStart(); callbacks.ForEach(c => c.OnActivityStarted(this)); break;
+                    default: OnResume(); callbacks.ForEach(c => c.OnActivityResumed(this)); break;
+                }
             while (LifecycleState > state)
-                switch (LifecycleState--) { case 3: OnPause(); break; case 2: OnStop(); break; default: OnDestroy(); break; }
+                switch (LifecycleState--)
+                {
+                    case 3: OnPause(); callbacks.ForEach(c => c.OnActivityPaused(this)); break;
+                    case 2: OnStop(); callbacks.ForEach(c => c.OnActivityStopped(this)); break;
+                    default: OnDestroy(); callbacks.ForEach(c => c.OnActivityDestroyed(this)); break;
+                }
         }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
         protected virtual void OnCreate(Bundle savedInstanceState) { }
@@ -246,7 +258,9 @@ namespace Android.App
         public Application(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
         public static Context Context => Shared;
         public virtual void OnCreate() { }
-        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) { }
+        readonly List<IActivityLifecycleCallbacks> _lifecycleCallbacks = new List<IActivityLifecycleCallbacks>();
+        internal List<IActivityLifecycleCallbacks> LifecycleCallbacks { get { lock (_lifecycleCallbacks) return new List<IActivityLifecycleCallbacks>(_lifecycleCallbacks); } }
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) { lock (_lifecycleCallbacks) _lifecycleCallbacks.Add(callback); }
         public interface IActivityLifecycleCallbacks : IJavaObject
         {
             void OnActivityCreated(Activity activity, Bundle savedInstanceState);
@@ -340,12 +354,20 @@ namespace Android.App
         public void SetVibrationPattern(long[] pattern) { }
         public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }
     }
-    public class Notification : Java.Lang.Object { }
+    /// <summary>What the status bar would show of a posted notification.</summary>
+    public class Notification : Java.Lang.Object
+    {
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public Android.Net.Uri Sound { get; set; }
+    }
     public class NotificationManager : Java.Lang.Object
     {
+        /// <summary>Every notification posted, oldest first (a caller can look at them).</summary>
+        public static List<Notification> Posted { get; } = new List<Notification>();
         public void CreateNotificationChannel(NotificationChannel channel) { }
         public void DeleteNotificationChannel(string channelId) { }
-        public void Notify(int id, Notification notification) { }
+        public void Notify(int id, Notification notification) { lock (Posted) Posted.Add(notification); }
         public void Cancel(int id) { }
     }
     [Flags] public enum PendingIntentFlags { OneShot = 0x40000000, UpdateCurrent = 0x8000000, Immutable = 0x4000000 }

@@ -144,7 +144,6 @@ namespace Android.Media
         {
             static readonly string[] Titles = { "Alarm", "Beep", "Chime", "Ring" };
             int _row = -1;
-            public bool IsLast => _row == Titles.Length - 1;
             public bool MoveToFirst() => (_row = 0) < Titles.Length;
             public bool MoveToNext() => ++_row < Titles.Length;
             public string[] GetColumnNames() => new[] { "_id", "title", "uri" };
@@ -153,7 +152,7 @@ namespace Android.Media
         }
         public bool StopPreviousRingtone { get; set; }
         public void SetType(RingtoneType type) { }
-        public Android.Net.Uri GetRingtoneUri(int position) => null;
+        public Android.Net.Uri GetRingtoneUri(int position) => Android.Net.Uri.Parse("content://media/alarm/" + position);
         public Ringtone GetRingtone(int position) => new Ringtone();
         public void InvokeStopPreviousRingtone() { }
         public static Android.Net.Uri GetDefaultUri(RingtoneType type) => Android.Net.Uri.Parse("content://settings/system/notification_sound");
@@ -169,7 +168,6 @@ namespace Android.Database
 {
     public interface ICursor : IJavaObject
     {
-        bool IsLast { get; }
         bool MoveToFirst();
         bool MoveToNext();
         string[] GetColumnNames();

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using EntityFrameworkCore.DbContextScope;
 using Firebase.Iid;
+using Firebase.Messaging;
 using MvvmCross.Commands;
 using MvvmCross.Platforms.Android;
 using selmelia.Core.API;
@@ -60,9 +61,14 @@ namespace selmelia.Tests.Api
             Assert.Equal(0x11, host.Box.Characteristics[1].Value[3]);
 
             host.Api.RaiseAlarm(7);
-            // The user leaves the app (the main activity is paused and stopped) and comes back to it.
+            // The user leaves the app (the main activity is paused and stopped); the server's push message is posted as a
+            // notification (Firebase hands it to the app's service); the user comes back to the app.
             var activity = StartHost.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
             activity.MoveToState(1);
+            new selmelia.Droid.Service.SelmeliaFirebaseMessagingService().OnMessageReceived(
+                new RemoteMessage(new RemoteMessage.Notification { Title = "Theft alarm", Body = "Your vehicle moves", Tag = "gta" }));
+            var posted = Android.App.NotificationManager.Posted.Last();
+            Assert.Equal(("Theft alarm", "Your vehicle moves"), (posted.Title, posted.Text));
             activity.MoveToState(3);
             (await StartHost.Dialog(Strings.AlertAlarmNotificationConfirmTitle)).Click(0);
             await StartHost.Until(() => ApiService.GetActiveAlarms().Result.Count == 0);

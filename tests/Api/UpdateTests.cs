@@ -34,8 +34,9 @@ namespace selmelia.Tests.Api
         [Fact]
         public async Task SystemStatus_ShowsVersions_FirmwareUpdate_ClosesWhenLatest_UploadsNewerWithPauseResume()
         {
+            var system = Enumerable.Range(0, 300).Select(i => (byte)(i * 3)).ToArray();
             var image = Enumerable.Range(0, 600).Select(i => (byte)i).ToArray();
-            using var host = StartHost.Start(api => { api.FirmwareVersion = "v1.0.20"; api.Firmware = Package(image); });
+            using var host = StartHost.Start(api => { api.FirmwareVersion = "v1.0.20"; api.Firmware = Package(system, image); });
             var hold = new TaskCompletionSource<bool>();
             var data = ActAsDfuTarget(host.Box.Device, hold.Task);
             var main = await host.OnboardAsync();
@@ -61,24 +62,25 @@ namespace selmelia.Tests.Api
             Assert.True(dfu.ResumeVisible && !dfu.PauseVisible);
             hold.SetResult(true);
             await Task.Delay(300);
-            Assert.Equal(256, data.Count); // paused after the first object
+            Assert.Equal(256, data.Count); // paused after the first object of the first part
             dfu.ResumeCommand.Execute();
             (await StartHost.Dialog(Strings.Info)).Click(0); // firmware updated
 
             Assert.Same(status, await StartHost.Screen<SystemStatusViewModel>());
             await StartHost.Until(() => dfu.DFUStateText == Strings.DfuStateCompleted);
-            Assert.Equal(image, data);
-            Assert.Equal(1f, dfu.TotalProgress);
+            Assert.Equal(system.Concat(image), data); // softdevice and bootloader, then the application
+            Assert.Equal((2, 1f), (dfu.TotalParts, dfu.TotalProgress));
         }
 
-        // The box's DFU bootloader: objects of at most 256 bytes, CRC over the object type's bytes so far; drops the link when all is in.
-        // It answers the second data object's create once hold ends.
+        // The box's DFU bootloader: objects of at most 256 bytes, CRC over the object type's bytes of the part so far; drops the
+        // link and starts again after a part's last (short) object. It answers the second data object's create once hold ends.
         private static List<byte> ActAsDfuTarget(Device device, Task hold)
         {
             var service = device.AddService(Guid.Parse("0000fe59-0000-1000-8000-00805f9b34fb"));
             var control = service.AddCharacteristic(Guid.Parse("8EC90001-F315-4F60-9FB8-838830DAEA50"), CharacteristicPropertyType.Write | CharacteristicPropertyType.Notify);
             var command = new List<byte>();
             var data = new List<byte>();
+            var received = new List<byte>();
             var current = command;
             void Reply(byte op, params uint[] values) => control.Notify(new byte[] { 0x60, op, 1 }.Concat(values.SelectMany(BitConverter.GetBytes)).ToArray());
             control.OnWrite = request =>
@@ -94,22 +96,25 @@ namespace selmelia.Tests.Api
                     case 0x03: Reply(0x03, (uint)current.Count, Crc32Algorithm.Compute(current.ToArray())); break;
                     case 0x04:
                         Reply(0x04);
-                        if (current == data && data.Count == 600) ((Adapter)CrossBluetoothLE.Current.Adapter).LoseConnection(device);
+                        if (current != data || data.Count % 256 == 0) break;
+                        command.Clear();
+                        data.Clear();
+                        ((Adapter)CrossBluetoothLE.Current.Adapter).LoseConnection(device);
                         break;
                     default: Reply(request[0]); break;
                 }
             };
             service.AddCharacteristic(Guid.Parse("8EC90002-F315-4F60-9FB8-838830DAEA50"), CharacteristicPropertyType.WriteWithoutResponse)
-                .OnWrite = bytes => current.AddRange(bytes);
-            return data;
+                .OnWrite = bytes => { current.AddRange(bytes); if (current == data) received.AddRange(bytes); };
+            return received;
         }
 
-        private static byte[] Package(byte[] image)
+        private static byte[] Package(byte[] system, byte[] image)
         {
             var package = new MemoryStream();
             using (var zip = new ZipArchive(package, ZipArchiveMode.Create, true))
-                foreach (var (name, content) in new[] { ("manifest.json", Encoding.UTF8.GetBytes("{\"manifest\":{\"application\":{\"bin_file\":\"app.bin\",\"dat_file\":\"app.dat\"}}}")),
-                             ("app.bin", image), ("app.dat", new byte[30]) })
+                foreach (var (name, content) in new[] { ("manifest.json", Encoding.UTF8.GetBytes("{\"manifest\":{\"softdevice_bootloader\":{\"bin_file\":\"sb.bin\",\"dat_file\":\"sb.dat\",\"sd_size\":200,\"bl_size\":100}," +
+                             "\"application\":{\"bin_file\":\"app.bin\",\"dat_file\":\"app.dat\"}}}")), ("sb.bin", system), ("sb.dat", new byte[30]), ("app.bin", image), ("app.dat", new byte[30]) })
                 {
                     using var entry = zip.CreateEntry(name).Open();
                     entry.Write(content, 0, content.Length);

@@ -1,13 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using EntityFrameworkCore.DbContextScope;
 using Microsoft.EntityFrameworkCore;
+using Plugin.BLE;
 using selmelia.Contracts.Enums;
 using selmelia.Core.Contracts;
 using selmelia.Core.SelmeliaBox.Contracts;
-using selmelia.Core.SelmeliaBox.Fake;
 using selmelia.Data;
+using selmelia.Tests.Start;
 using Xunit;
 
 namespace selmelia.Tests.Core
@@ -16,24 +18,26 @@ namespace selmelia.Tests.Core
     public class SensorValueLogTests
     {
         [Fact]
-        public async Task SensorValues_AreLoggedEveryTwoSeconds_AndTrimmedToTheNewest100000()
+        public async Task SensorValues_AreLoggedEveryTwoSeconds_KeptOverAReconnect_AndTrimmedToTheNewest100000()
         {
-            using var host = CoreTestHost.Start();
-            await host.SetupAsync();
-            var boxService = CoreTestHost.Resolve<ISelmeliaBoxService>();
-            await boxService.InitializeWithDemoVehicle();
-            var scopes = CoreTestHost.Resolve<IDbContextScopeFactory>();
-
-            bool logged = false;
-            for (var i = 0; i < 60 && !logged; i++)
+            using var host = StartHost.Start();
+            await host.OnboardAsync();
+            var scopes = StartHost.Resolve<IDbContextScopeFactory>();
+            List<int> RpmRows()
             {
-                await Task.Delay(100);
                 using var scope = scopes.CreateReadOnly();
-                logged = await scope.DbContexts.Get<SelmeliaDbContext>().SensorValues.AnyAsync(v => v.SensorType == SensorTypeOption.Rpm && v.RawValue == 425);
+                return scope.DbContexts.Get<SelmeliaDbContext>().SensorValues.Where(v => v.SensorType == SensorTypeOption.Rpm).Select(v => v.Id).ToList();
             }
-            Assert.True(logged, "no demo rpm value (RPMDigital.json starts with 425) was logged");
-            ((FakeSelmeliaBox)boxService.CurrentBoxOrDemoBox).StopSensorUpdates();
+            await StartHost.Until(() => RpmRows().Count > 0, 10, () => "no rpm value of the box was logged");
+
+            // the box's connection is lost and the app connects to it again: the logged rpm values stay
+            var logged = RpmRows();
+            var boxes = StartHost.Resolve<ISelmeliaBoxService>();
+            var before = boxes.CurrentBox;
+            ((Adapter)CrossBluetoothLE.Current.Adapter).LoseConnection(host.Box.Device);
+            await StartHost.Until(() => boxes.CurrentBox != before && boxes.CurrentBox?.IsConnected == true, 30);
             await Task.Delay(2500); // the last buffered values are written
+            Assert.Subset(RpmRows().ToHashSet(), logged.ToHashSet());
 
             using (var scope = scopes.Create())
             {
@@ -43,7 +47,7 @@ namespace selmelia.Tests.Core
                 await db.ExecuteSqlAsync($@"with recursive n(i) as (select 1 union all select i + 1 from n where i < {count})
                     insert into SensorValues (SensorType, RawValue, Time, CreatedAt, UpdatedAt) select 18, i, {time}, {time}, {time} from n");
             }
-            await CoreTestHost.Resolve<ISensorValueService>().DeleteOldValues();
+            await StartHost.Resolve<ISensorValueService>().DeleteOldValues();
 
             using (var scope = scopes.CreateReadOnly())
             {

@@ -1,10 +1,10 @@
-using System;
 using System.Threading.Tasks;
 using EntityFrameworkCore.DbContextScope;
-using selmelia.Contracts.Enums;
 using selmelia.Core.Contracts;
+using selmelia.Core.Helpers;
+using selmelia.Core.Resources;
 using selmelia.Data.Contracts;
-using selmelia.Data.Entities;
+using selmelia.Tests.Start;
 using Xunit;
 
 namespace selmelia.Tests.Core
@@ -15,27 +15,19 @@ namespace selmelia.Tests.Core
         [Fact]
         public async Task SelectVehicle_BySerialAndSensorId_UnknownBoxNone_ChosenByHandFreesItsSensors()
         {
-            using var host = CoreTestHost.Start();
-            await host.SetupAsync();
-            host.Alerts.AnswerLast = _ => true;
-            var repository = CoreTestHost.Resolve<IVehicleDataRepository>();
-            var vehicle = new Vehicle { Name = "Monster", Make = "Ducati", Model = "Monster", Stroke = StrokeOption.Four, Cylinder = 2 };
-            using (var scope = CoreTestHost.Resolve<IDbContextScopeFactory>().Create())
-            {
-                vehicle.LastBox = new Box { SerialNumber = "007-00001", LastAccess = DateTime.UtcNow };
-                await repository.AddVehicleAsync(vehicle);
-                await repository.AddSensorAsync(vehicle, new Sensor { SensorId = 589830, SensorType = SensorTypeOption.OilTemperature1, MaxValue = 180 },
-                    await repository.GetSensorConfigBySensorTypeAsync(SensorTypeOption.OilTemperature1));
-                await scope.SaveChangesAsync();
-            }
-            var vehicleService = CoreTestHost.Resolve<IVehicleService>();
-            Assert.Equal(vehicle.Id, await vehicleService.SelectVehicle("007-00001", new[] { 589830 }, false));
+            using var host = StartHost.Start();
+            await host.OnboardAsync();
+            var id = Settings.CurrentVehicleId.Value;
+            var vehicleService = StartHost.Resolve<IVehicleService>();
+            Assert.Equal(id, await vehicleService.SelectVehicle(FakeBox.Serial, new[] { 589830 }, false));
             Assert.Null(await vehicleService.SelectVehicle("007-00002", new[] { 589830 }, false));
 
             // choosing it by hand frees its sensors for the new box (after a yes)
-            Assert.True(await vehicleService.PrepareVehicleForSelectionByUser(vehicle.Id));
-            using (CoreTestHost.Resolve<IDbContextScopeFactory>().CreateReadOnly())
-                Assert.Empty((await repository.GetVehicleAsync(vehicle.Id)).Sensors);
+            var prepared = vehicleService.PrepareVehicleForSelectionByUser(id);
+            (await StartHost.Dialog(Strings.VehicleSelectionByUserHead)).Click(1);
+            Assert.True(await prepared);
+            using (StartHost.Resolve<IDbContextScopeFactory>().CreateReadOnly())
+                Assert.Empty((await StartHost.Resolve<IVehicleDataRepository>().GetVehicleAsync(id)).Sensors);
         }
     }
 }

@@ -65,6 +65,8 @@ namespace selmelia.Tests.Start
             // add: stroke and cylinders are required
             list.NavigateToDetailCommand.Execute(list.Items.OfType<AddVehicleTeaserModel>().Single());
             var add = await Screen<VehicleDetailViewModel>();
+            (add.MakeTextHint, add.ModelTextHint) = ("duc", "monst"); // suggestions from the imported makes
+            Assert.Equal(("Ducati", "Monster"), (add.MakeSuggestions.Single().Text, add.ModelSuggestions.Single().Text));
             (add.Name, add.Make, add.Model, add.Stroke) = ("Monster", "Ducati", "Monster", StrokeOption.Four);
             _ = add.SaveCommand.ExecuteAsync();
             (await Dialog(Strings.VehicleDetailNotValidTitle)).Click(0);
@@ -89,7 +91,8 @@ namespace selmelia.Tests.Start
             var boxes = Resolve<ISelmeliaBoxService>();
             var demo = list.Items.OfType<VehicleTeaserModel>().Single(v => v.IsDemo);
             demo.SelectVehicleCommand.Execute();
-            await Until(() => boxes.CurrentBox == null && Settings.CurrentVehicleId == demo.Id);
+            await Until(() => boxes.CurrentBox == null && Settings.CurrentVehicleId == demo.Id && boxes.IsDemoMode);
+            await Until(() => boxes.CurrentBoxOrDemoBox.Sensors.OfType<IDigitalSensor>().All(s => !s.ValueText.TrimStart().StartsWith("-")), 10);
             list.Items.OfType<VehicleTeaserModel>().Single(v => v.Id == first).SelectVehicleCommand.Execute();
             await Until(() => boxes.CurrentBox?.IsConnected == true && Settings.CurrentVehicleId == first, 30);
             Assert.Equal(FakeBox.Serial, (await Load(r => r.GetVehicleAsync(first))).LastBox.SerialNumber);
@@ -131,12 +134,12 @@ namespace selmelia.Tests.Start
             coolant.NavigateToDetailCommand.Execute();
             var vm = await Screen<SensorSettingsDetailViewModel>();
             Assert.Equal((180d, -20d, 0d, 100d), (vm.ValueMax, vm.ValueMin, vm.CautionMin, vm.CautionMax));
-            (vm.ValueMax, vm.CautionMin, vm.CautionMax, vm.SensorNamedByUser) = (150, -10, 90, "Radiator");
+            (vm.ValueMax, vm.CautionMin, vm.CautionMax, vm.SensorNamedByUser) = (150, -10, 95, "Radiator");
             await ((MvvmCross.Commands.IMvxAsyncCommand)vm.SaveCommand).ExecuteAsync();
             var saved = await Load(r => r.GetSensorAsync(coolant.Id));
-            Assert.Equal((150d, -10d, 90d, "Radiator"), (saved.MaxValue, saved.CautionMin, saved.CautionMax, saved.SensorNamedByUser));
+            Assert.Equal((150d, -10d, 95d, "Radiator"), (saved.MaxValue, saved.CautionMin, saved.CautionMax, saved.SensorNamedByUser));
             var live = Resolve<ISelmeliaBoxService>().CurrentBox.Sensors.OfType<CoolantTemperature1Sensor>().Single();
-            Assert.Equal(90, live.SensorConfig.CautionMax, 6); // the running sensor takes the new limit
+            Assert.Equal(95, live.SensorConfig.CautionMax, 6); // the running sensor takes the new limit
 
             // reset to the factory values
             coolant.NavigateToDetailCommand.Execute();
@@ -162,21 +165,22 @@ namespace selmelia.Tests.Start
         {
             using var host = StartHost.Start();
             var main = await host.OnboardAsync();
+            var instrument = ((LiveViewModel)Presenter.Current).DigitalInstruments.Single(i => i.SensorType == SensorTypeOption.CoolantTemperature1);
             var settled = Task.Delay(5200); // no caution in the first 5 s after the first value
             (await SettingsTab(main)).WarningSettingsClickCommand.Execute();
             var warnings = await Screen<SettingsWarningViewModel>();
             warnings.SwitchVibrate = false;
             Assert.False(Settings.Vibration);
             warnings.SwitchVibrate = true;
-            Assert.Equal("Beep", warnings.InAppSoundName); // the first ringtone, while none is chosen
+            Assert.Equal("Alarm", warnings.InAppSoundName); // the first ringtone, while none is chosen
 
-            warnings.SelectInAppSoundCommand.Execute();
+            warnings.SelectNotificationSoundCommand.Execute();
             var sounds = await Screen<SoundSelectionViewModel>();
-            Assert.Equal(new[] { "Beep", "Chime" }, sounds.Sounds.Select(s => s.Sound.Name));
-            await sounds.SoundSelectedCommand.ExecuteAsync(sounds.Sounds[1]);
-            Assert.Equal(("Chime", true), (Settings.SelectedInAppSound, sounds.Sounds[1].IsSelected));
+            Assert.Equal(new[] { "Alarm", "Beep", "Chime", "Ring" }, sounds.Sounds.Select(s => s.Sound.Name));
+            await sounds.SoundSelectedCommand.ExecuteAsync(sounds.Sounds[2]);
+            Assert.Equal(("Chime", true), (Settings.SelectedNotificationSound, sounds.Sounds[2].IsSelected));
             await Resolve<MvvmCross.Navigation.IMvxNavigationService>().Close(sounds);
-            Assert.Equal("Chime", (await Screen<SettingsWarningViewModel>()).InAppSoundName);
+            Assert.Equal("Chime", (await Screen<SettingsWarningViewModel>()).NotificationSoundName);
 
             // coolant 85 °C, caution limits 0..100: 110 °C raises the alert (with sound and vibration), 95 °C ends the caution
             var coolant = Resolve<ISelmeliaBoxService>().CurrentBox.Sensors.OfType<CoolantTemperature1Sensor>().Single();
@@ -184,24 +188,30 @@ namespace selmelia.Tests.Start
             await settled;
             byte[] Coolant(int tenths) => FakeBox.Bytes(22, (0, 3500, 2), (2, 900, 2), (6, tenths, 2));
             host.Box.Characteristics[8].Notify(Coolant(1100));
-            Assert.Equal(CautionOption.TooHigh, coolant.Caution);
+            Assert.Equal((CautionOption.TooHigh, true), (coolant.Caution, instrument.IsCaution)); // the instrument shows it with the value
             (await Dialog(Strings.CautionAlertTitle)).Click(0);
             host.Box.Characteristics[8].Notify(Coolant(950));
             Assert.False(coolant.IsCaution);
 
-            // in the background it is a notification instead
-            selmelia.Droid.Service.DeviceService.Shared.IsInBackground = true;
+            // the user leaves the app (its activity is paused and stopped): a notification with the chosen sound instead
+            var activity = Resolve<MvvmCross.Platforms.Android.IMvxAndroidCurrentTopActivity>().Activity;
+            activity.MoveToState(1);
             host.Box.Characteristics[8].Notify(Coolant(1100));
             Assert.True(coolant.IsCaution);
-            await Task.Delay(300);
+            await Until(() => Android.App.NotificationManager.Posted.Any(n => n.Title == Strings.CautionServiceAttentionTitle));
+            Assert.Equal("content://media/alarm/2", Android.App.NotificationManager.Posted.Last(n => n.Title == Strings.CautionServiceAttentionTitle).Sound.ToString());
             Assert.DoesNotContain(AndroidX.AppCompat.App.AlertDialog.Showing, d => d.Title == Strings.CautionAlertTitle);
-            selmelia.Droid.Service.DeviceService.Shared.IsInBackground = false;
+            activity.MoveToState(3);
         }
 
         [Fact]
-        public async Task Units_ImperialSaved_LiveValuesConverted()
+        public async Task Units_ImperialSaved_LiveValuesConverted_SensorLimitsShownAndKept()
         {
             using var host = StartHost.Start();
+            var ids = (byte[])host.Box.Characteristics[2].Value.Clone(); // and a high-temperature sensor at 205 °C
+            FakeBox.Bytes(3, (0, 1835009, 3)).CopyTo(ids, 30);
+            host.Box.Characteristics[2].Value = ids;
+            host.Box.Characteristics[8].Value = FakeBox.Bytes(22, (0, 3500, 2), (2, 900, 2), (6, 850, 2), (14, 2050, 2));
             var main = await host.OnboardAsync();
             (await SettingsTab(main)).UnitsSettingsClickCommand.Execute();
             var units = await Screen<UnitSettingsViewModel>();
@@ -215,6 +225,20 @@ namespace selmelia.Tests.Start
             var sensors = Resolve<ISelmeliaBoxService>().CurrentBox.Sensors;
             Assert.Equal("55 mi/mph", sensors.OfType<GpsSpeedSensor>().Single().ValueText);
             Assert.Equal("15 psi", sensors.OfType<Bme280PressureSensor>().Single().ValueText);
+            Assert.Equal("401 °F", sensors.OfType<HighTemperature1Sensor>().Single().ValueText);
+
+            // coolant limits in °F (caution 0..100 °C); leaving the screen keeps them
+            (await SettingsTab(main)).SensorsClickCommand.Execute();
+            var list = await Screen<SensorSettingsViewModel>();
+            await Until(() => list.Items.Any());
+            var coolant = list.Items.Single(s => s.SensorType == SensorTypeOption.CoolantTemperature1);
+            coolant.NavigateToDetailCommand.Execute();
+            var vm = await Screen<SensorSettingsDetailViewModel>();
+            Assert.Equal((356d, 32d, 212d), (vm.ValueMax, vm.CautionMin, vm.CautionMax));
+            await Resolve<MvvmCross.Navigation.IMvxNavigationService>().Close(vm);
+            await Task.Delay(500); // the save on leaving
+            var saved = await Load(r => r.GetSensorAsync(coolant.Id));
+            Assert.Equal((180d, 0d, 100d), (System.Math.Round(saved.MaxValue, 6), System.Math.Round(saved.CautionMin, 6), System.Math.Round(saved.CautionMax, 6)));
         }
 
         [Fact]

@@ -20,9 +20,16 @@ using selmelia.Core.ViewModels;
 using selmelia.Core.ViewModels.Settings;
 using selmelia.Droid.Activities;
 using selmelia.Tests.Core;
+using Xunit;
 
 namespace selmelia.Tests.Start
 {
+    /// <summary>Tests that start the app share static MvvmCross/App state, so they run one at a time.</summary>
+    [CollectionDefinition("Core", DisableParallelization = true)]
+    public class CoreCollection
+    {
+    }
+
     /// <summary>
     /// Starts the app in-process as the console program does (selmelia.Start.Program.Launch: launcher, real Setup and
     /// Droid services, app start) in a fresh temp SELMELIA_DATA_DIR, with the API stand-in started here and a box in reach

@@ -518,20 +518,14 @@ namespace selmelia.Droid.Service
             if (_soundInfos != null)
                 return;
 
-            _ringtoneCursor.MoveToFirst();
             var dictionary = new Dictionary<string, SoundInfo>();
             if (_ringtoneCursor == null)
                 return;
 
             var columnsName = _ringtoneCursor.GetColumnNames();
 
-            while (_ringtoneCursor.MoveToNext())
+            for (var hasRow = _ringtoneCursor.MoveToFirst(); hasRow; hasRow = _ringtoneCursor.MoveToNext())
             {
-                if (_ringtoneCursor.IsLast)
-                {
-                    break;
-                }
-
                 if (_ringtoneCursor.GetColumnIndex(columnsName[1]) != -1 && _ringtoneCursor.GetColumnIndex(columnsName[2]) != -1)
                 {
                     var soundName = _ringtoneCursor.GetString(_ringtoneCursor.GetColumnIndex(columnsName[1]));

@@ -68,6 +68,8 @@ namespace selmelia.Core.Extensions
                 case SensorTypeOption.OutletWaterTemperature:
                 case SensorTypeOption.FuelTemperature:
                 case SensorTypeOption.IntakeAirTemperature:
+                case SensorTypeOption.RearBrakeTemperature:
+                case SensorTypeOption.FrontBrakeTemperature:
                     return GradCelsiusToFahrenheit(value);
 
                 case SensorTypeOption.DynamicPressure:
@@ -106,6 +108,8 @@ namespace selmelia.Core.Extensions
                 case SensorTypeOption.OutletWaterTemperature:
                 case SensorTypeOption.FuelTemperature:
                 case SensorTypeOption.IntakeAirTemperature:
+                case SensorTypeOption.RearBrakeTemperature:
+                case SensorTypeOption.FrontBrakeTemperature:
                     return FahrenheitToGradCelsius(value);
 
                 case SensorTypeOption.DynamicPressure:

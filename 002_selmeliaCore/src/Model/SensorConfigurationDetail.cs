@@ -134,7 +134,7 @@ namespace selmelia.Core.Model
             ValuesMinRange = valuesMinRange ?? (valuesStepValue * 10);
             CautionStepValue = cautionStepValue;
             // When the minimum caution range is left out, it defaults to ten caution steps. For
-            // Rotation this is 10 × 10 = 100.
+            // Temperature this is 10 × 10 = 100.
             CautionMinRange = cautionMinRange ?? (cautionStepValue * 10);
             CountFrictionDigest = countFrictionDigest;
         }

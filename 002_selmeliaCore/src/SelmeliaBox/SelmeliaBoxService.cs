@@ -180,6 +180,7 @@ namespace selmelia.Core.SelmeliaBox
       if (bluetoothBox is null)
         throw new ArgumentNullException(nameof(bluetoothBox));
 
+      await InitializeService();
       if (await Setup(viewModel, bluetoothBox, vehicleId))
         return;
 

@@ -625,8 +625,7 @@ namespace selmelia.Core.ViewModels
             TotalParts = outOf;
             CurrentSpeed = currentSpeedBytesPerSecond;
             AvgSpeed = avgSpeedBytesPerSecond;
-            // _partsCompleted is never incremented here, so TotalProgress is progress/100 divided
-            // by the part count. Example: 50% with 2 parts gives 0.25.
+            _partsCompleted = forPart - 1;
             TotalProgress = (_partsCompleted + progress / 100f) / _firmware.Parts;
 
             // Parts before the last, and a single-part image, fill the first _firstPartRatio of

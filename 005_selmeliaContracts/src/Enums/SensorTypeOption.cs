@@ -15,7 +15,7 @@ namespace selmelia.Contracts.Enums
         MurphyPressure = 1,
         Rpm = MurphyPressure, RPM = MurphyPressure, RPMAnalog = MurphyPressure, RPMDigital = MurphyPressure,
         MpuPressure = MurphyPressure, VehicleRev = MurphyPressure, VehicleSensor = MurphyPressure,
-        IgnitionKWComparer = MurphyPressure, EngineRotationsSensorTracker = MurphyPressure,
+        IgnitionKWComparer = MurphyPressure,
 
         [EnumSensorTypeOptions(CategorySensorTypeOption.Temperature)]
         TempFromThermistor = 2,
@@ -149,6 +149,7 @@ namespace selmelia.Contracts.Enums
         Gsm,
         Sd,
         Power,
+        EngineRotationsSensorTracker,
 
         TO_VehicleSpeedBike = 70,
         TO_EngineHour,

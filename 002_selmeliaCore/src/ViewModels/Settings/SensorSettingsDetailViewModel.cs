@@ -436,10 +436,12 @@ namespace selmelia.Core.ViewModels.Settings
                 // string such as "F1".
                 ThumbTextFormat = $"F{configuration.CountFrictionDigest}";
 
-                ValuesStepValue = (float)configuration.ValuesStepValue.ToOtherIfNeeded(SensorType);
-                CautionStepValue = (float)configuration.CautionStepValue.ToOtherIfNeeded(SensorType);
-                ValuesMinRange = (float)configuration.ValuesMinRange.ToOtherIfNeeded(SensorType);
-                CautionMinRange = (float)configuration.CautionMinRange.ToOtherIfNeeded(SensorType);
+                // Steps and ranges are differences, so the unit's zero point is taken off.
+                double Difference(double value) => value.ToOtherIfNeeded(SensorType) - 0d.ToOtherIfNeeded(SensorType);
+                ValuesStepValue = (float)Difference(configuration.ValuesStepValue);
+                CautionStepValue = (float)Difference(configuration.CautionStepValue);
+                ValuesMinRange = (float)Difference(configuration.ValuesMinRange);
+                CautionMinRange = (float)Difference(configuration.CautionMinRange);
 
                 var increment = configuration.IncrementLowRange;
                 // This widens the slider lower bound by whole increments toward MinMeasurement
@@ -556,8 +558,8 @@ namespace selmelia.Core.ViewModels.Settings
                 ValueMin = sensorConfig.MinValue.ToOtherIfNeeded(SensorType);
                 // A missing caution bound falls back to the value bound, and the band is kept
                 // inside the value range.
-                CautionMin = Math.Max(sensorConfig.MinValue,sensorConfig.CautionMin ?? sensorConfig.MinValue).ToOtherIfNeeded(SensorType);
                 CautionMax = Math.Min(sensorConfig.MaxValue,sensorConfig.CautionMax ?? sensorConfig.MaxValue).ToOtherIfNeeded(SensorType);
+                CautionMin = Math.Max(sensorConfig.MinValue,sensorConfig.CautionMin ?? sensorConfig.MinValue).ToOtherIfNeeded(SensorType);
                 SensorNamedByUser = string.Empty;
             }
             await _syncService.SyncAsync();

@@ -7,6 +7,7 @@ using EntityFrameworkCore.DbContextScope;
 using selmelia.Contracts.Enums;
 using selmelia.Core.Alerts;
 using selmelia.Core.Alerts.Contracts;
+using selmelia.Core.Contracts;
 using selmelia.Core.Extensions;
 using selmelia.Core.Helpers;
 using selmelia.Core.SelmeliaBox.Contracts;
@@ -34,6 +35,7 @@ namespace selmelia.Core.ViewModels.Vehicle
         private readonly IAlertService _alertService;
         private readonly ISyncService _syncService;
         private readonly ISelmeliaApiService _selmeliaApiService;
+        private readonly IMakesService _makesService;
         private IMvxCommand _deleteCommand;
         private bool isAdd;
         private List<Model.Vehicle.Make> makes;
@@ -70,7 +72,8 @@ namespace selmelia.Core.ViewModels.Vehicle
             ISelmeliaBoxService selmeliaBoxService,
             IAlertService alertService,
             ISyncService syncService,
-            ISelmeliaApiService selmeliaApiService)
+            ISelmeliaApiService selmeliaApiService,
+            IMakesService makesService)
         {
             _scopeFactory = scopeFactory;
             _vehicleDataRepository = vehicleDataRepository;
@@ -78,6 +81,7 @@ namespace selmelia.Core.ViewModels.Vehicle
             _alertService = alertService;
             _syncService = syncService;
             _selmeliaApiService = selmeliaApiService;
+            _makesService = makesService;
 
             SaveCommand = new MvxAsyncCommand(SaveAsync);
             CancelCommand = new MvxAsyncCommand(CancelAsync);
@@ -153,9 +157,8 @@ namespace selmelia.Core.ViewModels.Vehicle
                 
                 SetMakeSuggestionsEmpty();
 
-                // Case-insensitive substring match against the makes list. The list is replaced
-                // with an empty one in Initialize and is never filled here, so the result stays
-                // empty unless makes gets populated.
+                // Case-insensitive substring match against the makes list, which Initialize fills
+                // from the stored makes.
                 var filteredMakes = makes.Where(m => m.Name.ToUpper().Contains(makeTextHint.ToUpper())).ToList();
 
                 if (filteredMakes.Any())
@@ -430,8 +433,9 @@ namespace selmelia.Core.ViewModels.Vehicle
         /// </summary>
         public override async Task Initialize()
         {
-            this.makes = new List<Model.Vehicle.Make>();
-            this.models = new List<Model.Vehicle.Model>();
+            var storedMakes = await _makesService.ListMakes();
+            this.makes = storedMakes.Select(m => new Model.Vehicle.Make { Name = m.Name }).ToList();
+            this.models = storedMakes.SelectMany(m => m.Models).Select(m => new Model.Vehicle.Model { Name = m.Name }).ToList();
 
             using (_scopeFactory.CreateReadOnly())
             {

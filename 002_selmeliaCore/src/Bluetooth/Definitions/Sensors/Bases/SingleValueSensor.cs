@@ -177,9 +177,9 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors.Bases
                 Value = null;
             }
 
-            ValueChanged?.Invoke(this, System.EventArgs.Empty);
-
             UpdateIsCaution();
+
+            ValueChanged?.Invoke(this, System.EventArgs.Empty);
         }
 
         #endregion
