@@ -225,20 +225,21 @@ namespace Android.App
         /// each followed by the application's registered lifecycle callbacks.</summary>
         public void MoveToState(int state)
         {
-            var callbacks = Application.LifecycleCallbacks;
+            // Read at each step: a callback registered in OnCreate hears that activity's later steps.
+            void Tell(Action<Application.IActivityLifecycleCallbacks> step) => Application.LifecycleCallbacks.ForEach(step);
             while (LifecycleState < state)
                 switch (++LifecycleState)
                 {
-                    case 1: OnCreate(null); callbacks.ForEach(c => c.OnActivityCreated(this, null)); break;
-                    case 2: OnStart(); callbacks.ForEach(c => c.OnActivityStarted(this)); break;
-                    default: OnResume(); callbacks.ForEach(c => c.OnActivityResumed(this)); break;
+                    case 1: OnCreate(null); Tell(c => c.OnActivityCreated(this, null)); break;
+                    case 2: OnStart(); Tell(c => c.OnActivityStarted(this)); break;
+                    default: OnResume(); Tell(c => c.OnActivityResumed(this)); break;
                 }
             while (LifecycleState > state)
                 switch (LifecycleState--)
                 {
-                    case 3: OnPause(); callbacks.ForEach(c => c.OnActivityPaused(this)); break;
-                    case 2: OnStop(); callbacks.ForEach(c => c.OnActivityStopped(this)); break;
-                    default: OnDestroy(); callbacks.ForEach(c => c.OnActivityDestroyed(this)); break;
+                    case 3: OnPause(); Tell(c => c.OnActivityPaused(this)); break;
+                    case 2: OnStop(); Tell(c => c.OnActivityStopped(this)); break;
+                    default: OnDestroy(); Tell(c => c.OnActivityDestroyed(this)); break;
                 }
         }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }

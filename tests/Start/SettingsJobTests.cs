@@ -29,6 +29,15 @@ namespace selmelia.Tests.Start
             return await Screen<AppSettings_ViewModel>();
         }
 
+        /// <summary>Settings → sensors, the list loaded: the coolant sensor's entry.</summary>
+        private static async Task<SensorSettingTeaserViewModel> CoolantSetting(MainViewModel main)
+        {
+            (await SettingsTab(main)).SensorsClickCommand.Execute();
+            var list = await Screen<SensorSettingsViewModel>();
+            await Until(() => list.Items.Any());
+            return list.Items.Single(s => s.SensorType == SensorTypeOption.CoolantTemperature1);
+        }
+
         private static async Task<T> Load<T>(System.Func<IVehicleDataRepository, Task<T>> load)
         {
             using (Resolve<IDbContextScopeFactory>().CreateReadOnly())
@@ -125,11 +134,7 @@ namespace selmelia.Tests.Start
         public async Task SensorSettings_ListDetailSavedResetDeleted()
         {
             using var host = StartHost.Start();
-            var main = await host.OnboardAsync();
-            (await SettingsTab(main)).SensorsClickCommand.Execute();
-            var list = await Screen<SensorSettingsViewModel>();
-            await Until(() => list.Items.Any());
-            var coolant = list.Items.Single(s => s.SensorType == SensorTypeOption.CoolantTemperature1);
+            var coolant = await CoolantSetting(await host.OnboardAsync());
 
             coolant.NavigateToDetailCommand.Execute();
             var vm = await Screen<SensorSettingsDetailViewModel>();
@@ -228,10 +233,7 @@ namespace selmelia.Tests.Start
             Assert.Equal("401 °F", sensors.OfType<HighTemperature1Sensor>().Single().ValueText);
 
             // coolant limits in °F (caution 0..100 °C); leaving the screen keeps them
-            (await SettingsTab(main)).SensorsClickCommand.Execute();
-            var list = await Screen<SensorSettingsViewModel>();
-            await Until(() => list.Items.Any());
-            var coolant = list.Items.Single(s => s.SensorType == SensorTypeOption.CoolantTemperature1);
+            var coolant = await CoolantSetting(main);
             coolant.NavigateToDetailCommand.Execute();
             var vm = await Screen<SensorSettingsDetailViewModel>();
             Assert.Equal((356d, 32d, 212d), (vm.ValueMax, vm.CautionMin, vm.CautionMax));
