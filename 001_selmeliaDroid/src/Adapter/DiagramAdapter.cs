@@ -15,9 +15,6 @@ namespace selmelia.Droid.Adapter
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
-            // Removes all current children of the parent, without a layout request, before each
-            // holder is made.
-            parent.RemoveAllViewsInLayout();
             var itemBindingContext = new MvxAndroidBindingContext(parent.Context, BindingContext.LayoutInflaterHolder);
 
             // Holders wrap a code-built DiagramLayout; viewType is not used.
