@@ -108,9 +108,8 @@ namespace selmelia.Droid.Adapter.ViewHolder
                 {
                     _titleTextView.Visibility = ViewStates.Gone;
                     _subTitleTextView.SetTypeface(null, TypefaceStyle.Bold);
-                    // GetDimension returns pixels, yet it is passed as a dip size, so the result
-                    // scales by density a second time.
-                    _subTitleTextView.SetTextSize(ComplexUnitType.Dip, (int)_context.Resources.GetDimension(Resource.Dimension.normalTextSize));
+                    // GetDimension returns pixels, so the size is passed as a pixel size.
+                    _subTitleTextView.SetTextSize(ComplexUnitType.Px, (int)_context.Resources.GetDimension(Resource.Dimension.normalTextSize));
                 }
                 else
                 {
