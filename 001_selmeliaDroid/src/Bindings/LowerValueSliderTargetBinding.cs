@@ -11,7 +11,7 @@ namespace selmelia.Droid.Bindings
     public class LowerValueSliderTargetBinding
         : MvxTargetBinding<RangeSliderControl, double>
     {
-        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
+        public override MvxBindingMode DefaultMode => MvxBindingMode.TwoWay;
 
         public LowerValueSliderTargetBinding(RangeSliderControl target) : base(target)
         {
