@@ -35,7 +35,7 @@ namespace selmelia.Droid.Bindings
 
         private void OnClick(object sender, EventArgs e)
         {
-            command.Execute();
+            command?.Execute();
         }
 
         protected override void Dispose(bool isDisposing)
