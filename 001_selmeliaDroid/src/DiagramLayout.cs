@@ -216,11 +216,12 @@ namespace selmelia.Droid
         }
 
         /// <summary>
-        /// Unlike the other constructors, this one does not call InitDiagramLayout, so no axes,
-        /// modifiers or gestures are set up when it is used.
+        /// Used when inflating from XML; like the other constructors, it calls InitDiagramLayout
+        /// to set up axes, modifiers and gestures.
         /// </summary>
         public DiagramLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            InitDiagramLayout();
         }
 
         public DiagramLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -244,7 +245,7 @@ namespace selmelia.Droid
             fastLineRenderableSeries.YAxisId = dataSerie.YAxisId;
             // AcceptsUnsortedData lets entries arrive out of time order, for example after
             // RemoveLastEntryFromDataSeries replaces a point.
-            var dataSeries = new XyDataSeries<DateTime, double> { SeriesName = dataSerie.Name, AcceptsUnsortedData = true };
+            var dataSeries = new XyDataSeries<DateTime, double> { SeriesName = dataSerie.Name, AcceptsUnsortedData = true, FifoCapacity = _fifoCapacity };
             fastLineRenderableSeries.DataSeries = dataSeries;
             return fastLineRenderableSeries;
         }

@@ -97,6 +97,7 @@ namespace SciChart.Charting.Model.DataSeries
         public bool AcceptsUnsortedData { get; set; }
         public int Count => _x.Count;
         public Java.Lang.Object XMax => _x.Count == 0 ? null : _x.Max() is DateTime d ? new Java.Util.Date(new DateTimeOffset(d.ToUniversalTime()).ToUnixTimeMilliseconds()) : null;
+        public Java.Lang.Integer FifoCapacity { get; set; }
         public void Append(TX x, TY y) { _x.Add(x); _y.Add(y); }
         public void Append(IEnumerable<TX> x, IEnumerable<TY> y) { _x.AddRange(x); _y.AddRange(y); }
         public void RemoveAt(int index) { _x.RemoveAt(index); _y.RemoveAt(index); }
