@@ -27,6 +27,7 @@ namespace Android.Gms.Maps
     {
         public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(latLng, zoom);
         public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int width, int height, int padding) => new CameraUpdate(bounds.Center, 0);
+        public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate(bounds.Center, 0);
     }
     public sealed class UiSettings : Java.Lang.Object { public bool MapToolbarEnabled { get; set; } }
     public sealed class Projection : Java.Lang.Object { public VisibleRegion VisibleRegion { get; internal set; } = new VisibleRegion(); }

@@ -31,8 +31,8 @@ namespace selmelia.Droid.Extensions
                 }
                 else
                 {
-                    // Width, height and padding are all 0 here.
-                    map.AnimateCamera(CameraUpdateFactory.NewLatLngBounds(bounds, 0, 0, 0));
+                    // Padding is 0 here.
+                    map.AnimateCamera(CameraUpdateFactory.NewLatLngBounds(bounds, 0));
                 }
             }
         }
