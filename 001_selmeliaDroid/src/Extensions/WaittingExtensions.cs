@@ -109,21 +109,21 @@ namespace selmelia.Droid.Extensions
                Hidden = true;
                return;
             }
+            // Sets the current text straight away, since the subscription only reports later
+            // changes.
+            UpdateText();
+
             Hidden = false;
             
             // The weak subscription stays alive only while _textChangedDisposable is held, so the
             // field must keep the reference.
             _textChangedDisposable = Model.WeakSubscribe(()=>Model.Text,mv);
 
-            // Sets the current text straight away, since the subscription only reports later
-            // changes.
-            UpdateText();
-
         }
         private void UpdateText()
         {
            
-            _dialog.SetMessage(Model?.Text);
+            _dialog.SetMessage(Model?.Text ?? string.Empty);
         }
 
         private void mv(object sender, System.ComponentModel.PropertyChangedEventArgs args)
