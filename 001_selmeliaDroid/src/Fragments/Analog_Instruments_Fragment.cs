@@ -182,11 +182,16 @@ namespace selmelia.Droid.Fragments
             // Let's wait until the sizes are available... Double OnCreateView Check
             if (_orientation == Orientation.Portrait)
             {
-                // When the size is not known yet, the container stays empty and no subscription is
-                // made here.
+                // When the size is not known yet, the container stays empty until
+                // OnGlobalLayoutSizeMessage builds the layout.
                 if (MainView.PortraitSize.Item1 != -1)
                 {
                     _container.AddView(SetInstrumentFragmentPortrait1To2());
+                }
+                else
+                {
+                    _onGlobalLayoutSizeMessageToken?.Dispose();
+                    _onGlobalLayoutSizeMessageToken = App.Messenger.Subscribe<OnGlobalLayoutSizeMessage>(OnGlobalLayoutSizeMessage);
                 }
             }
             else if (_orientation == Orientation.Landscape)
@@ -194,6 +199,11 @@ namespace selmelia.Droid.Fragments
                 if (MainView.LandscapeSize.Item1 != -1)
                 {
                     _container.AddView(SetInstrumentFragmentLandscape());
+                }
+                else
+                {
+                    _onGlobalLayoutSizeMessageToken?.Dispose();
+                    _onGlobalLayoutSizeMessageToken = App.Messenger.Subscribe<OnGlobalLayoutSizeMessage>(OnGlobalLayoutSizeMessage);
                 }
             }
 
@@ -368,7 +378,7 @@ namespace selmelia.Droid.Fragments
                 return;
             }
 
-            if (View != null)
+            if (View != null && _viewPageranalogLandscape != null)
             {
                 _viewPageranalogLandscape.CurrentItem = Core.Helpers.Settings.LiveInstrumentsLandscapePosition;
             }
