@@ -36,8 +36,7 @@ namespace selmelia.Droid.Fragments
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			// Inflate below attaches the layout to container, so any views already in it are
-			// cleared first.
+			// Any views already in container are cleared first.
 			container.RemoveAllViewsInLayout();
 			base.OnCreateView(inflater, container, savedInstanceState);
 
@@ -49,9 +48,9 @@ namespace selmelia.Droid.Fragments
 			var layoutInflater = LayoutInflater.From(Context);
 			if (layoutInflater != null)
 			{
-				// With a non-null root, Inflate attaches the layout and returns the root. So view
-				// is container, and the lookup below searches within it.
-				view = layoutInflater.Inflate(Resource.Layout.activity_cards, container);
+				// With attachToRoot false, Inflate returns the layout's own root without attaching
+				// it, and the lookup below searches within it.
+				view = layoutInflater.Inflate(Resource.Layout.activity_cards, container, false);
 
 				cards = view.FindViewById<MvxRecyclerView>(Resource.Id.cards);
 
