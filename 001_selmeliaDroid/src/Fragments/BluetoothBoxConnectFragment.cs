@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -11,6 +12,7 @@ using selmelia.Droid.Extensions;
 using selmelia.Droid.Infrastructure;
 using MvvmCross.Base;
 using MvvmCross.Binding.BindingContext;
+using MvvmCross.Converters;
 using MvvmCross.Droid.Support.V7.RecyclerView;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 
@@ -85,8 +87,9 @@ namespace selmelia.Droid.Fragments
 
             set.Bind(_waitingModel).To(vm => vm.WaitingModel);
 
-            // All three visibility bindings share one flag and converter, so the no-box hint and
-            // the box list switch together when the list fills or empties.
+            // All three visibility bindings share one flag, true while no box is found; the box
+            // list uses the inverted converter, so the hint and the list swap when the list fills
+            // or empties.
             set.Bind(noBoxAvailableContainer).For(v => v.Visibility)
                 .To(vm => vm.BoxesListIsFilled).WithConversion(Converters.BoolToVisibilityStatesConverter);
 
@@ -94,7 +97,7 @@ namespace selmelia.Droid.Fragments
                 .To(vm => vm.BoxesListIsFilled).WithConversion(Converters.BoolToVisibilityStatesConverter);
 
             set.Bind(boxListContainer).For(v => v.Visibility)
-                .To(vm => vm.BoxesListIsFilled).WithConversion(Converters.BoolToVisibilityStatesConverter);
+                .To(vm => vm.BoxesListIsFilled).WithConversion(new InvertedBoolToVisibilityConverter());
 
             // Alpha only dims the scan button during a scan; clicks still reach ScanCommand.
             set.Bind(scanBtn).For(x => x.Alpha).To(x => x.IsNotScanning).WithConversion(Converters.BoolToAlpahValueConverter);
@@ -112,6 +115,14 @@ namespace selmelia.Droid.Fragments
         private void BoxConnectButtonLeftOnClick(object sender, EventArgs e)
         {
             _waitingModel.Hidden = false;
+        }
+
+        private class InvertedBoolToVisibilityConverter : MvxValueConverter<bool, ViewStates>
+        {
+            protected override ViewStates Convert(bool value, Type targetType, object parameter, CultureInfo culture)
+            {
+                return value ? ViewStates.Gone : ViewStates.Visible;
+            }
         }
         
         public override void OnDestroyView()
