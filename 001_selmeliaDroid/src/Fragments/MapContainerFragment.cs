@@ -184,14 +184,15 @@ namespace selmelia.Droid.Fragments
 
             _animFadeIn1500 = AnimationUtils.LoadAnimation(_container.Context, Resource.Animation.fade_in_1500);
 
-            // If inflation throws, _view keeps whatever it held before, and the FindViewById calls
-            // below run against that view.
+            // If inflation throws, the offline map is not built and the FindViewById calls below
+            // are skipped.
             try
             {
                 _view = (ViewGroup) this.BindingInflate(Resource.Layout.FragmentMap, _container);
             }
             catch (System.Exception)
             {
+                return;
             }
 
             _overLay = _view.FindViewById<View>(Resource.Id.overlay);
@@ -387,11 +388,6 @@ namespace selmelia.Droid.Fragments
                 // not move the camera.
                 if (!_coordinate.Equals(DefaultCoordinate))
                 {
-                    if (ShouldFollowPin)
-                    {
-                        UpdateCamera(_coordinate);
-                    }
-
                     if (_isMapReady)
                     {
                         UpdatePathOnce(_coordinate);
@@ -402,6 +398,11 @@ namespace selmelia.Droid.Fragments
                         {
                             _isFirstPathUpdate = true;
                         }
+                    }
+
+                    if (ShouldFollowPin)
+                    {
+                        UpdateCamera(_coordinate);
                     }
                 }
             }
