@@ -40,8 +40,8 @@ namespace selmelia.Droid.Fragments.Settings
 
 		public SettingsDashboardFragment() : base()
 		{
-			// The client is created once per fragment instance, not per view, so OnDestroyView
-			// disposing and nulling it leaves a recreated view with a null client.
+			// The client is created once per fragment instance; OnCreateView creates a new one
+			// when OnDestroyView has disposed and nulled it.
 			_selmeliaWebViewClient = new SelmeliaWebViewClient();
 		}
 
@@ -72,6 +72,10 @@ namespace selmelia.Droid.Fragments.Settings
 
 			// The client has to be set before the binding applies, since applying the binding can
 			// start the first load.
+			if (_selmeliaWebViewClient == null)
+			{
+				_selmeliaWebViewClient = new SelmeliaWebViewClient();
+			}
 			_webViewDashboard.SetWebViewClient(_selmeliaWebViewClient);
 			_webViewDashboard.Settings.JavaScriptEnabled = true;
 			_webViewDashboard.Settings.DomStorageEnabled = true;
@@ -139,8 +143,8 @@ namespace selmelia.Droid.Fragments.Settings
 				_forwardButton = null;
 			}
 
-			// Guarded because the client is nulled after the first destroy and never recreated by
-			// OnCreateView.
+			// Guarded because the client is nulled after a destroy until OnCreateView recreates
+			// it.
 			if (_selmeliaWebViewClient != null)
 			{
 				_selmeliaWebViewClient.Dispose();
