@@ -15,6 +15,7 @@ namespace selmelia.Droid.Helpers
     public class CustomFilledRecyclerView : MvxRecyclerView
     {
         private View _emptyView;
+        private CustomAdapterDataObserver _customDataObserver;
 
         public CustomFilledRecyclerView(System.IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
         {
@@ -55,14 +56,14 @@ namespace selmelia.Droid.Helpers
         {
             RecyclerView.Adapter oldAdapter = GetAdapter();
             base.SetAdapter(adapter);
-            CustomAdapterDataObserver customDataObserver = new CustomAdapterDataObserver(this);
-            if (oldAdapter != null)
+            if (oldAdapter != null && _customDataObserver != null)
             {
-                oldAdapter.UnregisterAdapterDataObserver(customDataObserver);
+                oldAdapter.UnregisterAdapterDataObserver(_customDataObserver);
             }
+            _customDataObserver = new CustomAdapterDataObserver(this);
             if (adapter != null)
             {
-                adapter.RegisterAdapterDataObserver(customDataObserver);
+                adapter.RegisterAdapterDataObserver(_customDataObserver);
             }
         }
 
