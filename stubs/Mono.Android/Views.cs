@@ -108,7 +108,8 @@ namespace Android.Views
         public interface IOnTouchListener : IJavaObject { bool OnTouch(View v, MotionEvent e); }
         public class TouchEventArgs : EventArgs
         {
-            public TouchEventArgs(bool handled, MotionEvent e) { }
+            public TouchEventArgs(bool handled, MotionEvent e) => Event = e;
+            public MotionEvent Event { get; }
         }
         public class FocusChangeEventArgs : EventArgs
         {

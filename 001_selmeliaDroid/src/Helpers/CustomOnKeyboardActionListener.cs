@@ -146,6 +146,7 @@ namespace selmelia.Droid.Helpers
             var edittext = (EditText)sender;
             var inType = edittext.InputType; // Backup the input type
             edittext.InputType = InputTypes.Null; // Disable standard keyboard
+            edittext.OnTouchEvent(e.Event); // Let the field handle the touch
             edittext.InputType = inType; // Restore input type
         }
 
