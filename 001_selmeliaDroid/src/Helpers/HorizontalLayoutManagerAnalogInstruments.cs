@@ -39,8 +39,8 @@ namespace selmelia.Droid.Helpers
 
         public override void SmoothScrollToPosition(RecyclerView recyclerView, RecyclerView.State state, int position)
         {
-            // The target is moved back by 20. For example, position 25 scrolls to 5.
-            base.SmoothScrollToPosition(recyclerView, state, position - 20);
+            // The target is moved back by 20, but not below 0. For example, position 25 scrolls to 5.
+            base.SmoothScrollToPosition(recyclerView, state, System.Math.Max(0, position - 20));
         }
     }
 }
