@@ -66,15 +66,14 @@ namespace selmelia.Droid.Service
         }
 
         /// <summary>
-        /// SdkInt's enum name (for example "P") is not a numeric version string, so constructing
-        /// Version from it can throw for named levels.
+        /// SdkInt's numeric API level is used as the major part, with 0 as the minor part.
         /// </summary>
         public Version CurrentBsVersion
         {
             get
             {
-                var result = Build.VERSION.SdkInt.ToString();
-                var version = new Version(result);
+                var result = (int)Build.VERSION.SdkInt;
+                var version = new Version(result, 0);
                 return version;
             }
         }
