@@ -37,13 +37,18 @@ namespace selmelia.Droid.Service
         string _message;
         string _tag;
 
-        // GetNotification is null for data-only messages, so those would throw here. The fields
+        // GetNotification is null for data-only messages, so those are skipped here. The fields
         // are overwritten per message and read immediately after.
         public override void OnMessageReceived(RemoteMessage message)
         {
-            _title = message.GetNotification().Title;
-            _message = message.GetNotification().Body;
-            _tag = message.GetNotification().Tag;
+            var notification = message.GetNotification();
+            if (notification == null)
+            {
+                return;
+            }
+            _title = notification.Title;
+            _message = notification.Body;
+            _tag = notification.Tag;
 
             Core.App.Log.Trace("Push notification with tag: " + _tag);
 
@@ -132,15 +137,15 @@ namespace selmelia.Droid.Service
 
         public override void OnMessageReceived(RemoteMessage message)
         {
-            _title = message.GetNotification().Title;
-            _message = message.GetNotification().Body;
-            _tag = message.GetNotification().Tag;
+            _title = message.GetNotification()?.Title;
+            _message = message.GetNotification()?.Body;
+            _tag = message.GetNotification()?.Tag;
             var topActivity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
             
 
-            // Throws if no activity is on top, because Activity is null while the app is
+            // False if no activity is on top, because Activity is null while the app is
             // backgrounded.
-            bool topIsMainView = topActivity.Activity.GetType() == typeof(MainView);
+            bool topIsMainView = topActivity.Activity?.GetType() == typeof(MainView);
 
             if(TAG.Equals(_tag) && topIsMainView)
             {
