@@ -110,9 +110,8 @@ namespace selmelia.Core.Bluetooth
             var characteristic = await GetCharacteristic(definition, token);
             if (characteristic == null) return default;
 
-            // A value already cached on the characteristic is reused without a new read. Only an
-            // empty or missing value triggers a read from the device.
-            if (characteristic.Value == null || !characteristic.Value.Any()) await characteristic.ReadAsync(token);
+            // Every call reads the current value from the device.
+            await characteristic.ReadAsync(token);
 
             // The reader decodes from characteristic.Value, so it must run after the read above.
             return reader(definition, characteristic);
