@@ -207,6 +207,12 @@ namespace selmelia.Tests.Start
             Assert.Equal("content://media/alarm/2", Android.App.NotificationManager.Posted.Last(n => n.Title == Strings.CautionServiceAttentionTitle).Sound.ToString());
             Assert.DoesNotContain(AndroidX.AppCompat.App.AlertDialog.Showing, d => d.Title == Strings.CautionAlertTitle);
             activity.MoveToState(3);
+
+            // a jump of more than 30 °C waits a second; a reading back at 110 °C before then drops it
+            host.Box.Characteristics[8].Notify(Coolant(1500));
+            host.Box.Characteristics[8].Notify(Coolant(1100));
+            await Task.Delay(1300);
+            Assert.Equal(110, coolant.Value);
         }
 
         [Fact]

@@ -146,7 +146,10 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors.Bases
         private void SetRawValue(int? value, bool force = false)
         {
             if (Equals(_rawValue, value))
+            {
+                CancelDelayRawValue();
                 return;
+            }
 
             if (value != null)
             {
