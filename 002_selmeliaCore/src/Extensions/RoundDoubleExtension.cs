@@ -19,6 +19,8 @@ namespace selmelia.Core.Extensions
 
             // For precision -2 the step is 100. Then 1234 becomes 1284, minus 84, which is 1200.
             // Likewise 1250 becomes 1300.
+            if (value < 0)
+                return -(-value).Round(precision);
             precision = (int)Math.Pow(10, Math.Abs(precision));
             value += 5 * (float)precision / 10; // .5 is unnecessary
             return Math.Round(value - (value % precision), 0, MidpointRounding.AwayFromZero);
