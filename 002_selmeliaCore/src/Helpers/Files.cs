@@ -7,8 +7,8 @@ namespace selmelia.Core.Helpers
     public static class Files
     {
         /// <summary>
-        /// The destination is opened read-write without truncation, so a longer existing file keeps
-        /// its trailing bytes.
+        /// The destination is opened read-write and truncated before copying, so a longer existing
+        /// file keeps none of its trailing bytes.
         /// </summary>
         public static async Task Copy(IFile source, IFile destination)
         {
@@ -18,6 +18,7 @@ namespace selmelia.Core.Helpers
                 using (var destinationStream = await destination.OpenAsync(PCLStorage.FileAccess.ReadAndWrite)
                     .ConfigureAwait(false))
                 {
+                    destinationStream.SetLength(0);
                     await Copy(sourceStream, destinationStream)
                         .ConfigureAwait(false);
                 }
