@@ -50,15 +50,15 @@ namespace selmelia.Core.Helpers
 
         public static SensorTypeOption? SelectedSensorInBigCollection
         {
-            // Unlike CurrentVehicleId, -1 is not mapped back to null; an unset value comes back as
-            // (SensorTypeOption)-1, never null.
-            get => (SensorTypeOption?)AppSettings.GetValueOrDefault("SelectedSensorInBigCollection", -1);
+            // Like CurrentVehicleId, -1 is mapped back to null; an unset value comes back as
+            // null.
+            get => AppSettings.GetValueOrDefault("SelectedSensorInBigCollection", -1) is var v && v != -1 ? (SensorTypeOption)v : (SensorTypeOption?)null;
             set => AppSettings.AddOrUpdateValue("SelectedSensorInBigCollection", (int?)value ?? -1);
         }
 
         public static SensorTypeOption? SelectedSensorInSmallCollection
         {
-            get => (SensorTypeOption?)AppSettings.GetValueOrDefault("SelectedSensorInSmallCollection", -1);
+            get => AppSettings.GetValueOrDefault("SelectedSensorInSmallCollection", -1) is var v && v != -1 ? (SensorTypeOption)v : (SensorTypeOption?)null;
             set => AppSettings.AddOrUpdateValue("SelectedSensorInSmallCollection", (int?)value ?? -1);
         }
 
