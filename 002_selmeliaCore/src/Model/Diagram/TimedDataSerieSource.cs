@@ -110,6 +110,7 @@ namespace selmelia.Core.Model.Diagram
 
         public void Dispose()
         {
+            _tokenSource?.Cancel();
             _tokenSource?.Dispose();
         }
     }
