@@ -123,7 +123,7 @@ namespace selmelia.Core.SelmeliaBox
           return;
 
         _autoConnectState = value;
-        _messenger.PublishIfSubscribed(new SelmeliaBoxAutoConnectStateChangedMessage(this, SelmeliaBoxAutoConnectState.Connecting));
+        _messenger.PublishIfSubscribed(new SelmeliaBoxAutoConnectStateChangedMessage(this, value));
       }
     }
 
@@ -574,7 +574,7 @@ namespace selmelia.Core.SelmeliaBox
           }
 
           setup = await SetupBox(bluetoothBox, vehicle);
-          Settings.CurrentVehicleId = vehicleId;
+          Settings.CurrentVehicleId = vehicle?.Id ?? vehicleId;
           await scope.SaveChangesAsync();
         }
       }
