@@ -132,13 +132,16 @@ namespace selmelia.Core.SelmeliaBox.SensorValues.Cache
         }
 
         /// <summary>
-        /// Takes a snapshot, then swaps in a fresh queue. An append that lands between these two
-        /// steps is dropped from the new-value list.
+        /// Drains the new-value queue entry by entry. An append that lands while draining is either
+        /// returned now or kept for the next call.
         /// </summary>
         internal List<IValueEntry> GetNewValuesAndMarkAsRead()
         {
-            var newValues = _newValues.ToList();
-            _newValues = new ConcurrentQueue<IValueEntry>();
+            var newValues = new List<IValueEntry>();
+            while (_newValues.TryDequeue(out var entry))
+            {
+                newValues.Add(entry);
+            }
             return newValues;
         }
     }
