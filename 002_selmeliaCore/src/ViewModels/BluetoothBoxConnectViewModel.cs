@@ -107,6 +107,7 @@ namespace selmelia.Core.ViewModels
             // Ble has to be on.
             if (!_bluetoothBoxService.IsOn)
             {
+                IsNotScanning = true;
                 await _alertService.Show<bool>(Alert.CreateInfoAlert(Strings.SelmeliaBoxBleNotActive, Strings.SelmeliaBoxNotActiveMessage));
                 return;
             }
