@@ -92,6 +92,7 @@ namespace selmelia.Core.ViewModels
 
         public void Dispose()
         {
+            _tokenSource?.Cancel();
             _tokenSource?.Dispose();
         }
     }
