@@ -251,6 +251,9 @@ namespace selmelia.Core.ViewModels
             catch (Exception e)
             {
                 _log.Error("DFU Update failed with: " + e.Message);
+                var alert = Alert.CreateErrorAlert(Strings.Error, Strings.AlertBoxNotConnected);
+                await _alertService.Show(alert);
+                await _navigationService.Close(this);
             }
         }
 
