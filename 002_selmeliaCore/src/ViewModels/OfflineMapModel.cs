@@ -166,8 +166,8 @@ namespace selmelia.Core.ViewModels
         }
 
         /// <summary>
-        /// async void because it is started from a property setter; exceptions other than
-        /// ArgumentException in ChangeAlarmSetting are not caught here.
+        /// async void because it is started from a property setter; ChangeAlarmSetting catches
+        /// and logs failures of setting the alarm itself.
         /// </summary>
         private async void HandleChangedAlarmSetting()
         {
@@ -192,7 +192,7 @@ namespace selmelia.Core.ViewModels
                 await _selmeliaBoxService.SetIsAlarmActivated(IsActivated);
                 await _alertService.Show(Alert.CreateInfoAlert(Strings.AlertAlarmNotificationConfirmTitle, string.Format(_isActivated ? Strings.AlertAlarmActivated : Strings.AlertAlarmDeactivated)));
             }
-            catch (System.ArgumentException e)
+            catch (System.Exception e)
             {
                 App.Log.Error(e, "Set alarm failed");
             }
