@@ -127,7 +127,7 @@ namespace selmelia.Core.ViewModels.Settings
             Id = box.Id;
             SerialNumber = box.SerialNumber;
             Name = box.Name;
-            // Shown in local time and written back by MapTo in that form on every save.
+            // Shown in local time and written back by MapTo as UTC on every save.
             LastAccess = box.LastAccess.ToLocalTime();
         }
 
@@ -230,7 +230,7 @@ namespace selmelia.Core.ViewModels.Settings
         {
             box.SerialNumber = SerialNumber;
             box.Name = Name;
-            box.LastAccess = LastAccess;
+            box.LastAccess = LastAccess.ToUniversalTime();
         }
     }
 }
