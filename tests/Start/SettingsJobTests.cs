@@ -146,9 +146,10 @@ namespace selmelia.Tests.Start
             var live = Resolve<ISelmeliaBoxService>().CurrentBox.Sensors.OfType<CoolantTemperature1Sensor>().Single();
             Assert.Equal(95, live.SensorConfig.CautionMax, 6); // the running sensor takes the new limit
 
-            // reset to the factory values
+            // reset to the factory values, also from a minimum above the factory maximum
             coolant.NavigateToDetailCommand.Execute();
             vm = await Screen<SensorSettingsDetailViewModel>();
+            (vm.ValueMax, vm.ValueMin) = (250, 200);
             await ((MvvmCross.Commands.IMvxAsyncCommand)vm.FactorySettingsCommand).ExecuteAsync();
             await ((MvvmCross.Commands.IMvxAsyncCommand)vm.SaveCommand).ExecuteAsync();
             saved = await Load(r => r.GetSensorAsync(coolant.Id));

@@ -556,6 +556,8 @@ namespace selmelia.Core.ViewModels.Settings
                 SensorType = sensorConfig.SensorType;                
                 ValueMax = sensorConfig.MaxValue.ToOtherIfNeeded(SensorType);
                 ValueMin = sensorConfig.MinValue.ToOtherIfNeeded(SensorType);
+                // Assigned again because the first assignment was clamped against the previous minimum.
+                ValueMax = sensorConfig.MaxValue.ToOtherIfNeeded(SensorType);
                 // A missing caution bound falls back to the value bound, and the band is kept
                 // inside the value range.
                 CautionMax = Math.Min(sensorConfig.MaxValue,sensorConfig.CautionMax ?? sensorConfig.MaxValue).ToOtherIfNeeded(SensorType);
