@@ -68,7 +68,7 @@ namespace selmelia.Core.ViewModels.Settings
                     return;
 
                 // On Android, connecting first needs the permission check through the alert
-                // service. If it is refused, the toggle stays on without connecting.
+                // service. If it is refused, the toggle is set back to the actual state.
                 if (_deviceService.Platform == Platform.Android && _isConnectedToBox)
                 {
                     CheckLocationPermission();
@@ -83,7 +83,10 @@ namespace selmelia.Core.ViewModels.Settings
         private async void CheckLocationPermission()
         {
             if (!await _alertService.StartCheckPermission())
+            {
+                UpdateIsConnectedToBox();
                 return;
+            }
 
             HandleChangedConnectionSetting();
         }
