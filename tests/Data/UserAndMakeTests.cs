@@ -30,6 +30,15 @@ namespace selmelia.Tests.Data
                 Assert.Equal("rider@example.org", user.Email);
                 Assert.Equal("token", user.ApiToken);
             }
+
+            // after a logout removed the user, the next one carries nothing of the old one
+            using (var scope = db.ScopeFactory.Create())
+            {
+                await users.RemoveUserAsync();
+                await scope.SaveChangesAsync();
+            }
+            using (db.ScopeFactory.Create())
+                Assert.Null((await users.GetOrCreateUserAsync()).ApiToken);
         }
 
         [Fact]

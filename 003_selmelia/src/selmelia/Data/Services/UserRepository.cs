@@ -10,10 +10,10 @@ namespace selmelia.Data.Services
     public class UserRepository : SelmeliaRepository, IUserRepository
     {
         /// <summary>
-        /// Shared static instance handed to the context when no user exists; every call that
-        /// creates a user adds this same object.
+        /// Fresh default instance handed to the context when no user exists; every call that
+        /// creates a user adds a new object.
         /// </summary>
-        private static readonly User DefaultUser = new User
+        private static User DefaultUser => new User
         {
             Name = "",
             Email = null,
