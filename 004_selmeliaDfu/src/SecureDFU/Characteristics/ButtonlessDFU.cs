@@ -122,7 +122,7 @@ namespace selmelia.Dfu.SecureDFU.Characteristics {
                                  CharacteristicPropertyType.Write | CharacteristicPropertyType.Notify)
                              && Characteristic.Id.Equals(ButtonlessDFU.EXPERIMENTAL_UUID) ||
                              Characteristic.Properties.HasFlag(
-                                 CharacteristicPropertyType.Write | CharacteristicPropertyType.Notify);
+                                 CharacteristicPropertyType.Write | CharacteristicPropertyType.Indicate);
                 return result;
             }
         }
