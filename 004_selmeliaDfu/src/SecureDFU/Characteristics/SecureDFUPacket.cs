@@ -42,8 +42,8 @@ namespace selmelia.Dfu.SecureDFU.Characteristics
         }
 
         /// <summary>
-        /// Splits the init packet into 20 byte writes. A failed write reports an error but the loop
-        /// keeps going, and success is still called at the end.
+        /// Splits the init packet into 20 byte writes. A failed write reports an error and stops
+        /// sending, without calling success.
         /// </summary>
         internal async void SendInitPacket(byte[] data, Callback success, ErrorCallback report)
         {
@@ -65,6 +65,7 @@ namespace selmelia.Dfu.SecureDFU.Characteristics
                 if (!await _characteristic.WriteAsync(packet))
                 {
                     report(DFUError.FileInvalid, "INITPACKET FAILED");
+                    return;
                 }
 
                 offset += packetLength;
@@ -135,6 +136,7 @@ namespace selmelia.Dfu.SecureDFU.Characteristics
                 {
                     _log.Warn($"Write result is false");
                     report(DFUError.FileInvalid, "PACKET FAILED");
+                    return;
                 }
                 BytesSent += packetLength;
                 packetsToSendNow--;
