@@ -24,9 +24,11 @@ namespace selmelia.Tests.Dfu
         private readonly Device _device = new Device(Guid.NewGuid(), "DfuTarg");
         private readonly Characteristic _controlPoint;
         private readonly byte[] _image = Enumerable.Range(0, 1000).Select(i => (byte)(i * 7)).ToArray();
+        private readonly byte[] _initPacket = Enumerable.Range(0, 30).Select(i => (byte)i).ToArray();
         private readonly List<byte> _command = new List<byte>(), _data = new List<byte>();
         private List<byte> _current;
         private byte _createDataStatus = 1;
+        private int _commandObjectsCreated, _badCommandCrcs;
         private TaskCompletionSource<bool> _stalled;
         private readonly List<DFUState> _states = new List<DFUState>();
         private readonly List<int> _progress = new List<int>();
@@ -50,17 +52,17 @@ namespace selmelia.Tests.Dfu
             switch (request[0])
             {
                 case 0x06:
-                    var info = request[1] == 1 ? _command : _data;
-                    Reply(request[0], 1, 256, (uint)info.Count, Crc32Algorithm.Compute(info.ToArray()));
+                    _current = request[1] == 1 ? _command : _data;
+                    Reply(request[0], 1, 256, (uint)_current.Count, Crc32Algorithm.Compute(_current.ToArray()));
                     break;
                 case 0x01:
                     _current = request[1] == 1 ? _command : _data;
-                    if (request[1] == 1) _command.Clear();
+                    if (request[1] == 1) { _command.Clear(); _commandObjectsCreated++; }
                     Reply(request[0], request[1] == 2 ? _createDataStatus : (byte)1);
                     if (request[1] == 2) _stalled?.TrySetResult(true);
                     break;
                 case 0x03:
-                    Reply(request[0], 1, (uint)_current.Count, Crc32Algorithm.Compute(_current.ToArray()));
+                    Reply(request[0], 1, (uint)_current.Count, Crc32Algorithm.Compute(_current.ToArray()) + (_current == _command && _current.Count > 0 && _badCommandCrcs-- > 0 ? 1u : 0));
                     break;
                 case 0x04:
                     Reply(request[0], 1);
@@ -100,7 +102,7 @@ namespace selmelia.Tests.Dfu
             {
                 Write(zip, "manifest.json", Encoding.UTF8.GetBytes("{\"manifest\":{\"application\":{\"bin_file\":\"app.bin\",\"dat_file\":\"app.dat\"}}}"));
                 Write(zip, "app.bin", _image);
-                Write(zip, "app.dat", Enumerable.Range(0, 30).Select(i => (byte)i).ToArray());
+                Write(zip, "app.dat", _initPacket);
             }
             package.Position = 0;
             var firmware = new DFUFirmware(package, DFUFirmwareType.SoftdeviceBootloaderApplication);
@@ -138,6 +140,25 @@ namespace selmelia.Tests.Dfu
             Assert.Equal(_image, _data);
             Assert.Equal(100, _progress.Last());
             Assert.Equal(new[] { DFUState.Starting, DFUState.Uploading, DFUState.Disconnecting, DFUState.Completed }, _states.Distinct());
+        }
+
+        [Fact]
+        public async Task Init_packet_is_resumed_from_the_bytes_the_box_holds()
+        {
+            _command.AddRange(_initPacket.Take(10));
+            Start();
+            Assert.Equal(DFUState.Completed, await End());
+            Assert.Equal(_initPacket, _command);
+            Assert.Equal(0, _commandObjectsCreated);
+        }
+
+        [Fact]
+        public async Task Init_packet_is_sent_whole_again_after_each_crc_error()
+        {
+            _badCommandCrcs = 2;
+            Start();
+            Assert.Equal(DFUState.Completed, await End());
+            Assert.Equal(_initPacket, _command);
         }
 
         [Fact]

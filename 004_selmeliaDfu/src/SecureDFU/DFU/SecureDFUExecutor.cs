@@ -152,6 +152,7 @@ namespace selmelia.Dfu.SecureDFU.DFU {
                     Peripheral.SendExecuteCommand(false);
                 } else {
                     if (RetryOrReportCrcError()) {
+                        _offset = 0;
                         Peripheral.CreateCommandObject((uint) Firmware.InitPacket.Length);
                     }
                 }
@@ -346,7 +347,7 @@ namespace selmelia.Dfu.SecureDFU.DFU {
          */
         private void SendInitPacket(uint offset) {
             var packetLength = Firmware.InitPacket.Length;
-            var dataToSend = Firmware.InitPacket.Skip((int)offset).Take(packetLength - (2 * (int) offset)).ToArray();
+            var dataToSend = Firmware.InitPacket.Skip((int)offset).Take(packetLength - (int) offset).ToArray();
 
             Peripheral.SendInitPacket(dataToSend);
         }
