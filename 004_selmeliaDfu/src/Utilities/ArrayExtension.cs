@@ -12,8 +12,8 @@ namespace selmelia.Dfu.Utilities {
         }
 
         public static T[] SubArray<T>(this T[] data, Range<int> range) {
-            // Maximum is passed as the length, not as an end index.
-            return SubArray(data, range.Minimum, range.Maximum);
+            // Maximum is treated as an end index, so the length is Maximum - Minimum.
+            return SubArray(data, range.Minimum, range.Maximum - range.Minimum);
         }
     }
 }
