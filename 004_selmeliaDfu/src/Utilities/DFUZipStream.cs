@@ -41,7 +41,7 @@ namespace selmelia.Dfu.Utilities {
         }
 
         public DFUZipStream(Uri pathToZip, DFUFirmwareType type)
-            : this(ZipFile.OpenRead(pathToZip.AbsolutePath), type) {
+            : this(new MemoryStream(File.ReadAllBytes(pathToZip.LocalPath)), type) {
 
         }
 
@@ -65,7 +65,7 @@ namespace selmelia.Dfu.Utilities {
                 } catch (Exception) {
                     throw new DFUZipStreamInvalidManifestException();
                 }
-                if (temp.Valid) {
+                if (temp != null && temp.Valid) {
                     // Softdevice and bootloader together, value 3.
                     const byte system = Constants.FirmwareTypeBootloader | Constants.FirmwareTypeSoftdevice;
                     if (((byte)type & system) == system && temp.SoftdeviceBootloader != null) {
