@@ -12,7 +12,7 @@ namespace selmelia.Droid.Bindings
     public class UpperValueSliderTargetBinding
         : MvxTargetBinding<RangeSliderControl, double>
     {
-        public override MvxBindingMode DefaultMode => MvxBindingMode.OneWay;
+        public override MvxBindingMode DefaultMode => MvxBindingMode.TwoWay;
 
         public UpperValueSliderTargetBinding(RangeSliderControl target) : base(target)
         {
