@@ -87,17 +87,16 @@ namespace selmelia.Droid.Fragments
 
             set.Bind(_waitingModel).To(vm => vm.WaitingModel);
 
-            // All three visibility bindings share one flag, true while no box is found; the box
-            // list uses the inverted converter, so the hint and the list swap when the list fills
-            // or empties.
+            // All three visibility bindings share one flag; the box list uses the inverted
+            // converter, so the hint and the list swap when the list fills or empties.
             set.Bind(noBoxAvailableContainer).For(v => v.Visibility)
-                .To(vm => vm.BoxesListIsFilled).WithConversion(Converters.BoolToVisibilityStatesConverter);
+                .To(vm => vm.BoxesListIsEmpty).WithConversion(Converters.BoolToVisibilityStatesConverter);
 
             set.Bind(noBoxAvailableLabel).For(v => v.Visibility)
-                .To(vm => vm.BoxesListIsFilled).WithConversion(Converters.BoolToVisibilityStatesConverter);
+                .To(vm => vm.BoxesListIsEmpty).WithConversion(Converters.BoolToVisibilityStatesConverter);
 
             set.Bind(boxListContainer).For(v => v.Visibility)
-                .To(vm => vm.BoxesListIsFilled).WithConversion(new InvertedBoolToVisibilityConverter());
+                .To(vm => vm.BoxesListIsEmpty).WithConversion(new InvertedBoolToVisibilityConverter());
 
             // Alpha only dims the scan button during a scan; clicks still reach ScanCommand.
             set.Bind(scanBtn).For(x => x.Alpha).To(x => x.IsNotScanning).WithConversion(Converters.BoolToAlpahValueConverter);

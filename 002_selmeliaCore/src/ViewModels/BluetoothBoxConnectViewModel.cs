@@ -67,14 +67,14 @@ namespace selmelia.Core.ViewModels
             get => _boxes;
             private set {
                 SetProperty(ref _boxes, value);
-                RaisePropertyChanged(() => BoxesListIsFilled);
+                RaisePropertyChanged(() => BoxesListIsEmpty);
             }
         }
 
         /// <summary>
         /// True while no box has been discovered.
         /// </summary>
-        public bool BoxesListIsFilled => Boxes.Count < 1;
+        public bool BoxesListIsEmpty => Boxes.Count < 1;
 
         public bool IsNotScanning
         {
@@ -152,7 +152,7 @@ namespace selmelia.Core.ViewModels
                 Boxes.Add(box);
                 // Adding to the collection does not notify the computed property, so it is raised
                 // here.
-                RaisePropertyChanged(() => BoxesListIsFilled);
+                RaisePropertyChanged(() => BoxesListIsEmpty);
             }
         }
 
@@ -185,7 +185,7 @@ namespace selmelia.Core.ViewModels
             else
             {
                 _alertService.ShowToast(Strings.BluetoothBoxErrorNoLongerAvailable);
-                // Replacing the collection raises BoxesListIsFilled before the fresh scan starts.
+                // Replacing the collection raises BoxesListIsEmpty before the fresh scan starts.
                 Boxes = new ObservableCollection<BoxModel>();
                 ScanCommand.Execute();
             }
