@@ -20,7 +20,7 @@ namespace selmelia.Droid.Bindings
 
         public override void SubscribeToEvents()
         {
-            Target.UpperValueChanged += HandleMinValueChanged;
+            Target.UpperValueChanged += HandleMaxValueChanged;
         }
 
         protected override void SetValue(double value)
@@ -29,7 +29,7 @@ namespace selmelia.Droid.Bindings
             Target?.SetSelectedMaxValue((float)value, true);
         }
 
-        private void HandleMinValueChanged(object sender, EventArgs e)
+        private void HandleMaxValueChanged(object sender, EventArgs e)
         {
             var rangeSlider = Target;
 

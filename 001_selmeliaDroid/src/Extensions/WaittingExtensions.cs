@@ -117,7 +117,7 @@ namespace selmelia.Droid.Extensions
             
             // The weak subscription stays alive only while _textChangedDisposable is held, so the
             // field must keep the reference.
-            _textChangedDisposable = Model.WeakSubscribe(()=>Model.Text,mv);
+            _textChangedDisposable = Model.WeakSubscribe(()=>Model.Text,OnModelTextChanged);
 
         }
         private void UpdateText()
@@ -126,7 +126,7 @@ namespace selmelia.Droid.Extensions
             _dialog.SetMessage(Model?.Text ?? string.Empty);
         }
 
-        private void mv(object sender, System.ComponentModel.PropertyChangedEventArgs args)
+        private void OnModelTextChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
         {
            UpdateText();
         }

@@ -37,9 +37,9 @@ namespace selmelia.Droid.Fragments
          // Clears views already in the host container so only the sign-up layout remains.
          this.container.RemoveAllViewsInLayout();
 
-          return SetFragment_Login();
+          return SetFragment_SignUp();
       }
-      public View SetFragment_Login()
+      public View SetFragment_SignUp()
       {
          container.RemoveAllViewsInLayout();
          // BindingInflate rather than a plain inflate so the MvvmCross binding context applies to
@@ -80,7 +80,7 @@ namespace selmelia.Droid.Fragments
       public override void OnDestroyView()
       {
          base.OnDestroyView();
-         // Every field set in SetFragment_Login is disposed here, so any new field needs the same
+         // Every field set in SetFragment_SignUp is disposed here, so any new field needs the same
          // handling.
          view.Dispose();
          view = null;

@@ -25,21 +25,21 @@ namespace selmelia.Droid.Fragments.Init
             // Clears the shared container before the new content is added.
             container.RemoveAllViewsInLayout();
 
-            var ignore = this.BindingInflate(Resource.Layout.fragment_onboarding_login_decision, null);
+            var view = this.BindingInflate(Resource.Layout.fragment_onboarding_login_decision, null);
 
-            ignore.FindViewById<TextView>(Resource.Id.onboarding_login_decision_heading).Text =
+            view.FindViewById<TextView>(Resource.Id.onboarding_login_decision_heading).Text =
                 Strings.OnboardingLoginDecisionHeadingText;
 
-            AppCompatButton yesButton = ignore.FindViewById<AppCompatButton>(Resource.Id.onboarding_login_decision_button_yes);
+            AppCompatButton yesButton = view.FindViewById<AppCompatButton>(Resource.Id.onboarding_login_decision_button_yes);
             yesButton.Text = Strings.AlertYes;
 
-            AppCompatButton noButton = ignore.FindViewById<AppCompatButton>(Resource.Id.onboarding_login_decision_button_no);
+            AppCompatButton noButton = view.FindViewById<AppCompatButton>(Resource.Id.onboarding_login_decision_button_no);
             noButton.Text = Strings.AlertNo;
 
-            ignore.FindViewById<TextView>(Resource.Id.onboarding_login_decision_text_big).Text =
+            view.FindViewById<TextView>(Resource.Id.onboarding_login_decision_text_big).Text =
                 Strings.OnboardingLoginDecisionBigHintText;
 
-            ignore.FindViewById<TextView>(Resource.Id.onboarding_login_decision_text_small).Text =
+            view.FindViewById<TextView>(Resource.Id.onboarding_login_decision_text_small).Text =
                 Strings.OnboardingLoginDecisionSmallHintText;
 
             // Only the two commands are bound; the texts are set once from the string resources.
@@ -48,7 +48,7 @@ namespace selmelia.Droid.Fragments.Init
             set.Bind(noButton).To(vm => vm.NoCommand);
             set.Apply();
 
-            return ignore;
+            return view;
         }
     }
 }

@@ -55,33 +55,33 @@ namespace selmelia.Droid.Fragments.Settings
 
             // Inflated with a null parent, so the container's layout parameters are not applied
             // here and the view is attached by the fragment manager once it is returned.
-            var ignore = this.BindingInflate(Resource.Layout.fragment_settings_user, null);
+            var view = this.BindingInflate(Resource.Layout.fragment_settings_user, null);
 
-            _heading = ignore.FindViewById<TextView>(Resource.Id.user_heading);
+            _heading = view.FindViewById<TextView>(Resource.Id.user_heading);
             _heading.Text = Strings.SettingsUserHeading;
 
-            _subHeading = ignore.FindViewById<TextView>(Resource.Id.user_subheading);
+            _subHeading = view.FindViewById<TextView>(Resource.Id.user_subheading);
             _subHeading.Text = Strings.SettingsUserSubHeading;
 
-            _usersettingsName = ignore.FindViewById<AppCompatEditText>(Resource.Id.settingsUserInputName);
-            _layoutUser = ignore.FindViewById<View>(Resource.Id.layoutUser);
+            _usersettingsName = view.FindViewById<AppCompatEditText>(Resource.Id.settingsUserInputName);
+            _layoutUser = view.FindViewById<View>(Resource.Id.layoutUser);
             _layoutUser.Click += _layoutUser_Click;
-            _userNameDescription = ignore.FindViewById<TextView>(Resource.Id.user_name_description);
+            _userNameDescription = view.FindViewById<TextView>(Resource.Id.user_name_description);
             _userNameDescription.Text = Strings.Name;
 
-            _usersettingsMail = ignore.FindViewById<AppCompatEditText>(Resource.Id.settingsUserInputMail);
-            _layoutMail = ignore.FindViewById<View>(Resource.Id.layoutMail);
+            _usersettingsMail = view.FindViewById<AppCompatEditText>(Resource.Id.settingsUserInputMail);
+            _layoutMail = view.FindViewById<View>(Resource.Id.layoutMail);
             _layoutMail.Click += _layoutMail_Click;
-            _userMailDescription = ignore.FindViewById<TextView>(Resource.Id.user_mail_description);
+            _userMailDescription = view.FindViewById<TextView>(Resource.Id.user_mail_description);
             _userMailDescription.Text = Strings.Mail;
 
-            _usersettingsPassword = ignore.FindViewById<AppCompatEditText>(Resource.Id.settingsUserInputPassword);
-            _layoutPw = ignore.FindViewById<View>(Resource.Id.layoutPw);
+            _usersettingsPassword = view.FindViewById<AppCompatEditText>(Resource.Id.settingsUserInputPassword);
+            _layoutPw = view.FindViewById<View>(Resource.Id.layoutPw);
             _layoutPw.Click += _layoutPw_Click;
-            _userPwDescription = ignore.FindViewById<TextView>(Resource.Id.user_password_description);
+            _userPwDescription = view.FindViewById<TextView>(Resource.Id.user_password_description);
             _userPwDescription.Text = Strings.Password;
 
-            _usersettingsLogout = ignore.FindViewById<AppCompatButton>(Resource.Id.settingsUserButtonLogout);
+            _usersettingsLogout = view.FindViewById<AppCompatButton>(Resource.Id.settingsUserButtonLogout);
             _usersettingsLogout.Text = Strings.SettingsUserLogout;
 
             // Bindings are set up only after every view has been looked up, because a missing id
@@ -97,7 +97,7 @@ namespace selmelia.Droid.Fragments.Settings
             // Fetched once per view creation and shared by the three row click handlers.
             _keyboard = (Android.Views.InputMethods.InputMethodManager)Context.GetSystemService(Android.Content.Context.InputMethodService);
 
-            return ignore;
+            return view;
         }
 
         /// <summary>
