@@ -44,7 +44,7 @@ namespace selmelia.Droid.Activities
             // The layout flags let content draw under the status bar, which is then made
             // transparent on API 21 and above.
             Window.DecorView.SystemUiVisibility = (StatusBarVisibility)(SystemUiFlags.LayoutStable | SystemUiFlags.LayoutFullscreen);
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window.SetStatusBarColor(Android.Graphics.Color.Transparent);
                 Window.AddFlags(WindowManagerFlags.TranslucentStatus);

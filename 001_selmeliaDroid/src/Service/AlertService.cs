@@ -145,7 +145,7 @@ namespace selmelia.Droid.Service
             // From API 26 the sound belongs to the channel and cannot be changed after the channel
             // exists. A channel is created per sound, keyed by the sound name, and the previous
             // one is deleted.
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 // Clear running app back stack
                 intent.AddFlags(ActivityFlags.ClearTop);
@@ -245,7 +245,7 @@ namespace selmelia.Droid.Service
             _audioManager.BluetoothScoOn = false;
             _audioManager.SpeakerphoneOn = true;
             _audioManager.StopBluetoothSco();
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (_audioManager.IsStreamMute(Stream.Music))
                 {
@@ -289,7 +289,7 @@ namespace selmelia.Droid.Service
                 _audioManager.SpeakerphoneOn = false;
                 _audioManager.StartBluetoothSco();
                 _isBluetoothScoActive = true;
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     if (!_audioManager.IsStreamMute(Stream.Music))
                     {
@@ -313,7 +313,7 @@ namespace selmelia.Droid.Service
 
         private int GetNotificationIcon()
         {
-            if ((int)Build.VERSION.SdkInt < 21)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
                 return Resource.Drawable.selmelia_notification_no_claim;
             }
@@ -368,7 +368,7 @@ namespace selmelia.Droid.Service
         /// </summary>
         public async Task<bool> StartCheckPermission()
         {
-            if ((int)Build.VERSION.SdkInt < 23)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
                 return true;
 
             return await CheckLocationPermission();
@@ -439,7 +439,7 @@ namespace selmelia.Droid.Service
             if (GetActivityOrNull() == null)
                 return;
 
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 int zenMode;
                 try

@@ -86,7 +86,7 @@ namespace selmelia.Droid.Service
 
             var notificationManager = (NotificationManager)GetSystemService(NotificationService);
 
-            if ((int)apiLevel >= 26)
+            if (apiLevel >= BuildVersionCodes.O)
             {
                 AudioAttributes audioAttributes = new AudioAttributes.Builder()
                     .SetUsage(AudioUsageKind.Notification)
@@ -149,13 +149,13 @@ namespace selmelia.Droid.Service
 
             if(TAG.Equals(_tag) && topIsMainView)
             {
-                CreateConfirmbutton();
+                StartCheckActiveAlarms();
             }
         }
 
         // Starts the active-alarm check in the background; nothing is awaited despite the async
         // modifier.
-        private async void CreateConfirmbutton()
+        private async void StartCheckActiveAlarms()
         {
             Mvx.IoCProvider.Resolve<IGtaService>().StartCheckActiveAlarms();
         }
