@@ -132,7 +132,7 @@ namespace selmelia.Droid
             get { return _drawValue; }
             set
             {
-                _drawValue = value / 1;
+                _drawValue = value;
 
                 // Zero or negative values skip the redraw, so lowering the value to zero leaves
                 // the previous bar on screen until something else invalidates.
@@ -161,7 +161,7 @@ namespace selmelia.Droid
 
                 // Stroke as thick as the view makes the horizontal line fill the full height of
                 // the bar.
-                _barChartPaintCanvas.StrokeWidth = _height * 1;
+                _barChartPaintCanvas.StrokeWidth = _height;
 
                 DrawValue = _barChartValue * _barChartWidth;
 

@@ -117,10 +117,10 @@ namespace selmelia.Droid
             var fileTarget = new FileTarget("fileTarget")
             {
                 ArchiveNumbering = ArchiveNumberingMode.Date,
-                FileName = Path.Combine(Path.Combine(FileSystem.AppDataDirectory), "Logs", "log.txt"),
+                FileName = Path.Combine(FileSystem.AppDataDirectory, "Logs", "log.txt"),
                 MaxArchiveFiles = 5,
                 ArchiveEvery = FileArchivePeriod.Day,
-                ArchiveFileName = Path.Combine(Path.Combine(FileSystem.AppDataDirectory), "Logs", "log_{#####}.txt")
+                ArchiveFileName = Path.Combine(FileSystem.AppDataDirectory, "Logs", "log_{#####}.txt")
             };
             // Every level from Trace to Fatal, from every logger, goes to the file, the console
             // and the debug output alike.

@@ -10,11 +10,11 @@ namespace selmelia.Droid.Converter
 	{
 		protected override int Convert(string value, Type targetType, object parameter, CultureInfo culture)
 		{
-			string val = value.ToString().ToLower();
+			string val = value.ToLower();
 			var context = Application.Context;
 			// The lower-cased string itself is the drawable name; an unknown name yields resource
 			// id 0.
-			return context.Resources.GetIdentifier("" + val, "drawable", context.PackageName);
+			return context.Resources.GetIdentifier(val, "drawable", context.PackageName);
 		}
 	}
 }

@@ -177,7 +177,7 @@ namespace selmelia.Droid.Fragments
             // Bottom-centre anchor puts the tip of the pin on the coordinate rather than the image
             // centre.
             _markerOptions.Anchor(0.5f, 1.0f);
-            _markerOptions.SetPosition(new LatLng(51.0680319151917, 13.7599484634338));
+            _markerOptions.SetPosition(new LatLng(DefaultCoordinate.Latitude, DefaultCoordinate.Longitude));
             (Activity as Activities.MainView)?._bottomNavigationBar.Menu.GetItem(2).SetChecked(true);
 
             _animFadeOut1500 = AnimationUtils.LoadAnimation(_container.Context, Resource.Animation.fade_out_1500);

@@ -386,7 +386,7 @@ namespace selmelia.Droid.Fragments.Settings
             // Both scroll offsets are written only while the scroll view exists. After
             // OnDestroyView the field is null, so the key is left out and the next view starts at
             // the top.
-            if (_scrollViewAppSettings != null || _scrollViewAppSettings != null)
+            if (_scrollViewAppSettings != null)
                 outState.PutIntArray("scrollSettingsPosition", new int[]{
                     _scrollViewAppSettings.ScrollX, _scrollViewAppSettings.ScrollY
                 });

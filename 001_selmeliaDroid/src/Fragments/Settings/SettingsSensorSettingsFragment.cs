@@ -97,7 +97,7 @@ namespace selmelia.Droid.Fragments.Settings
         {
             base.OnSaveInstanceState(outState);
             // After OnDestroyView the field is null, and then no offset is stored.
-            if (_scrollViewSensorSettings != null && _scrollViewSensorSettings != null)
+            if (_scrollViewSensorSettings != null)
                 outState.PutIntArray("scrollSettingsSensorPosition",
                     new[] {_scrollViewSensorSettings.ScrollX, _scrollViewSensorSettings.ScrollY});
         }
