@@ -94,40 +94,40 @@ namespace selmelia.Core.Helpers
 
         public static UnitTypeOption Unit
         {
-            // Defaults to the enum member with value 1 when nothing is stored.
-            get => (UnitTypeOption)AppSettings.GetValueOrDefault(nameof(Unit), (int)1);
+            // Defaults to SI when nothing is stored.
+            get => (UnitTypeOption)AppSettings.GetValueOrDefault(nameof(Unit), (int)UnitTypeOption.SI);
             set => AppSettings.AddOrUpdateValue(nameof(Unit), (int)value);
         }
 
         public static int LiveInstruments12BigPosition
         {
-            get => AppSettings.GetValueOrDefault(nameof(LiveInstruments12BigPosition), (int)0);
+            get => AppSettings.GetValueOrDefault(nameof(LiveInstruments12BigPosition), 0);
             set => AppSettings.AddOrUpdateValue(nameof(LiveInstruments12BigPosition), value);
         }
 
 
         public static int LiveInstruments12SmallPosition
         {
-            get => AppSettings.GetValueOrDefault(nameof(LiveInstruments12SmallPosition), (int)0);
+            get => AppSettings.GetValueOrDefault(nameof(LiveInstruments12SmallPosition), 0);
             set => AppSettings.AddOrUpdateValue(nameof(LiveInstruments12SmallPosition), value);
         }
 
 
         public static int LiveInstrumentsLandscapePosition
         {
-            get => AppSettings.GetValueOrDefault(nameof(LiveInstrumentsLandscapePosition), (int)0);
+            get => AppSettings.GetValueOrDefault(nameof(LiveInstrumentsLandscapePosition), 0);
             set => AppSettings.AddOrUpdateValue(nameof(LiveInstrumentsLandscapePosition), value);
         }
 
         public static int DiagramCurvePosition
         {
-            get => AppSettings.GetValueOrDefault(nameof(DiagramCurvePosition), (int)0);
+            get => AppSettings.GetValueOrDefault(nameof(DiagramCurvePosition), 0);
             set => AppSettings.AddOrUpdateValue(nameof(DiagramCurvePosition), value);
         }
 
         public static int DigitalLandscapePosition
         {
-            get => AppSettings.GetValueOrDefault(nameof(DigitalLandscapePosition), (int)0);
+            get => AppSettings.GetValueOrDefault(nameof(DigitalLandscapePosition), 0);
             set => AppSettings.AddOrUpdateValue(nameof(DigitalLandscapePosition), value);
         }
 
@@ -154,7 +154,7 @@ namespace selmelia.Core.Helpers
 
         public static int LiveViewStyle
         {
-            get => AppSettings.GetValueOrDefault(nameof(LiveViewStyle), (int)0);
+            get => AppSettings.GetValueOrDefault(nameof(LiveViewStyle), 0);
             set => AppSettings.AddOrUpdateValue(nameof(LiveViewStyle), value);
         }
     }
