@@ -100,12 +100,12 @@ namespace selmelia.Core.API
             await _restClient.Delete($"vehicle/{vehicleId}", _apiToken, token);
         }
 
-        public async Task<SensorLimit> UpdateSensorLimits(int sensorId, SensorLimit sensor,
+        public async Task<SensorLimit> UpdateSensorLimits(int sensorId, SensorLimit limit,
             CancellationToken token = default)
         {
             CheckAuthentication();
 
-            var res = await _restClient.Put(sensor, $"sensor/{sensorId}", _apiToken, token);
+            var res = await _restClient.Put(limit, $"sensor/{sensorId}", _apiToken, token);
             return res;
         }
 

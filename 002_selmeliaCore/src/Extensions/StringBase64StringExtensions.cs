@@ -27,9 +27,9 @@ namespace selmelia.Core.Extensions
                 string filetype = path.Split('.')[path.Split('.').Length - 1];
                 return "data:image/" + filetype + ";base64," + Convert.ToBase64String(photo);
             }
-            catch (Exception nexception)
+            catch (Exception exception)
             {
-                Console.WriteLine(nexception);
+                Console.WriteLine(exception);
                 return String.Empty;
             }
         }

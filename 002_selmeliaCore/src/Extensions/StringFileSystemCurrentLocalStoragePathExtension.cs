@@ -39,9 +39,9 @@ namespace selmelia.Core.Extensions
         /// </summary>
         public static string CreateFileSystemCurrentLocalStoragePath(this string folderName)
         {
-            IDeviceService iOSDeviceService = Mvx.IoCProvider.Resolve<IDeviceService>();
+            IDeviceService deviceService = Mvx.IoCProvider.Resolve<IDeviceService>();
 
-            if (iOSDeviceService.Platform == API.Models.Platform.Ios)
+            if (deviceService.Platform == API.Models.Platform.Ios)
                 return FileSystem.Current.LocalStorage.Path.Replace("../Library", "") + folderName + "/";
 
             return FileSystem.Current.LocalStorage.Path + "/" + folderName + "/";
@@ -49,9 +49,9 @@ namespace selmelia.Core.Extensions
 
         public static string GetFileSystemCurrentLocalStoragePath()
         {
-            IDeviceService iOSDeviceService = Mvx.IoCProvider.Resolve<IDeviceService>();
+            IDeviceService deviceService = Mvx.IoCProvider.Resolve<IDeviceService>();
 
-            if (iOSDeviceService.Platform == API.Models.Platform.Ios)
+            if (deviceService.Platform == API.Models.Platform.Ios)
                 return PCLStorage.FileSystem.Current.LocalStorage.Path.Replace("../Library", "") + "/";
 
             return PCLStorage.FileSystem.Current.LocalStorage.Path + "/";

@@ -13,11 +13,11 @@ namespace selmelia.Core.Helpers
         {
             var currentList = fromEnumerable.ToList();
             var newList = toEnumerable.ToList();
-            var deleteFromCurrentList = currentList.Except(newList);
-            var deleteFromNewList = newList.Except(currentList);
+            var removed = currentList.Except(newList);
+            var added = newList.Except(currentList);
             // Items that are only in the new list are treated as added; items only in the old list
             // are treated as removed.
-            return new Changes<T>(deleteFromNewList, deleteFromCurrentList);
+            return new Changes<T>(added, removed);
         }
 
         public List<T> Added { get; }

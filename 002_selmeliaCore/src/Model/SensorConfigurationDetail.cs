@@ -120,7 +120,7 @@ namespace selmelia.Core.Model
             double? valuesMinRange, 
             double cautionStepValue, 
             double? cautionMinRange, 
-            int countFrictionDigest)
+            int fractionDigits)
         {
             StartAngle = startAngle;
             RangeAngle = rangeAngle;
@@ -136,7 +136,7 @@ namespace selmelia.Core.Model
             // When the minimum caution range is left out, it defaults to ten caution steps. For
             // Temperature this is 10 × 10 = 100.
             CautionMinRange = cautionMinRange ?? (cautionStepValue * 10);
-            CountFrictionDigest = countFrictionDigest;
+            FractionDigits = fractionDigits;
         }
 
         public int StartAngle { get; }
@@ -160,8 +160,8 @@ namespace selmelia.Core.Model
         public double CautionMinRange { get; }
 
         /// <summary>
-        /// CountFrictionDigest is passed through unchanged from the table, with values 0, 1 or 2.
+        /// FractionDigits is passed through unchanged from the table, with values 0, 1 or 2.
         /// </summary>
-        public int CountFrictionDigest { get; }
+        public int FractionDigits { get; }
     }
 }

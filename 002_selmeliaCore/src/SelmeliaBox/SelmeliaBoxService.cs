@@ -973,9 +973,9 @@ namespace selmelia.Core.SelmeliaBox
       if (!addedSenorTypes.Any(t => t.IsEditable()))
         return;
 
-      string idsPiped = addedSenorTypes.Aggregate("", (prev, current) => prev + (int)current + ";");
+      string sensorTypeIds = addedSenorTypes.Aggregate("", (prev, current) => prev + (int)current + ";");
 
-      await _navigationService.Navigate<SensorInitialSettingsViewModel, string, bool>(idsPiped, null);
+      await _navigationService.Navigate<SensorInitialSettingsViewModel, string, bool>(sensorTypeIds, null);
     }
 
     public async Task ReloadSensorConfiguration(int sensorId)
@@ -1024,14 +1024,14 @@ namespace selmelia.Core.SelmeliaBox
         }
 
         var buttons = new List<AlertAction<BluetoothBoxFoundModel>>();
-        foreach (var currentBox in bluetoothBoxes)
+        foreach (var foundBox in bluetoothBoxes)
         {
           var button = new AlertAction<BluetoothBoxFoundModel>(
-            currentBox.Name.Substring(4, currentBox.Name.Length - 4),
+            foundBox.Name.Substring(4, foundBox.Name.Length - 4),
             AlertActionStyle.Default,
             new BluetoothBoxFoundModel()
             {
-              BluetoothBox = currentBox
+              BluetoothBox = foundBox
             });
           buttons.Add(button);
         }

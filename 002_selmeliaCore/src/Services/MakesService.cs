@@ -53,8 +53,8 @@ namespace selmelia.Core.Services
 			{
 				// Import runs only while the Makes table is empty, so repeated calls do not add
 				// duplicates.
-				var countOfMakes = scope.DbContexts.Get<SelmeliaDbContext>().Makes.Any();
-				if (countOfMakes)
+				var hasMakes = scope.DbContexts.Get<SelmeliaDbContext>().Makes.Any();
+				if (hasMakes)
 				{
 					_log.Trace("No need to import makes from json");
 					return;
@@ -62,20 +62,20 @@ namespace selmelia.Core.Services
 			
 				// Reads the makes.json embedded in this assembly; the stream is null if that
 				// resource name does not match.
-				var response = GetType()
+				var stream = GetType()
 					.Assembly
 					.GetManifestResourceStream("selmelia.Core.Resources.makes.json");
 			
-				using (var sr = new StreamReader(response))
+				using (var sr = new StreamReader(stream))
 				using (JsonReader reader = new JsonTextReader(sr))
 				{
-					var vehicles = new JsonSerializer().Deserialize<List<API.Models.Make>>(reader);
+					var makes = new JsonSerializer().Deserialize<List<API.Models.Make>>(reader);
 
-					foreach (var vehicle in vehicles)
+					foreach (var make in makes)
 					{
 						// Each make is stored with its models copied by name only.
-						var models = vehicle.Models.Select(m => new selmelia.Data.Entities.Model { Name = m.Name }).ToList();
-						await _makeRepository.AddAsync(new Make {Name = vehicle.Name, Models = models});
+						var models = make.Models.Select(m => new selmelia.Data.Entities.Model { Name = m.Name }).ToList();
+						await _makeRepository.AddAsync(new Make {Name = make.Name, Models = models});
 					}
 				
 					_log.Trace("Imported makes from json");

@@ -232,8 +232,8 @@ namespace selmelia.Core.Services
 			// reads it after this returns.
 			_recoverAccountCompletionSource = new TaskCompletionSource<bool>();
 			
-			var ok = await _bluetoothBoxStartCompletionSource.Task;
-			if (!ok)
+			var isNew = await _bluetoothBoxStartCompletionSource.Task;
+			if (!isNew)
 			{
 				_recoverAccountCompletionSource.TrySetResult(true);
 				return null;
@@ -248,14 +248,14 @@ namespace selmelia.Core.Services
 			return await _bluetoothBoxConnectCompletionSource.Task;
 		}
 
-		public void FinishBluetoothBoxStart(IBaseViewModel viewModel, bool ok)
+		public void FinishBluetoothBoxStart(IBaseViewModel viewModel, bool isNew)
 		{
 			if (_bluetoothBoxStartCompletionSource == null)
 			{
 				throw new Exception("Not waiting for bluetooth box connect");
 			}
 			_lastViewModel = viewModel;
-			_bluetoothBoxStartCompletionSource.TrySetResult(ok);
+			_bluetoothBoxStartCompletionSource.TrySetResult(isNew);
 		}
 
 		public void FinishBluetoothBoxConnect(IBaseViewModel viewModel, BluetoothBox result)

@@ -228,15 +228,15 @@ namespace selmelia.Core.Services
 					devices = await _selmeliaApiService.GetDevices();
 				}
 
-				foreach (var mac in dbBoxes)
+				foreach (var dbBox in dbBoxes)
 				{
-					Device newMacDevice = devices.FirstOrDefault(x => x.Id == mac.SerialNumber);
+					Device newMacDevice = devices.FirstOrDefault(x => x.Id == dbBox.SerialNumber);
 
 					if (newMacDevice != null)
 					{
 						// Never taken as written, because a null address does not pass the filter
 						// on the placeholder above.
-						newMacDevice.Mac = mac.MacAddress == null ? "ffffffffffff" : mac.MacAddress;
+						newMacDevice.Mac = dbBox.MacAddress == null ? "ffffffffffff" : dbBox.MacAddress;
 						await _selmeliaApiService.UpdateDevices(newMacDevice);
 					}
 				}
@@ -429,15 +429,15 @@ namespace selmelia.Core.Services
 
 				// EmptyDate (the Unix epoch) marks a server vehicle as not deleted. Any other
 				// value means it was deleted on the server.
-				var deleteSyncVehicle = apiVehicles.Where(v => v.DeletedAt != EmptyDate).ToList();
+				var serverDeletedVehicles = apiVehicles.Where(v => v.DeletedAt != EmptyDate).ToList();
 				var missingApiVehicles = 0;
-				foreach (var deletedApiVehicle in deleteSyncVehicle)
+				foreach (var deletedApiVehicle in serverDeletedVehicles)
 				{
-					var deleteSyncVehicles = await context.Vehicles.Where(v => v.ApiId == deletedApiVehicle.Id).FirstOrDefaultAsync();
+					var localVehicle = await context.Vehicles.Where(v => v.ApiId == deletedApiVehicle.Id).FirstOrDefaultAsync();
 
-					if (deleteSyncVehicles != null)
+					if (localVehicle != null)
 					{
-						context.Vehicles.Remove(deleteSyncVehicles);
+						context.Vehicles.Remove(localVehicle);
 					}
 					else
 					{
@@ -447,7 +447,7 @@ namespace selmelia.Core.Services
 
 				// Server deletions with no local match are counted apart, so the log shows only
 				// the rows actually removed.
-				_log.Info($"Deleted {deleteSyncVehicle.Count - missingApiVehicles} @ local");
+				_log.Info($"Deleted {serverDeletedVehicles.Count - missingApiVehicles} @ local");
 
 				var addedVehicles = new List<ApiVehicle>();
 				var updatedVehicles = new List<ApiVehicle>();

@@ -11,13 +11,13 @@ namespace selmelia.Core.Model.Instruments
     /// </summary>
     public class BigTickViewModel : TickViewModel
     {
-        private readonly SensorTypeOption _sensor;
-        public BigTickViewModel(float angle, double number, bool isVisible, SensorTypeOption sensor) : base(angle)
+        private readonly SensorTypeOption _sensorType;
+        public BigTickViewModel(float angle, double number, bool isVisible, SensorTypeOption sensorType) : base(angle)
         {
-            _sensor = sensor;
+            _sensorType = sensorType;
             NumberIsVisible = isVisible;
             // Other units round to whole numbers, metric keeps one decimal.
-            Number = System.Math.Round(number.ToOtherIfNeeded(_sensor), Settings.Unit == Enums.UnitTypeOption.Other ? 0 : 1);
+            Number = System.Math.Round(number.ToOtherIfNeeded(_sensorType), Settings.Unit == Enums.UnitTypeOption.Other ? 0 : 1);
         }
 
         public double Number { get; }
@@ -31,7 +31,7 @@ namespace selmelia.Core.Model.Instruments
                 if (NumberIsVisible)
                 {
                     // Digital RPM labels are shown in thousands, e.g. 3000 shows as 3.
-                    if (_sensor == SensorTypeOption.RPMDigital && Number > 999)
+                    if (_sensorType == SensorTypeOption.RPMDigital && Number > 999)
                     {
                         output += $"{Number / 1000}";
 

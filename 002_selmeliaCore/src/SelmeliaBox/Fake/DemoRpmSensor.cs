@@ -24,11 +24,11 @@ namespace selmelia.Core.SelmeliaBox.Fake
             return (int)_fakeValue;
         }
 
-        protected override double RawValueToValue(int testValue)
+        protected override double RawValueToValue(int rawValue)
         {
             // Float math comes before the truncating cast, so 60 gives 200, and 1 gives 3.33, then
             // 3. The result then goes through the base conversion.
-            var value = (float)testValue / 30 * 100;
+            var value = (float)rawValue / 30 * 100;
             return base.RawValueToValue((int) value);
         }
 

@@ -11,10 +11,10 @@ namespace selmelia.Core.SelmeliaBox.Fake
     {
         /// <summary>
         /// Replays demoValues in an endless loop on a background task, one entry every 100 ms,
-        /// until the token is cancelled. Only every useItesValue-th index is used; with 3, indexes
+        /// until the token is cancelled. Only every step-th index is used; with 3, indexes
         /// 0, 3, 6 and so on. Zero throws on the modulo inside the task.
         /// </summary>
-        public static void RunSensorValueUpdates<TDefinition>(this SingleValueSensor<TDefinition> sensor, Action<double> updateValue, System.Collections.Generic.List<double> demoValues, int useItesValue, System.Threading.CancellationToken token) where TDefinition : CharacteristicDefinition
+        public static void RunSensorValueUpdates<TDefinition>(this SingleValueSensor<TDefinition> sensor, Action<double> updateValue, System.Collections.Generic.List<double> demoValues, int step, System.Threading.CancellationToken token) where TDefinition : CharacteristicDefinition
         {
             // An empty list would make the outer loop spin forever without any delay, so it
             // returns early.
@@ -41,7 +41,7 @@ namespace selmelia.Core.SelmeliaBox.Fake
                         // A cancelled delay throws inside the task and ends it, so the explicit
                         // break checks mostly cover cancellation between awaits.
                         await Task.Delay(TimeSpan.FromMilliseconds(100d), token).ConfigureAwait(false); // time to get values.
-                        if (i % useItesValue == 0)
+                        if (i % step == 0)
                         {
                             var currentValue = values[i];
                             // Repeated equal readings are skipped, so subscribers only see
@@ -66,7 +66,7 @@ namespace selmelia.Core.SelmeliaBox.Fake
         /// Same replay loop for coordinates, but every 200 ms and without suppressing repeated
         /// values.
         /// </summary>
-        public static void RunSensorValuesUpdates<TDefinition>(this ValueSensor<TDefinition, CoordinateValue> sensor, Action<CoordinateValue> updateValue, System.Collections.Generic.List<CoordinateValue> demoValues, int useItesValue, System.Threading.CancellationToken token) where TDefinition : CharacteristicDefinition
+        public static void RunSensorValuesUpdates<TDefinition>(this ValueSensor<TDefinition, CoordinateValue> sensor, Action<CoordinateValue> updateValue, System.Collections.Generic.List<CoordinateValue> demoValues, int step, System.Threading.CancellationToken token) where TDefinition : CharacteristicDefinition
         {
             if (demoValues.Any() == false) return;
 
@@ -85,7 +85,7 @@ namespace selmelia.Core.SelmeliaBox.Fake
                         }
 
                         await Task.Delay(TimeSpan.FromMilliseconds(200d), token).ConfigureAwait(false); // time to get values.
-                        if (i % useItesValue == 0)
+                        if (i % step == 0)
                         {
                             updateValue(values[i]);
                         }

@@ -434,7 +434,7 @@ namespace selmelia.Core.ViewModels.Settings
 
                 // The number of decimals for the slider thumb text, as a standard numeric format
                 // string such as "F1".
-                ThumbTextFormat = $"F{configuration.CountFrictionDigest}";
+                ThumbTextFormat = $"F{configuration.FractionDigits}";
 
                 // Steps and ranges are differences, so the unit's zero point is taken off.
                 double Difference(double value) => value.ToOtherIfNeeded(SensorType) - 0d.ToOtherIfNeeded(SensorType);
