@@ -35,13 +35,13 @@ namespace selmelia.Dfu
                 throw new ArgumentException("Firmware is null or invalid.");
             }
 
-            var dfuservice = new DFUServiceInitiator(_bluetoothLe, device, _logProvider) {
+            var initiator = new DFUServiceInitiator(_bluetoothLe, device, _logProvider) {
                 Delegate = ServiceDelegate,
                 ProgressDelegate = ProgressDelegate,
                 PacketReceiptNotificationParameter = 0
             };
 
-            _dfuController = dfuservice.With(firmware)
+            _dfuController = initiator.With(firmware)
                 .Start();
         }
     }

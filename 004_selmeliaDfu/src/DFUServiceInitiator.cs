@@ -51,11 +51,11 @@ namespace selmelia.Dfu
             }
 
             var controller = new DFUServiceController();
-            var s = new DFUServiceSelector(this, controller, _logProvider);
+            var selector = new DFUServiceSelector(this, controller, _logProvider);
             // The controller needs the executor before Start runs, so pause or abort calls made
             // during start reach it.
-            controller.Executor = s;
-            s.Start();
+            controller.Executor = selector;
+            selector.Start();
             return controller;
         }
     }

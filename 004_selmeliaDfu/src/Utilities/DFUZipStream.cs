@@ -50,29 +50,29 @@ namespace selmelia.Dfu.Utilities {
         /// requested type present.
         /// </summary>
         internal DFUZipStream(ZipArchive archive, DFUFirmwareType type) {
-            ZipArchiveEntry fw = archive.GetEntry(_manifestFile);
-            if (fw == null) {
+            ZipArchiveEntry manifestEntry = archive.GetEntry(_manifestFile);
+            if (manifestEntry == null) {
                 throw new DFUZipStreamNoManifestException();
             }
 
-            using (var reader = new StreamReader(fw.Open())) {
-                var rdstr = reader.ReadToEnd();
-                Manifest temp;
+            using (var reader = new StreamReader(manifestEntry.Open())) {
+                var manifestJson = reader.ReadToEnd();
+                Manifest manifest;
                 try {
                     // Any parse failure, including a null wrapper, is reported as an invalid
                     // manifest.
-                    temp  = JsonConvert.DeserializeObject<ManifestWrapper>(rdstr).Manifest;
+                    manifest = JsonConvert.DeserializeObject<ManifestWrapper>(manifestJson).Manifest;
                 } catch (Exception) {
                     throw new DFUZipStreamInvalidManifestException();
                 }
-                if (temp != null && temp.Valid) {
+                if (manifest != null && manifest.Valid) {
                     // Softdevice and bootloader together, value 3.
                     const byte system = Constants.FirmwareTypeBootloader | Constants.FirmwareTypeSoftdevice;
-                    if (((byte)type & system) == system && temp.SoftdeviceBootloader != null) {
-                        SoftdeviceBootloaderInfo info = temp.SoftdeviceBootloader;
-                        var (item1, item2) = GetContentOf(info, archive);
-                        _systemBinaries = item1;
-                        _systemInitPacket = item2;
+                    if (((byte)type & system) == system && manifest.SoftdeviceBootloader != null) {
+                        SoftdeviceBootloaderInfo info = manifest.SoftdeviceBootloader;
+                        var (binary, initPacket) = GetContentOf(info, archive);
+                        _systemBinaries = binary;
+                        _systemInitPacket = initPacket;
 
                         // Sizes from the manifest win when either is non-zero.
                         if (info.SdSize + info.BlSize > 0) {
@@ -81,49 +81,49 @@ namespace selmelia.Dfu.Utilities {
                         } else {
                             // With no manifest sizes, all but one byte counts as softdevice and
                             // one as bootloader, e.g. a 1000-byte image gives 999 and 1.
-                            _softdeviceSize = (uint)item1.Length - 1;
+                            _softdeviceSize = (uint)binary.Length - 1;
                             _bootloaderSize = 1;
                         }
                         CurrentPartType = system;
                     }
                     const byte softdevice = Constants.FirmwareTypeSoftdevice;
-                    if (((byte)type & softdevice) == softdevice && temp.Softdevice != null) {
-                        ManifestFirmwareInfo info = temp.Softdevice;
+                    if (((byte)type & softdevice) == softdevice && manifest.Softdevice != null) {
+                        ManifestFirmwareInfo info = manifest.Softdevice;
                         // Only one system image may be chosen; a second one makes the manifest
                         // invalid.
                         if (_systemBinaries != null) {
                             throw new DFUZipStreamInvalidManifestException();
                         }
-                        var (item1, item2) = GetContentOf(info, archive);
-                        _systemBinaries = item1;
-                        _systemInitPacket = item2;
+                        var (binary, initPacket) = GetContentOf(info, archive);
+                        _systemBinaries = binary;
+                        _systemInitPacket = initPacket;
 
-                        _softdeviceSize = (uint) item1.Length;
+                        _softdeviceSize = (uint) binary.Length;
 
                         CurrentPartType = softdevice;
                     }
                     const byte bootloader = Constants.FirmwareTypeBootloader;
-                    if (((byte)type & bootloader) == bootloader && temp.Bootloader != null) {
-                        ManifestFirmwareInfo info = temp.Bootloader;
+                    if (((byte)type & bootloader) == bootloader && manifest.Bootloader != null) {
+                        ManifestFirmwareInfo info = manifest.Bootloader;
                         if (_systemBinaries != null) {
                             throw new DFUZipStreamInvalidManifestException();
                         }
-                        var (item1, item2) = GetContentOf(info, archive);
-                        _systemBinaries = item1;
-                        _systemInitPacket = item2;
+                        var (binary, initPacket) = GetContentOf(info, archive);
+                        _systemBinaries = binary;
+                        _systemInitPacket = initPacket;
 
-                        _bootloaderSize = (uint) item1.Length;
+                        _bootloaderSize = (uint) binary.Length;
 
                         CurrentPartType = bootloader;
                     }
                     const byte application = Constants.FirmwareTypeApplication;
-                    if (((byte)type & application) == application && temp.Application != null) {
-                        ManifestFirmwareInfo info = temp.Application;
-                        var (item1, item2) = GetContentOf(info, archive);
-                        _appBinaries = item1;
-                        _appInitPacket = item2;
+                    if (((byte)type & application) == application && manifest.Application != null) {
+                        ManifestFirmwareInfo info = manifest.Application;
+                        var (binary, initPacket) = GetContentOf(info, archive);
+                        _appBinaries = binary;
+                        _appInitPacket = initPacket;
 
-                        _applicationSize = (uint)item1.Length;
+                        _applicationSize = (uint)binary.Length;
 
                         // The application is the current type only when no system image was
                         // chosen.

@@ -27,21 +27,19 @@ namespace selmelia.Dfu.SecureDFU.Characteristics {
         internal string Description => GetDescription();
 
         private string GetDescription() {
-            const string result = "Request: ";
             // Data is rebuilt on every access.
-            var description = result + (Type == ButtonlessDFURequestType.EnterBootloader ? "Enter Bootloader" : "Set") + $"; Data: {BitConverter.ToString(Data)}; Value: {Value}";
-            return description;
+            return "Request: " + (Type == ButtonlessDFURequestType.EnterBootloader ? "Enter Bootloader" : "Set") + $"; Data: {BitConverter.ToString(Data)}; Value: {Value}";
         }
 
         private byte[] GetData() {
             switch (Type) {
                 case ButtonlessDFURequestType.EnterBootloader:
-                    return new byte[] {0x01};
+                    return new byte[] {(byte)ButtonlessDFUOpCode.EnterBootloader};
                 case ButtonlessDFURequestType.Set: {
                     // Set layout is opcode 0x02, one length byte, then the UTF-8 bytes. The length
                     // is cast to byte, so a value over 255 bytes wraps (300 bytes give 44). Value
                     // must not be null here, because Encoding.GetBytes throws for null.
-                    var list = new List<byte> {0x02};
+                    var list = new List<byte> {(byte)ButtonlessDFUOpCode.SetName};
                     var values = System.Text.Encoding.UTF8.GetBytes(Value);
                     list.Add((byte) values.Length);
                     list.AddRange(values);
@@ -246,8 +244,8 @@ namespace selmelia.Dfu.SecureDFU.Characteristics {
                     // gives 9002 or 32.
                     var offset = e.Characteristic.Id.Equals(EXPERIMENTAL_UUID) ? 9000 : 30;
                     try {
-                        var test = (DFUError) ((int) response.Status.Value + offset);
-                        Report?.Invoke(test, response.Description);
+                        var error = (DFUError) ((int) response.Status.Value + offset);
+                        Report?.Invoke(error, response.Description);
                     } catch (InvalidOperationException eInvalidOperationException) {
                         System.Console.WriteLine(eInvalidOperationException);
                         throw;

@@ -74,11 +74,11 @@ namespace selmelia.Dfu.SecureDFU.Characteristics
             } while (bytesToSend > 0);
             success();
         }
-        internal async Task SendNext(ushort aPRNValue, Range<int> packetsFromRange, DFUFirmware firmware, IDFUProgressDelegate progressDelegate, Callback success, ErrorCallback report)
+        internal async Task SendNext(ushort aPRNValue, Range<int> byteRange, DFUFirmware firmware, IDFUProgressDelegate progressDelegate, Callback success, ErrorCallback report)
         {
             // Range is a byte range within the whole firmware image, with Maximum exclusive, so
             // 0..4096 gives 4096 bytes.
-            var objectData = firmware.Data.Skip(packetsFromRange.Minimum).Take(packetsFromRange.Maximum - packetsFromRange.Minimum).ToArray();
+            var objectData = firmware.Data.Skip(byteRange.Minimum).Take(byteRange.Maximum - byteRange.Minimum).ToArray();
             uint objectSizeInBytes = (uint)objectData.Length;
             uint objectSizeInPackets = (objectSizeInBytes + _packetSize - 1) / _packetSize;
             // Rounds up, so a partly sent final packet counts as sent; 45 bytes sent is 3 packets.
@@ -107,7 +107,7 @@ namespace selmelia.Dfu.SecureDFU.Characteristics
                 _lastTime = _startTime;
                 // Bytes already covered before this range are excluded so speeds count only data
                 // sent in this session.
-                _totalBytesSentWhenDfuStarted = (uint)packetsFromRange.Minimum;
+                _totalBytesSentWhenDfuStarted = (uint)byteRange.Minimum;
                 _totalBytesSentSinceProgessNotification = _totalBytesSentWhenDfuStarted;
 
                 progressDelegate?.DfuProgressDidChange(firmware.CurrentPart, firmware.Parts, 0, 0, 0);
@@ -142,7 +142,7 @@ namespace selmelia.Dfu.SecureDFU.Characteristics
                 packetsToSendNow--;
                 // Progress is relative to the whole image: range minimum 4096 plus 1024 sent out
                 // of 10240 total gives 50.
-                var totalBytesSent = (uint)packetsFromRange.Minimum + BytesSent;
+                var totalBytesSent = (uint)byteRange.Minimum + BytesSent;
                 var progress = totalBytesSent * 100 / (uint)firmware.Data.Length;
 
                 // Notifies only when the whole percentage rises, so at most about 100 updates are
@@ -150,16 +150,16 @@ namespace selmelia.Dfu.SecureDFU.Characteristics
                 if (progress > _progress && _lastTime != null && _startTime != null)
                 {
                     var now = DateTime.Now;
-                    var avgSpeedBytesPerSecond =
+                    var currentSpeedBytesPerSecond =
                         (totalBytesSent - _totalBytesSentSinceProgessNotification) /
                         (now - _lastTime).Value.TotalSeconds;
-                    var currentSpeedBytesPerSecond = (totalBytesSent - _totalBytesSentWhenDfuStarted) /
+                    var avgSpeedBytesPerSecond = (totalBytesSent - _totalBytesSentWhenDfuStarted) /
                                                      (now - _startTime).Value.TotalSeconds;
                     _lastTime = now;
                     _totalBytesSentSinceProgessNotification = totalBytesSent;
 
-                    progressDelegate?.DfuProgressDidChange(firmware.CurrentPart, firmware.Parts, (int)progress, avgSpeedBytesPerSecond,
-                        currentSpeedBytesPerSecond);
+                    progressDelegate?.DfuProgressDidChange(firmware.CurrentPart, firmware.Parts, (int)progress, currentSpeedBytesPerSecond,
+                        avgSpeedBytesPerSecond);
 
                     _progress = progress;
                 }

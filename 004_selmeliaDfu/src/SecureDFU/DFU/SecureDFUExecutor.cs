@@ -213,8 +213,8 @@ namespace selmelia.Dfu.SecureDFU.DFU {
             if (offset > 0) {
                 // Finds the range that holds the resume offset.
                 _currentRangeIdx = 0;
-                foreach (var selmeliaRange in _firmwareRanges) {
-                    if (selmeliaRange.ContainsValue((int)offset)) {
+                foreach (var range in _firmwareRanges) {
+                    if (range.ContainsValue((int)offset)) {
                         break;
                     }
                     _currentRangeIdx++;

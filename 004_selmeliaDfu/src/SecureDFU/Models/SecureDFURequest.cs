@@ -31,33 +31,33 @@ namespace selmelia.Dfu.SecureDFU.Models
                         sizeBytes = BitConverter.GetBytes(Value.Value).ToList();
                         if(!BitConverter.IsLittleEndian) { sizeBytes.Reverse(); }
 
-                        var data = new List<byte> { 0x01, 0x02 };
-                        data.AddRange(sizeBytes);
-                        return data.ToArray();
+                        var dataObjectRequest = new List<byte> { (byte)SecureDFUOpCode.CreateObject, 0x02 };
+                        dataObjectRequest.AddRange(sizeBytes);
+                        return dataObjectRequest.ToArray();
                     case SecureDFURequestType.CreateCommandObject:
                         sizeBytes = BitConverter.GetBytes(Value.Value).ToList();
                         if (!BitConverter.IsLittleEndian) { sizeBytes.Reverse(); }
 
-                        var foo = new List<byte> { 0x01, 0x01 };
-                        foo.AddRange(sizeBytes);
-                        return foo.ToArray();
+                        var commandObjectRequest = new List<byte> { (byte)SecureDFUOpCode.CreateObject, 0x01 };
+                        commandObjectRequest.AddRange(sizeBytes);
+                        return commandObjectRequest.ToArray();
                     case SecureDFURequestType.ReadCommandObjectInfo:
-                        return new byte[] { 0x06, 0x01 };
+                        return new byte[] { (byte)SecureDFUOpCode.ReadObjectInfo, 0x01 };
                     case SecureDFURequestType.ReadDataObjectInfo:
-                        return new byte[] { 0x06, 0x02 };
+                        return new byte[] { (byte)SecureDFUOpCode.ReadObjectInfo, 0x02 };
                     case SecureDFURequestType.SetPacketReceiptNotification:
                         // Goes through ByteValue, so a PRN above 255 is sent modulo 256; for
                         // example 300 becomes 2C-00.
                         sizeBytes = BitConverter.GetBytes((UInt16)ByteValue).ToList();
                         if (!BitConverter.IsLittleEndian) { sizeBytes.Reverse(); }
 
-                        var bar = new List<byte> { 0x02 };
-                        bar.AddRange(sizeBytes);
-                        return bar.ToArray();
+                        var prnRequest = new List<byte> { (byte)SecureDFUOpCode.SetPRNValue };
+                        prnRequest.AddRange(sizeBytes);
+                        return prnRequest.ToArray();
                     case SecureDFURequestType.CalculateChecksumCommand:
-                        return new byte[] { 0x03 };
+                        return new byte[] { (byte)SecureDFUOpCode.CalculateChecksum };
                     case SecureDFURequestType.ExecuteCommand:
-                        return new byte[] { 0x04 };
+                        return new byte[] { (byte)SecureDFUOpCode.Execute };
                     default:
                         throw new ArgumentOutOfRangeException();
                 }

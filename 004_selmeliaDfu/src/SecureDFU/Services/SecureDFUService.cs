@@ -118,7 +118,7 @@ namespace selmelia.Dfu.SecureDFU.Services
             return Aborted;
         }
 
-        // 2.1. Discovering characteristics 
+        // Discovering characteristics 
         public async Task<IReadOnlyList<ICharacteristic>> DiscoverCharacteristics(Callback success, ErrorCallback report)
         {
             // Stored only so DidDiscoverCharacteristics can pick them up and then clear them.

@@ -25,12 +25,12 @@ namespace selmelia.Dfu.Utilities.DFUPackage.Mainfest {
         /// </summary>
         public bool Valid {
             get {
-                bool app = Application != null;
-                int comp = 0;
-                comp += Softdevice == null ? 0 : 1;
-                comp += Bootloader == null ? 0 : 1;
-                comp += SoftdeviceBootloader == null ? 0 : 1;
-                return comp == 1 || (comp == 0 && app);
+                bool hasApplication = Application != null;
+                int systemImages = 0;
+                systemImages += Softdevice == null ? 0 : 1;
+                systemImages += Bootloader == null ? 0 : 1;
+                systemImages += SoftdeviceBootloader == null ? 0 : 1;
+                return systemImages == 1 || (systemImages == 0 && hasApplication);
             }
         }
     }
