@@ -53,7 +53,7 @@ namespace selmelia.Tests.Data
                 Assert.NotEqual(default, sensor.CreatedAt);
                 Assert.Equal(sensor.SensorKey, new selmelia.Contracts.Models.SensorKey(SensorTypeOption.Rpm, 262145));
                 Assert.Single(await repository.ListVehiclesAsync(includeDemoEntries: true), v => v.IsDemoEntry);
-                Assert.Equal(28, (await repository.ListSensorConfigsAsync()).Count);
+                Assert.Equal(SensorConfig.InitialSensorConfigs.Length, (await repository.ListSensorConfigsAsync()).Count);
             }
         }
 
