@@ -137,9 +137,10 @@ namespace selmelia.Droid.Service
 
         public override void OnMessageReceived(RemoteMessage message)
         {
-            _title = message.GetNotification()?.Title;
-            _message = message.GetNotification()?.Body;
-            _tag = message.GetNotification()?.Tag;
+            var notification = message.GetNotification();
+            _title = notification?.Title;
+            _message = notification?.Body;
+            _tag = notification?.Tag;
             var topActivity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
             
 
