@@ -56,6 +56,13 @@ namespace selmelia.Tests.Api
             var map = (await StartHost.Screen<MapViewModel>()).OfflineMapModel;
             await StartHost.Until(() => map.CanSetAlarm && map.IsActivated); // the box reports its alarm on
 
+            // a write the box does not answer: the switch shows the box's alarm still on
+            host.Box.Characteristics[1].OnWrite = _ => throw new System.TimeoutException();
+            map.ToggleIsActivatedCommand.Execute();
+            await StartHost.Until(() => map.WaitingModel == null && map.IsActivated);
+            Assert.True(StartHost.Resolve<selmelia.Core.SelmeliaBox.Contracts.ISelmeliaBoxService>().CurrentBox.IsAlarmActivated);
+            host.Box.Characteristics[1].OnWrite = null;
+
             map.ToggleIsActivatedCommand.Execute();
             (await StartHost.Dialog(Strings.AlertAlarmNotificationConfirmTitle)).Click(0);
             Assert.Equal(0x11, host.Box.Characteristics[1].Value[3]);

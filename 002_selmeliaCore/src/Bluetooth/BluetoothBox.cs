@@ -118,30 +118,23 @@ namespace selmelia.Core.Bluetooth
         }
 
         /// <summary>
-        /// Writes are also capped at 5 seconds. Any exception, including a timeout or a missing
-        /// characteristic, is swallowed, so callers get no signal that a write failed.
+        /// Writes are also capped at 5 seconds. A failed write, including a timeout or a missing
+        /// characteristic, throws to the caller.
         /// </summary>
         private async Task Write<TDefinition>(Func<TDefinition, ICharacteristic, byte[]> writer, CancellationToken token = default) where TDefinition : CharacteristicDefinition
         {
-            try
-            {
-                token = CancellationTokenSource
-                    .CreateLinkedTokenSource(token, new CancellationTokenSource(TimeSpan.FromSeconds(5)).Token).Token;
+            token = CancellationTokenSource
+                .CreateLinkedTokenSource(token, new CancellationTokenSource(TimeSpan.FromSeconds(5)).Token).Token;
 
-                var definition = Config.Static.GetCharacteristicDefinition<TDefinition>();
+            var definition = Config.Static.GetCharacteristicDefinition<TDefinition>();
 
-                var characteristic = await GetCharacteristic(definition, token);
+            var characteristic = await GetCharacteristic(definition, token);
 
-                // Reads first so the writer can build its bytes from the current value on the box.
-                await characteristic.ReadAsync(token);
+            // Reads first so the writer can build its bytes from the current value on the box.
+            await characteristic.ReadAsync(token);
 
-                var value = writer(definition, characteristic);
-                await characteristic.WriteAsync(value, token);
-            }
-            catch
-            {
-                //ignored
-            }
+            var value = writer(definition, characteristic);
+            await characteristic.WriteAsync(value, token);
         }
 
         /// <summary>

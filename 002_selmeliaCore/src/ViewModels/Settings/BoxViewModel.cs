@@ -210,7 +210,15 @@ namespace selmelia.Core.ViewModels.Settings
             }
             if (box != null && box.IsConnected)
             {
-                await box.BluetoothBox.SetShutdown();
+                try
+                {
+                    await box.BluetoothBox.SetShutdown();
+                }
+                catch (Exception e)
+                {
+                    // A failed write leaves the box on; the state is refreshed below either way.
+                    App.Log.Error(e, "Box shutdown failed");
+                }
                 // Waits a second for the box to go down before the connected state and command are
                 // refreshed.
                 await Task.Delay(TimeSpan.FromSeconds(1));
