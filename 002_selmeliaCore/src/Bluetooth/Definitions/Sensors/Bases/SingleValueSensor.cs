@@ -33,6 +33,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors.Bases
         private RawValueCache _cache;
         private int? _rawValue;
         private CautionOption? _caution;
+        private bool _isCautionAlarmDeferred;
         private List<double> _demoValues;
 
         private readonly ICautionService _cautionService;
@@ -88,7 +89,7 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors.Bases
             get => _caution;
             set
             {
-                if (_caution == value)
+                if (_caution == value && !_isCautionAlarmDeferred)
                     return;
 
                 _caution = value;
@@ -314,8 +315,9 @@ namespace selmelia.Core.Bluetooth.Definitions.Sensors.Bases
         private void MakeCaution()
         {
             // No alarm within the first 5 s after the first value, so startup readings do not
-            // trigger one.
-            if (FirstValueReceivedOn == null || System.DateTime.UtcNow < FirstValueReceivedOn.Value.Add(System.TimeSpan.FromSeconds(5)))
+            // trigger one; a caution that lasts past them raises it with the next value.
+            _isCautionAlarmDeferred = FirstValueReceivedOn == null || System.DateTime.UtcNow < FirstValueReceivedOn.Value.Add(System.TimeSpan.FromSeconds(5));
+            if (_isCautionAlarmDeferred)
                 return;
 
             if (ShouldIgnoreCaution())
