@@ -139,11 +139,12 @@ namespace Android.Media
     {
         public RingtoneManager(Context context) { }
         public Android.Database.ICursor Cursor { get; } = new RingtoneCursor();
-        // The installed ringtones: a few plain rows (_id, title, uri).
+        // The installed ringtones: a few plain rows (_id, title, uri); one title twice, as a phone lists a ringtone kept in two places.
         sealed class RingtoneCursor : Java.Lang.Object, Android.Database.ICursor
         {
-            static readonly string[] Titles = { "Alarm", "Beep", "Chime", "Ring" };
+            static readonly string[] Titles = { "Alarm", "Beep", "Beep", "Chime", "Ring" };
             int _row = -1;
+            public int Position => _row;
             public bool MoveToFirst() => (_row = 0) < Titles.Length;
             public bool MoveToNext() => ++_row < Titles.Length;
             public string[] GetColumnNames() => new[] { "_id", "title", "uri" };
@@ -168,6 +169,7 @@ namespace Android.Database
 {
     public interface ICursor : IJavaObject
     {
+        int Position { get; }
         bool MoveToFirst();
         bool MoveToNext();
         string[] GetColumnNames();

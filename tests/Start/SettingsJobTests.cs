@@ -191,8 +191,9 @@ namespace selmelia.Tests.Start
             // coolant 85 °C, caution limits 0..100: 110 °C raises the alert (with sound and vibration), 95 °C ends the caution
             var coolant = Resolve<ISelmeliaBoxService>().CurrentBox.Sensors.OfType<CoolantTemperature1Sensor>().Single();
             Assert.False(coolant.IsCaution);
-            await settled;
             byte[] Coolant(int tenths) => FakeBox.Bytes(22, (0, 3500, 2), (2, 900, 2), (6, tenths, 2));
+            host.Box.Characteristics[8].Notify(Coolant(1050)); // past the limit in the first 5 s: the alert comes with the next value after them
+            await settled;
             host.Box.Characteristics[8].Notify(Coolant(1100));
             Assert.Equal((CautionOption.TooHigh, true), (coolant.Caution, instrument.IsCaution)); // the instrument shows it with the value
             (await Dialog(Strings.CautionAlertTitle)).Click(0);
@@ -205,9 +206,15 @@ namespace selmelia.Tests.Start
             host.Box.Characteristics[8].Notify(Coolant(1100));
             Assert.True(coolant.IsCaution);
             await Until(() => Android.App.NotificationManager.Posted.Any(n => n.Title == Strings.CautionServiceAttentionTitle));
-            Assert.Equal("content://media/alarm/2", Android.App.NotificationManager.Posted.Last(n => n.Title == Strings.CautionServiceAttentionTitle).Sound.ToString());
+            Assert.Equal("content://media/alarm/3", Android.App.NotificationManager.Posted.Last(n => n.Title == Strings.CautionServiceAttentionTitle).Sound.ToString()); // Chime: row 3, after "Beep" twice
             Assert.DoesNotContain(AndroidX.AppCompat.App.AlertDialog.Showing, d => d.Title == Strings.CautionAlertTitle);
             activity.MoveToState(3);
+
+            // with no activity left (the app's screens are gone) a toast ends at once
+            var top = (MvvmCross.Platforms.Android.MvxAndroidCurrentTopActivity)Resolve<MvvmCross.Platforms.Android.IMvxAndroidCurrentTopActivity>();
+            top.Activity = null;
+            await Resolve<selmelia.Core.Alerts.Contracts.IAlertService>().Show(selmelia.Core.Alerts.Alert<bool>.CreateNotification(Strings.Saved));
+            top.Activity = activity;
 
             // a jump of more than 30 °C waits a second; a reading back at 110 °C before then drops it
             host.Box.Characteristics[8].Notify(Coolant(1500));

@@ -43,17 +43,19 @@ namespace selmelia.Droid.Service
         private WeakReference<IMvxAndroidCurrentTopActivity> activityReference;
 
         /// <summary>
-        /// Pairs a ringtone's file URL with the NotificationSound shown to the user; the sound's
-        /// key and display name are both the ringtone title.
+        /// Pairs a ringtone's file URL and cursor row with the NotificationSound shown to the user;
+        /// the sound's key and display name are both the ringtone title.
         /// </summary>
         private class SoundInfo
         {
             public string SoundFileUrl { get; }
             public NotificationSound Sound { get; }
+            public int Position { get; }
 
-            public SoundInfo(string soundFileName, string soundFileUrl)
+            public SoundInfo(string soundFileName, string soundFileUrl, int position)
             {
                 SoundFileUrl = soundFileUrl;
+                Position = position;
                 Sound = new NotificationSound(soundFileName, soundFileName);
             }
         }
@@ -321,7 +323,7 @@ namespace selmelia.Droid.Service
         }
 
         /// <summary>
-        /// A key's position in _soundInfos is used as the RingtoneManager cursor position. The
+        /// The sound's row in the ringtone cursor is its RingtoneManager position. The
         /// previous name is kept so its notification channel can be deleted. _duration is in
         /// milliseconds, taken from the file's metadata.
         /// </summary>
@@ -333,7 +335,7 @@ namespace selmelia.Droid.Service
                 {
                     _oldSoundName = _soundName;
                     _soundName = sound.Key;
-                    var soundUri = _ringtoneManager.GetRingtoneUri(i);
+                    var soundUri = _ringtoneManager.GetRingtoneUri(_soundInfos.ElementAt(i).Value.Position);
                     _mediaMetadataRetriever.SetDataSource(Application.Context, soundUri);
                     _duration = Integer.ParseInt(_mediaMetadataRetriever.ExtractMetadata(MetadataKey.Duration));
                     return soundUri;
@@ -474,7 +476,7 @@ namespace selmelia.Droid.Service
             {
                 if (_soundInfos.ElementAt(i).Key.Equals(sound.Key))
                 {
-                    _currentRingTone = _ringtoneManager.GetRingtone(i);
+                    _currentRingTone = _ringtoneManager.GetRingtone(_soundInfos.ElementAt(i).Value.Position);
                     break;
                 }
             }
@@ -511,7 +513,7 @@ namespace selmelia.Droid.Service
 
         /// <summary>
         /// Runs only once; later calls keep the first result. Columns 1 and 2 are read by position
-        /// as title and URL. When a title appears twice, the first URL is kept.
+        /// as title and URL. When a title appears twice, the first row is kept.
         /// </summary>
         private void LoadSoundInfos()
         {
@@ -533,7 +535,7 @@ namespace selmelia.Droid.Service
 
                     if (!dictionary.ContainsKey(soundName))
                     {
-                        dictionary.Add(soundName, new SoundInfo(soundName, soundFileUrl));
+                        dictionary.Add(soundName, new SoundInfo(soundName, soundFileUrl, _ringtoneCursor.Position));
                     }
                 }
             }
@@ -693,9 +695,10 @@ namespace selmelia.Droid.Service
 
         private Task<TResult> ShowNotification<TResult>(Alert<TResult> alert)
         {
+            // With no activity nothing is shown and the task completes at once, as after a toast.
             var context = GetActivityOrNull();
             if (context == null)
-                return null;
+                return Task.FromResult(default(TResult));
 
             Task<TResult> task;
             // A toast is used when there is no action or no snackbar anchor. The task then
