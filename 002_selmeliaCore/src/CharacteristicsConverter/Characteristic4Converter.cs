@@ -39,9 +39,8 @@ namespace selmelia.Core.CharacteristicsConverter
         public List<IdSensor> CharacteristicsContent { get; }
 
         /// <summary>
-        /// Decodes and range-checks the ID the same way the slot converter does, but only updates
-        /// IsAvailable. The returned value is the SensorId already stored on the IdSensor, not the
-        /// decoded value.
+        /// Decodes and range-checks the ID the same way the slot converter does and stores the
+        /// result on the IdSensor: the ID if it is in range, otherwise -1.
         /// </summary>
         public int CheckIds(int startPosition, int length, byte[] input, IEnumerable<SensorConfig> sensorConfigs)
         {
@@ -86,7 +85,7 @@ namespace selmelia.Core.CharacteristicsConverter
             if (value >= idMin && value <= idMax) selectedIdSensor.IsAvailable = true;
             else selectedIdSensor.IsAvailable = false;
 
-            return selectedIdSensor.SensorId;
+            return selectedIdSensor.SensorId = selectedIdSensor.IsAvailable ? value : -1;
         }
     }
 }
