@@ -134,12 +134,7 @@ namespace selmelia.Droid
             {
                 _drawValue = value;
 
-                // Zero or negative values skip the redraw, so lowering the value to zero leaves
-                // the previous bar on screen until something else invalidates.
-                if (_drawValue > 0)
-                {
-                    this.PostInvalidate();
-                }
+                this.PostInvalidate();
             }
         }
         #endregion

@@ -26,6 +26,11 @@ namespace selmelia.Droid.Fragments
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
+            // The no-title style with the full-screen theme must be set before the dialog is
+            // created.
+            int style = (int)DialogFragmentStyle.NoTitle;
+            int theme = Resource.Style.FullscreenDialogTheme;
+            this.SetStyle(style, theme);
             return base.OnCreateDialog(savedInstanceState);
         }
 
@@ -48,11 +53,6 @@ namespace selmelia.Droid.Fragments
             _webView = _main.FindViewById<WebView>(Resource.Id.webMainview);
             _closeButton = _main.FindViewById<AppCompatButton>(Resource.Id.closeButton);
             _closeButton.Click += CloseButtonOnClick;
-            // The no-title style with the full-screen theme is applied while the view is being
-            // created.
-            int style = (int)DialogFragmentStyle.NoTitle;
-            int theme = Resource.Style.FullscreenDialogTheme;
-            this.SetStyle(style, theme);
             // A fully transparent background lets the dialog theme show through behind the page.
             _webView.SetBackgroundColor(Color.ParseColor("#00000000"));
             _webView.Settings.JavaScriptEnabled = true;
