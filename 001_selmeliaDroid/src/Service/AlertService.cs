@@ -476,7 +476,7 @@ namespace selmelia.Droid.Service
             {
                 if (_soundInfos.ElementAt(i).Key.Equals(sound.Key))
                 {
-                    _currentRingTone = _ringtoneManager.GetRingtone(_soundInfos.ElementAt(i).Value.Position);
+                    _currentRingTone = _ringtoneManager.GetRingtone(soundInfo.Position);
                     break;
                 }
             }
